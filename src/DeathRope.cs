@@ -1,0 +1,66 @@
+using System;
+
+using Sce.PlayStation.Core;
+using Sce.PlayStation.HighLevel.UI;
+
+namespace MELTAZO
+{
+	/// <summary>
+	/// Rope sprite that slides down onto a dead unit, then slides back up dragging the unit off
+	/// screen; each effect takes half of DEATH_ANIMATION.
+	/// </summary>
+	public class DeathRope : Widget
+	{
+		private ImageAsset			asset;
+		private SlideInEffect		animIn;
+		
+		private UISprite			sprite = new UISprite();
+		private UnitAI 				obj;
+		private float				scale_xy;
+		
+		public DeathRope(MenuBase container,UnitAI obj,float scale_xy = 1.5f) : base()
+		{
+			asset = container.LoadImage ("/Application/Assets/images/menu/profiles/profile_string.png");
+			this.obj = obj;
+			this.scale_xy = scale_xy;
+			sprite.Image = asset;
+			sprite.ShaderType = ShaderType.TextureBlendColor;
+			// The image is rotated a quarter turn, so the widget takes the unit's height as its
+			// width and its width as its height.
+			sprite.Transform3D = Matrix4.RotationZ(FMath.PI_HALF);
+			UISpriteUnit unit = sprite.GetUnit(0);
+			unit.SetSize(sprite.Image.Width * scale_xy, sprite.Image.Height * scale_xy);
+			unit.SetPosition(0,0);
+			
+			RootUIElement.AddChildLast(sprite);
+			this.SetSize(unit.Height,unit.Width);
+			
+			this.Visible = false;
+			
+			animIn = new SlideInEffect(this, Timings.DEATH_ANIMATION/2, FourWayDirection.Down, SlideInEffectInterpolator.Linear);
+			SlideOutEffect animOut = new SlideOutEffect(this,Timings.DEATH_ANIMATION/2,FourWayDirection.Up,SlideOutEffectInterpolator.Linear);
+			SlideOutEffect unitOut = new SlideOutEffect(obj,Timings.DEATH_ANIMATION/2,FourWayDirection.Up,SlideOutEffectInterpolator.Linear);
+			
+			// Hiding both only after the slide-out ends keeps the body visible while it is pulled
+			// upward.
+			animOut.EffectStopped += (object sender, EventArgs e) => {
+				obj.Visible = false;
+				Visible = false;
+			};
+			
+			// Chaining the slide-outs to the end of the slide-in makes the rope reach the body
+			// before either one starts to rise.
+			animIn.EffectStopped += (object sender, EventArgs e) => {
+				animOut.Start();
+				unitOut.Start();
+			};
+		}
+		
+		public void startAnimation() {
+			// Horizontally centred on the unit; the rope's lower end overlaps the unit's top by 10
+			// scaled pixels, for example 15 at scale 1.5.
+			SetPosition(obj.X + obj.Width/2,(obj.Y - Height) + (10 * scale_xy));
+			animIn.Start();
+		}
+	}
+}
