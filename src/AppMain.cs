@@ -83,6 +83,7 @@ namespace MELTAZO
 	public class AppMain
 	{
 		public static float		SCALE_MULTIPLIER = 1.0f;
+		public static string menu_folder = "/Application/Assets/images/menu/";
 
 		public static bool FORCE_SURVIVAL_TYPE = false;
 		public static int ALL_PROFESSIONS = 0;

@@ -18,8 +18,6 @@ namespace MELTAZO {
 			{ "/Application/Assets/images/armies/army_salome/constructions/salome_castle_1.png",    "/Application/Assets/images/armies/army_salome/constructions/salome_castle_1_alt.png",          "/Application/Assets/images/armies/army_salome/constructions/salome_castle_2.png",    "/Application/Assets/images/armies/army_salome/constructions/salome_castle_2_alt.png",          "/Application/Assets/images/armies/army_salome/constructions/salome_castle_3.png",          "/Application/Assets/images/armies/army_salome/constructions/salome_castle_3_alt.png",          "/Application/Assets/images/armies/army_salome/constructions/salome_tower.png",          "/Application/Assets/images/armies/army_salome/constructions/salome_tower_alt.png" },
 		};
 
-		public delegate void BuildingEvent(Building building);
-
 		public event BuildingEvent OnDestroyed;
 		public event BuildingEvent OnSelected;
 

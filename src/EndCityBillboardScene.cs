@@ -2,7 +2,6 @@ using System;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.HighLevel.UI;
-using MELTAZO.Utility;
 
 namespace MELTAZO
 {
@@ -113,9 +112,9 @@ namespace MELTAZO
 			AddUIChild(billboard);
 			
 			// Survival results are never written to the profile. A loss is still saved, as
-			// Completed, together with its points.
+			// Lost, together with its points.
 			if (!isSurvival){
-				city.SaveData(won ? Game.CityType.Won : Game.CityType.Completed, points);
+				city.SaveData(won ? Game.CityType.Won : Game.CityType.Lost, points);
 				Game.Save();
 			}
 			// The effect is only created here. It starts in OnEnter, so the slide plays once the

@@ -1219,12 +1219,12 @@ namespace MELTAZO
 				sceneShiftBag.Start(v.X); // Faz ele se mover no eixo X
 			}
 			else if (profession == Game.ProfessionType.Electrician || profession == Game.ProfessionType.Producer || 
-				profession == Game.ProfessionType.Public || profession == Game.ProfessionType.Costumier || 
+				profession == Game.ProfessionType.Public || profession == Game.ProfessionType.Applause || 
 				profession == Game.ProfessionType.Cabinetmaker) // Demais profissões que interagem com unidades
 			{
 				bool apply_to_enemy =  profession == Game.ProfessionType.Electrician || profession == Game.ProfessionType.Producer || 
 					profession == Game.ProfessionType.Public; // Checa se aquela profissão pode ser aplicada na inimiga
-				bool apply_to_ally = profession == Game.ProfessionType.Costumier || profession == Game.ProfessionType.Cabinetmaker;
+				bool apply_to_ally = profession == Game.ProfessionType.Applause || profession == Game.ProfessionType.Cabinetmaker;
 				
 				Game.Profile p = Game.profile[Game.active_profile];
 				// Passa por todas as unidades na tela

@@ -55,6 +55,13 @@ namespace MELTAZO
 			}
 
 		}
+		public override void OnEnter()
+		{
+			base.OnEnter();
+			UISystem.SetScene(ui);
+			ScheduleUpdate();
+			if (!disabledTransition) fadeIn.Start();
+		}
 		public override void OnExit() 
 		{
 			base.OnExit();

@@ -63,7 +63,7 @@ namespace MELTAZO
             // Subscribers can veto the slide-out by setting interrupt to true; the panel then
             // stays in place and animating remains false.
             if (OnAnimateBack != null)
-				OnAnimateBack(out interrupt);
+				OnAnimateBack(ref interrupt);
             if (interrupt)
                 return;
 			
@@ -84,7 +84,7 @@ namespace MELTAZO
 
             bool interrupt = false;
             if (OnAnimateNext != null)
-				OnAnimateNext(out interrupt);
+				OnAnimateNext(ref interrupt);
             if (interrupt)
                 return;
 			

@@ -312,21 +312,21 @@ namespace MELTAZO
 		class IndexInfo2 : IndexInfo
 		{
 			public IndexInfo2(MenuBase container, float scale_xy = 1.5f)
-				: base(container, 2, IndexInfo.IndexType.Tutorial, scale_xy)
+				: base(container, 2, IndexType.Tutorial, scale_xy)
 			{ }
 		}
 
 		class IndexInfo3 : IndexInfo
 		{
 			public IndexInfo3(MenuBase container, float scale_xy = 1.5f)
-				: base(container, 3, IndexInfo.IndexType.Tutorial, scale_xy)
+				: base(container, 3, IndexType.Tutorial, scale_xy)
 			{ }
 		}
 
 		class IndexInfo4 : IndexInfo
 		{
 			public IndexInfo4(MenuBase container, float scale_xy = 1.5f)
-				: base(container, 4, IndexInfo.IndexType.Tutorial, scale_xy)
+				: base(container, 4, IndexType.Tutorial, scale_xy)
 			{ }
 		}
 

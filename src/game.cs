@@ -25,6 +25,9 @@ namespace MELTAZO
             Sloped = 64,
             Lied = 128,
             HorizontalMountain = 256,
+            Animation2Train = Animation2 | Train,
+            InvertXAnimation2 = InvertXAxis | Animation2,
+            LiedInvertX = Lied | InvertXAxis,
             /// <summary>
             /// None sits at 257, one above HorizontalMountain, so it does not collide with any
             /// single flag bit, but it can still equal a combination of flags (RotationBall |
@@ -298,6 +301,7 @@ namespace MELTAZO
                 SaveSceneData.Delete();
                 Game.Save();
             }
+            public int Id { get { return _id; } }
             public int TotalPoints
             {
                 get

@@ -1,0 +1,34 @@
+using MELTAZO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MELTAZO.Tests
+{
+	/// <summary>Runs the game as a player does: a device script on standard input, a save folder of its own.</summary>
+	static class Play
+	{
+		public static string NewDocuments()
+		{
+			string docs = Path.Combine(Path.GetTempPath(), "meltazo-" + Guid.NewGuid().ToString("N"), "Documents");
+			Directory.CreateDirectory(docs);
+			return docs;
+		}
+
+		/// <summary>Starts the game with the script and returns what it printed.</summary>
+		public static string Run(string script, string documents = null)
+		{
+			Environment.SetEnvironmentVariable("PSM_DOCUMENTS", documents ?? NewDocuments());
+			var output = new StringWriter();
+			TextWriter stdout = Console.Out;
+			Console.SetIn(new StringReader(script));
+			Console.SetOut(output);
+			try { AppMain.Main(new string[0]); }
+			finally { Console.SetOut(stdout); }
+			return output.ToString();
+		}
+
+		/// <summary>From the start to the title screen, its buttons in place.</summary>
+		public const string ToTitle = "wait 12000\n";
+	}
+}
