@@ -382,7 +382,7 @@ namespace MELTAZO {
                         // The template ID indexes this table, so line order in gestures.dat must
                         // follow this profession order.
                         Game.ProfessionType[] t = {
-                            Game.ProfessionType.None, Game.ProfessionType.Public, Game.ProfessionType.Electrician,
+                            Game.ProfessionType.Applause, Game.ProfessionType.Public, Game.ProfessionType.Electrician,
                             Game.ProfessionType.Cabinetmaker, Game.ProfessionType.Producer, Game.ProfessionType.Sceneshifter,
                         };
                         OnProfessionGestureComplete(t[sr.Stroke.ID]);
@@ -449,7 +449,7 @@ namespace MELTAZO {
                 // past the end of the array.
                 Strokes = new Stroke[tempStr.Length / 2];
                 Game.ProfessionType[] t = {
-                    Game.ProfessionType.None, Game.ProfessionType.Public, Game.ProfessionType.Electrician,
+                    Game.ProfessionType.Applause, Game.ProfessionType.Public, Game.ProfessionType.Electrician,
                     Game.ProfessionType.Cabinetmaker, Game.ProfessionType.Producer, Game.ProfessionType.Sceneshifter,
                 };
                 for (int i = 0; i < tempStr.Length; i += 2) {

@@ -26,13 +26,13 @@ namespace MELTAZO
 			// The order is tied to indices: 0 and 1 are indexed by AttackType, 2 is level and 3 is
 			// life.
 			_imgs = new ImageAsset[]{
-				container.LoadImage ("Application/Assets/images/menu/hud/ataque.png"),
-				container.LoadImage ("Application/Assets/images/menu/hud/arco.png"),
-				container.LoadImage ("Application/Assets/images/menu/hud/nivel.png"),
-				container.LoadImage ("Application/Assets/images/menu/hud/corazon.png")
+				container.LoadImage ("/Application/Assets/images/menu/hud/ataque.png"),
+				container.LoadImage ("/Application/Assets/images/menu/hud/arco.png"),
+				container.LoadImage ("/Application/Assets/images/menu/hud/nivel.png"),
+				container.LoadImage ("/Application/Assets/images/menu/hud/corazon.png")
 			};
 			
-			imgStats = container.LoadImage("Application/Assets/images/menu/hud/background_stats.png");
+			imgStats = container.LoadImage("/Application/Assets/images/menu/hud/background_stats.png");
 			
 			this.scale_xy = scale_xy;
 			

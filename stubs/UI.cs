@@ -228,12 +228,14 @@ namespace Sce.PlayStation.HighLevel.UI
 			return HitTest(p) ? this : null;
 		}
 
+		/// <summary>Prints the widget, when shown on the screen, and its children.</summary>
 		internal void Print(int depth, float shownAlpha)
 		{
 			shownAlpha *= alpha;
 			if (!Visible || shownAlpha <= 0) return;
 			Vector2 o = Origin();
-			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}{1} ({2:0},{3:0} {4:0}x{5:0}){6}",
+			if (o.X < Device.Width && o.Y < Device.Height && o.X + Width >= 0 && o.Y + Height >= 0)
+				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}{1} ({2:0},{3:0} {4:0}x{5:0}){6}",
 				new string(' ', 2 * depth), GetType().FullName.Substring(GetType().Namespace.Length + 1).Replace('+', '.'),
 				o.X, o.Y, Width, Height, Shows()));
 			foreach (Widget child in children) child.Print(depth + 1, shownAlpha);
