@@ -2,7 +2,7 @@
 // positions, sizes, visibility, hit testing and touch dispatch, written from the game's calls.
 // It draws nothing: Render, shaders, alignment and Transform3D are kept as state only (hit testing and
 // coordinate conversion use X, Y, PivotType and size, not Transform3D). The `screen` device command
-// prints what would be shown.
+// prints what would be shown, scaled by Transform3D.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -233,11 +233,15 @@ namespace Sce.PlayStation.HighLevel.UI
 		{
 			shownAlpha *= alpha;
 			if (!Visible || shownAlpha <= 0) return;
-			Vector2 o = Origin();
-			if (o.X < Device.Width && o.Y < Device.Height && o.X + Width >= 0 && o.Y + Height >= 0)
+			// Transform3D scales the widget about its pivot point.
+			Matrix4 m = Transform3D;
+			float sx = (float)Math.Sqrt(m.M11 * m.M11 + m.M12 * m.M12), sy = (float)Math.Sqrt(m.M21 * m.M21 + m.M22 * m.M22);
+			int p = (int)PivotType;
+			Vector2 o = Origin() + new Vector2(Width * (p & 15) / 2 * (1 - sx), Height * (p >> 4) / 2 * (1 - sy));
+			if (o.X < Device.Width && o.Y < Device.Height && o.X + Width * sx >= 0 && o.Y + Height * sy >= 0)
 				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}{1} ({2:0},{3:0} {4:0}x{5:0}){6}",
 				new string(' ', 2 * depth), GetType().FullName.Substring(GetType().Namespace.Length + 1).Replace('+', '.'),
-				o.X, o.Y, Width, Height, Shows()));
+				o.X, o.Y, Width * sx, Height * sy, Shows()));
 			foreach (Widget child in children) child.Print(depth + 1, shownAlpha);
 		}
 

@@ -19,6 +19,9 @@ namespace MELTAZO.Tests
 		public static string Run(string script, string documents = null)
 		{
 			Environment.SetEnvironmentVariable("PSM_DOCUMENTS", documents ?? NewDocuments());
+			// A new start of the program: the language and fonts are read again.
+			Game.localization = null;
+			Game.resource = null;
 			var output = new StringWriter();
 			TextWriter stdout = Console.Out;
 			Console.SetIn(new StringReader(script));
@@ -30,5 +33,11 @@ namespace MELTAZO.Tests
 
 		/// <summary>From the start to the title screen, its buttons in place.</summary>
 		public const string ToTitle = "wait 12000\n";
+
+		/// <summary>From the title of a new save: New, Easy, Madama Butterfly, the tutorial skipped, to the map.</summary>
+		public const string NewCampaign = "tap 760 130\nwait 4000\ntap 800 60\nwait 4000\ntap 736 487\nwait 4000\ntap 820 490\nwait 4000\n";
+
+		/// <summary>From the map of a new Butterfly campaign: Honolulu, Play, to the battle's first moments.</summary>
+		public const string ToBattle = "tap 495 296\nwait 2000\ntap 487 390\nwait 8000\n";
 	}
 }
