@@ -455,12 +455,12 @@ namespace MELTAZO
                 if (!survival)
                 {
                     // A campaign records the army and the started flag, then saves before the
-                    // tutorial opens.
+                    // intro opens.
                     Game.profile[Game.active_profile].opera = opera_switcher.Opera;
                     Game.profile[Game.active_profile].started = true;
                     Game.Save();
 
-                    ChangeScene(() => new NewGameTutorial(), true);
+                    ChangeScene(() => new PlayVideoScene(), true);
                 }
                 else
                 {

@@ -398,20 +398,20 @@ namespace MELTAZO
 				int labelTextWidth4 = this.insaneLabel.Font.GetFont().GetTextWidth(this.insaneLabel.Text);
 				
 				this.easyLabel.SetPosition (
-					120.0f * scale_xy - labelTextWidth4 / 2f,
-					45.0f * scale_xy - this.insaneLabel.TextHeight / 2
+					120.0f * scale_xy - labelTextWidth / 2f,
+					45.0f * scale_xy - this.easyLabel.TextHeight / 2
 				);
 				this.normalLabel.SetPosition (
-					135.0f * scale_xy - labelTextWidth3 / 2f,
-					115.0f * scale_xy - this.hardLabel.TextHeight / 2
+					135.0f * scale_xy - labelTextWidth2 / 2f,
+					115.0f * scale_xy - this.normalLabel.TextHeight / 2
 				);
 				this.hardLabel.SetPosition (
-					120.0f * scale_xy - labelTextWidth2 / 2f,
-					202.0f * scale_xy - this.normalLabel.TextHeight / 2
+					120.0f * scale_xy - labelTextWidth3 / 2f,
+					202.0f * scale_xy - this.hardLabel.TextHeight / 2
 				);
 				this.insaneLabel.SetPosition (
-					97.0f * scale_xy - labelTextWidth / 2f,
-					275.0f * scale_xy - this.easyLabel.TextHeight / 2
+					97.0f * scale_xy - labelTextWidth4 / 2f,
+					275.0f * scale_xy - this.insaneLabel.TextHeight / 2
 				);
 			}
 		}

@@ -83,6 +83,7 @@ namespace MELTAZO
 					return;
 				exiting = true;
 				Game.options.paused = true;
+				Game.Save();
 				FadeOutEffect fadeEffect = new FadeOutEffect(ui.RootWidget,Timings.SCENE_FADE_OUT);
 				
 				// Popping waits until the fade ends, so the screen is fully faded before the
@@ -312,7 +313,7 @@ namespace MELTAZO
 				// The label is updated and the change raised even when the value is unchanged.
 				set
 				{ 
-					lifeLabel.Text = Game.localization.GetValue("Life") + (value?"ON":"Off");
+					lifeLabel.Text = Game.localization.GetValue("Life") + Game.localization.GetValue(value?"ON":"OFF");
 					_lifeOption = value;
 					
 					if(OnLifeChanged != null)
@@ -325,7 +326,7 @@ namespace MELTAZO
 				get{ return _hintsOption; }
 				set
 				{
-					hintsLabel.Text = Game.localization.GetValue("Hints: ")+(value?"ON":"Off");
+					hintsLabel.Text = Game.localization.GetValue("Hints: ")+Game.localization.GetValue(value?"ON":"OFF");
 					_hintsOption = value;
 					
 					if(OnHintsChanged != null)
