@@ -148,9 +148,9 @@ namespace MELTAZO
                     // the city position, so it only gives a useful result once the positions from
                     // cities.dat have been applied.
                     SetPosition(-selected.X + AppMain.viewport.Width * 0.5f, -selected.Y + AppMain.viewport.Height * 0.5f);
-                    if (Width - X < AppMain.viewport.Width)
+                    if (Width + X < AppMain.viewport.Width)
                         X = AppMain.viewport.Width - Width;
-                    if (Height - Y < AppMain.viewport.Height)
+                    if (Height + Y < AppMain.viewport.Height)
                         Y = AppMain.viewport.Height - Height;
                     if (X > 0)
                         X = 0;

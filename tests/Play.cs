@@ -22,6 +22,7 @@ namespace MELTAZO.Tests
 			// A new start of the program: the language and fonts are read again.
 			Game.localization = null;
 			Game.resource = null;
+			Music.PlayTheme(Music.ThemeSong.None);
 			var output = new StringWriter();
 			TextWriter stdout = Console.Out;
 			Console.SetIn(new StringReader(script));
@@ -34,10 +35,10 @@ namespace MELTAZO.Tests
 		/// <summary>From the start to the title screen, its buttons in place.</summary>
 		public const string ToTitle = "wait 12000\n";
 
-		/// <summary>From the title of a new save: New, Easy, Madama Butterfly, the tutorial skipped, to the map.</summary>
-		public const string NewCampaign = "tap 760 130\nwait 4000\ntap 800 60\nwait 4000\ntap 736 487\nwait 4000\ntap 820 490\nwait 4000\n";
+		/// <summary>From the title of a new save: New, Easy, Madama Butterfly, the intro and the tutorial skipped, to the map.</summary>
+		public const string NewCampaign = "tap 760 130\nwait 4000\ntap 800 60\nwait 4000\ntap 736 487\nwait 1100\ntap 480 272\nwait 4000\ntap 820 490\nwait 4000\n";
 
 		/// <summary>From the map of a new Butterfly campaign: Honolulu, Play, to the battle's first moments.</summary>
-		public const string ToBattle = "tap 495 296\nwait 2000\ntap 487 390\nwait 8000\n";
+		public const string ToBattle = "tap 495 412\nwait 2000\ntap 487 390\nwait 8000\n";
 	}
 }
