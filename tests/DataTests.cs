@@ -15,6 +15,8 @@ namespace MELTAZO.Tests
 			string shown = Play.Run(Play.ToTitle + Play.NewCampaign + "screen\n");
 			string[] lines = shown.Substring(shown.LastIndexOf("scenes: ChooseCityScene")).Split('\n');
 			Match map = Rect.Match(lines.First(l => l.StartsWith("ChooseCityScene.Country")));
+			// Centred on the start city, the map still covers the screen.
+			Assert.True(int.Parse(map.Groups[2].Value) + int.Parse(map.Groups[4].Value) >= 544);
 			var dat = File.ReadAllLines("/Application/Assets/cities.dat").TakeWhile(l => l != ";")
 				.Select(l => l.Split(' ')).ToDictionary(w => w[0], w => (float.Parse(w[1]) * 1.5f + int.Parse(map.Groups[1].Value), float.Parse(w[2]) * 1.5f + int.Parse(map.Groups[2].Value)));
 			var cities = lines.Where(l => l.TrimStart().StartsWith("City (")).Select(l => Rect.Match(l))
