@@ -74,7 +74,7 @@ namespace MELTAZO {
 		}
 
 		private int life;
-		public int Life { get { return life; } }
+		public int Life { get { return life; } set { life = value; } }
 		public int BuildingLife {
 			get {
 				// Neutral buildings and level-0 towers have no life, so TakeDamage ignores them.

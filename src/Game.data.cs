@@ -33,7 +33,7 @@ namespace MELTAZO
             {   // Butterfly
                 new UnitStat(100, 8, 12, AttackType.Melee, false, 40, 2000f, 60f),
                 new UnitStat(70, 6, 10, AttackType.Range, false, 50, 2500f, 55f),
-                new UnitStat(150, 12, 18, AttackType.Melee, false, 70, 3000f, 90f),
+                new UnitStat(150, 12, 18, AttackType.Melee, false, 70, 3000f, 60f),
                 new UnitStat(200, 25, 35, AttackType.Range, false, 100, 4000f, 40f),
                 new UnitStat(1000, 0, 0, AttackType.None, false, 0, 0f, 0f),
                 new UnitStat(1500, 0, 0, AttackType.None, false, 150, 8000f, 0f),
@@ -45,7 +45,7 @@ namespace MELTAZO
             {   // Carmen: the siege unit fights hand to hand and hurts itself on every strike
                 new UnitStat(100, 8, 12, AttackType.Melee, false, 40, 2000f, 60f),
                 new UnitStat(70, 6, 10, AttackType.Range, false, 50, 2500f, 55f),
-                new UnitStat(150, 12, 18, AttackType.Melee, false, 70, 3000f, 90f),
+                new UnitStat(150, 12, 18, AttackType.Melee, false, 70, 3000f, 60f),
                 new UnitStat(200, 25, 35, AttackType.Melee, true, 100, 4000f, 40f),
                 new UnitStat(1000, 0, 0, AttackType.None, false, 0, 0f, 0f),
                 new UnitStat(1500, 0, 0, AttackType.None, false, 150, 8000f, 0f),
@@ -57,7 +57,7 @@ namespace MELTAZO
             {   // Aida: same siege as Carmen
                 new UnitStat(100, 8, 12, AttackType.Melee, false, 40, 2000f, 60f),
                 new UnitStat(70, 6, 10, AttackType.Range, false, 50, 2500f, 55f),
-                new UnitStat(150, 12, 18, AttackType.Melee, false, 70, 3000f, 90f),
+                new UnitStat(150, 12, 18, AttackType.Melee, false, 70, 3000f, 60f),
                 new UnitStat(200, 25, 35, AttackType.Melee, true, 100, 4000f, 40f),
                 new UnitStat(1000, 0, 0, AttackType.None, false, 0, 0f, 0f),
                 new UnitStat(1500, 0, 0, AttackType.None, false, 150, 8000f, 0f),
@@ -69,7 +69,7 @@ namespace MELTAZO
             {   // Valkyria
                 new UnitStat(100, 8, 12, AttackType.Melee, false, 40, 2000f, 60f),
                 new UnitStat(70, 6, 10, AttackType.Range, false, 50, 2500f, 55f),
-                new UnitStat(150, 12, 18, AttackType.Melee, false, 70, 3000f, 90f),
+                new UnitStat(150, 12, 18, AttackType.Melee, false, 70, 3000f, 60f),
                 new UnitStat(200, 25, 35, AttackType.Range, false, 100, 4000f, 40f),
                 new UnitStat(1000, 0, 0, AttackType.None, false, 0, 0f, 0f),
                 new UnitStat(1500, 0, 0, AttackType.None, false, 150, 8000f, 0f),
@@ -81,7 +81,7 @@ namespace MELTAZO
             {   // Salome
                 new UnitStat(100, 8, 12, AttackType.Melee, false, 40, 2000f, 60f),
                 new UnitStat(70, 6, 10, AttackType.Range, false, 50, 2500f, 55f),
-                new UnitStat(150, 12, 18, AttackType.Melee, false, 70, 3000f, 90f),
+                new UnitStat(150, 12, 18, AttackType.Melee, false, 70, 3000f, 60f),
                 new UnitStat(200, 25, 35, AttackType.Range, false, 100, 4000f, 40f),
                 new UnitStat(1000, 0, 0, AttackType.None, false, 0, 0f, 0f),
                 new UnitStat(1500, 0, 0, AttackType.None, false, 150, 8000f, 0f),

@@ -230,9 +230,8 @@ namespace MELTAZO
                     }
                     building.Opera = type;
                     building.Level = Level;
-                    // The damage equals full life minus the saved life, which brings the building
-                    // down to its saved value.
-                    building.TakeDamage(building.BuildingLife - Life, false);
+                    // The saved life is set as it is: TakeDamage would scale it by the weather.
+                    building.Life = Life;
 
                     // The position is reset first, so the saved coordinates set next are the ones
                     // kept.

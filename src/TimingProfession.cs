@@ -115,9 +115,9 @@ namespace MELTAZO {
 			base.OnUpdate (elapsedTime);
 			
 			if(Game.profile[Game.active_profile].OwnsProfession && !Game.options.paused){
-				// Since StartRot > MaxRot the step is negative: 1.95 / 30000 * 16 ms is about
+				// The dial turns down from StartRot to MaxRot: 1.95 / 30000 * 16 ms is about
 				// -0.001 rad per frame.
-				if( rot > MaxRot) rot += (StartRot-MaxRot)/ROTATION_TIME_ANIM*elapsedTime;
+				if( rot > MaxRot) rot -= (StartRot-MaxRot)/ROTATION_TIME_ANIM*elapsedTime;
 				else if(completed_animation == 0){
 					
 					// Set before the event fires so the event is raised only once per charge until
@@ -132,16 +132,16 @@ namespace MELTAZO {
 					// The step reuses the 1.95 rotation span, so G and B drop by 1.95 per second
 					// (about 0.5 s from white to red), not over COLOR_TIME_ANIM alone.
 					unit.Color = new UIColor(unit.Color.R,
-					                unit.Color.G+(StartRot-MaxRot)/COLOR_TIME_ANIM*elapsedTime,
-					                unit.Color.B+(StartRot-MaxRot)/COLOR_TIME_ANIM*elapsedTime,
+					                unit.Color.G-(StartRot-MaxRot)/COLOR_TIME_ANIM*elapsedTime,
+					                unit.Color.B-(StartRot-MaxRot)/COLOR_TIME_ANIM*elapsedTime,
 					                1.0f);
 					
 					if(unit.Color.B <= 0.0f) completed_animation = -1;
 				} else if(completed_animation < 0){
 					unit = sphere.GetUnit(0);
 					unit.Color = new UIColor(unit.Color.R,
-					                         unit.Color.G - (StartRot-MaxRot)/COLOR_TIME_ANIM*elapsedTime,
-					                         unit.Color.B - (StartRot-MaxRot)/COLOR_TIME_ANIM*elapsedTime,
+					                         unit.Color.G + (StartRot-MaxRot)/COLOR_TIME_ANIM*elapsedTime,
+					                         unit.Color.B + (StartRot-MaxRot)/COLOR_TIME_ANIM*elapsedTime,
 					                1.0f);
 					
 					if(unit.Color.B >= 1.0f) completed_animation = 1;

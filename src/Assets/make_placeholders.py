@@ -98,9 +98,9 @@ FILES = {
     "music/units/MUERTE": " ".join("grito%d.wav" % i for i in range(1, 10)),
 }
 
-# Army sheets: units 6x4 cells of 64 px, castles 1x2, towers 5x1, projectiles 1x1.
+# Army sheets: units 6x4 cells of 96 px, castles 1x2, towers 5x1, projectiles 1x1.
 for o in OPERAS:
-    units = " ".join("%s_%s%s:384x256" % (o, u, a) for u in
+    units = " ".join("%s_%s%s:576x384" % (o, u, a) for u in
                      ("infantry", "archer", "cavalry", "siege") for a in ("", "_alt"))
     arrows = {"butterfly": "archer_arrow siege_arrow", "salome": "arrow siege_arrow"}
     units += "".join(" %s_%s:24x8" % (o, n) for n in arrows.get(o, "arrow").split())
