@@ -236,13 +236,11 @@ namespace MELTAZO {
 		
 		public void SetInfantry(OperaUnitButtonState state) {
 			_states[0] = state;
-			_states[6] = state;
 			UpdateIndexes();
 		}
 		
 		public void SetArcher(OperaUnitButtonState state) {
 			_states[1] = state;
-			_states[5] = state;
 			UpdateIndexes();
 		}
 		
@@ -259,8 +257,7 @@ namespace MELTAZO {
 		public void SetRepair(OperaUnitButtonState state) {
 			_indexes[4] = 5;
 			_indexes[7] = 5;
-			_states[4] = state;
-			_states[6] = state;
+			_states[5] = state;
 			UpdateIndexes();
 		}
 		
@@ -268,7 +265,6 @@ namespace MELTAZO {
 			_indexes[4] = 4;
 			_indexes[7] = 4;
 			_states[4] = state;
-			_states[6] = state;
 			// Castle levels 0 and 1 give unit types 5 and 6, tower levels give 7 and 8. The label
 			// shows that type's cost for the current opera.
 			_army[4] = (OperaUnitType) (5 + level + (2 * (int) type)); // castle = 0, 1; tower = 2, 3
@@ -282,7 +278,6 @@ namespace MELTAZO {
 		public void SetCancel() {
 			_indexes[4] = 6;
 			_indexes[7] = 6;
-			_states[4] = OperaUnitButtonState.Disabled;
 			_states[6] = OperaUnitButtonState.Disabled;
 			UpdateIndexes();
 		}

@@ -261,11 +261,13 @@ namespace MELTAZO
 		/// </summary>
 		public void CancelEverything()
 		{
-			// Every slot is cleared, but _count and the timer are left unchanged.
+			// Every slot is cleared and the count with them, so the next unit starts the timer
+			// again; the timer itself is left unchanged.
 			for (int i = 0; i < unitType.Length; i++)
 			{
 				unitType[i] = Game.OperaUnitType.None;
 			}
+			_count = 0;
 		}
 
 		/// <summary>
@@ -394,9 +396,9 @@ namespace MELTAZO
 
 				if (touchEvent.Type == TouchEventType.Up)
 				{
-					// The tapped slot is the touch X divided by one sixth of the background width.
-					// With a 600-wide background, x = 250 gives slot 2.
-					int i = (int)FMath.Floor(point.X / (unit.Width / 6));
+					// The tapped slot is the touch X divided by the drawn background width over the
+					// slot count. With a 600-wide background and 6 slots, x = 250 gives slot 2.
+					int i = (int)FMath.Floor(point.X / (unit.Width / _limit));
 					if (unitType[i] != Game.OperaUnitType.None)
 					{
 						// Listeners are told about the cancel before the entry is shifted out,

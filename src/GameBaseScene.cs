@@ -695,9 +695,9 @@ namespace MELTAZO
 			if(queue == castle_queue)
 			{
 				info = Game.unitStats[(int)castle.Opera, (int)unit];
-				// A slot is freed even for upgrades and repairs, which never took one in
+				// A slot is freed only for troops: upgrades and repairs never took one in
 				// RequestContruction.
-				moneyTime.Units -= 1;
+				if(unit <= Game.OperaUnitType.Siege) moneyTime.Units -= 1;
 				moneyTime.Money += info.Cost;
 			}
 			else if(queue == enemy_castleQueue)
@@ -712,7 +712,7 @@ namespace MELTAZO
 				info = Game.unitStats[(int)building.Opera, (int)unit];
 				if(building.Opera == p.opera && building.Alternative == 0)
 				{
-					moneyTime.Units -= 1;
+					if(unit <= Game.OperaUnitType.Siege) moneyTime.Units -= 1;
 					moneyTime.Money += info.Cost;
 				}
 				else
@@ -1090,7 +1090,7 @@ namespace MELTAZO
 			constru_buts_castle.SetCavalry(s1);
 			constru_buts_castle.SetSiege(s2);
 			
-			if(active_building == null || (active_menu == null && active_building.Level < 2))
+			if(active_building == null || active_menu == null || active_building.Level >= 2)
 				return;
 			
 			// Atualiza status do FAST upgrade
