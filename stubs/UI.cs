@@ -247,8 +247,8 @@ namespace Sce.PlayStation.HighLevel.UI
 
 		internal virtual string Shows()
 		{
-			UISprite sprite = rootUIElement?.children.OfType<UISprite>().FirstOrDefault(s => s.Visible && s.Image != null);
-			return sprite == null ? "" : " " + sprite.Image.Path;
+			if (rootUIElement == null) return "";
+			return string.Concat(rootUIElement.children.OfType<UISprite>().Where(s => s.Visible && s.Image != null).Select(s => " " + s.Image.Path).Distinct());
 		}
 
 		public void Dispose() { Dispose(true); }

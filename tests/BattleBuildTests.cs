@@ -70,8 +70,9 @@ namespace MELTAZO.Tests
 			Assert.Equal(new[] { "1", "1500" }, Labels(s[1], "InGameSelection"));      // castle: level, life
 			Assert.Equal(new[] { "1", "350" }, Labels(s[2], "InGameSelection"));       // own tower
 			Assert.Equal(new[] { "0", "1000" }, Labels(s[3], "InGameSelection"));      // enemy castle
-			// Its images load from /Application (relative paths threw at the battle's start); `screen` prints only the first.
-			Assert.Contains("InGameSelection (645,441 300x90) /Application/Assets/images/menu/hud/background_stats.png", s[3]);
+			// Its images load from /Application (relative paths threw at the battle's start).
+			Assert.Contains("InGameSelection (645,441 300x90) /Application/Assets/images/menu/hud/background_stats.png /Application/Assets/images/menu/hud/nivel.png /Application/Assets/images/menu/hud/corazon.png\n", s[3]);
+			Assert.Contains("/Application/Assets/images/menu/hud/corazon.png /Application/Assets/images/menu/hud/ataque.png\n", s[0]);
 			Assert.DoesNotContain("Minimap", s[3]);
 		}
 
