@@ -1151,7 +1151,8 @@ namespace MELTAZO
 			game_ended = true;
 			
 			// A finished game has no save to resume.
-			SaveSceneData.Delete();
+			if(!isSurvivalGame)
+				SaveSceneData.Delete();
 			DelayedExecutor.CreateAndStart(Timings.END_GAME_DELAY, () => {
 				DisableFadeAnimation();
 				ChangeScene(() => {

@@ -20,11 +20,13 @@ namespace MELTAZO
 		private SlideInEffect buttonsSlide;
 		private SlideInEffect profileSlide;
 		private SlideInEffect selectorSlide;
+		private SlideInEffect puppetSlide;
 		
 		private AnimatedBackground background;
 		private TitleProfile profile;
 		private ProfileSelector selector;
 		private Buttons buttons;
+		private Puppet puppet;
 
 		public TitleScene () : base("Unnamed Scene")
 		{
@@ -34,6 +36,7 @@ namespace MELTAZO
 			this.profile = new TitleProfile(this, 1.7f * AppMain.SCALE_MULTIPLIER);
 			this.selector = new ProfileSelector(this, 1.68f * AppMain.SCALE_MULTIPLIER);
 			this.buttons = new Buttons(this, 1.5f * AppMain.SCALE_MULTIPLIER);
+			this.puppet = new Puppet(this, 1.5f * AppMain.SCALE_MULTIPLIER);
 			
 			// Buttons and profile plate slide in from the right and the picker from the left, all
 			// with the same duration so they arrive together.
@@ -49,12 +52,17 @@ namespace MELTAZO
 			                                     Timings.UI_SLIDE_IN, 
 			                                     FourWayDirection.LEFT, 
 			                                     SlideInEffectInterpolator.LINEAR);
+			this.puppetSlide = new SlideInEffect(this.puppet, 
+			                                     Timings.UI_SLIDE_IN, 
+			                                     FourWayDirection.LEFT, 
+			                                     SlideInEffectInterpolator.LINEAR);
 			
 			// Add order is draw order: background first so everything else renders over it.
 			this.AddUIChild(this.background);
 			this.AddUIChild(this.buttons);
 			this.AddUIChild(this.profile);
 			this.AddUIChild(this.selector);
+			this.AddUIChild(this.puppet);
 			
 			// Every handler returns early once the scene is exiting, so a second tap during a
 			// transition cannot queue another scene change.
@@ -121,6 +129,7 @@ namespace MELTAZO
 				ChangeScene(() => new CreditsScene(), true);
 				Music.PlaySound(Music.SFXSong.Click);
 			};
+			this.puppet.OnEndlessPressed += this.StartEndlessGame;
 			// Picker changes update the name plate directly; a tap on a slot instead opens that
 			// profile's scene.
 			this.selector.OnChangeProfile += this.profile.OnProfileChanged;
@@ -144,6 +153,7 @@ namespace MELTAZO
 			this.buttons.Visible = false;
 			this.profile.Visible = false;
 			this.selector.Visible = false;
+			this.puppet.Visible = false;
 			
 			Music.PlayTheme(Music.ThemeSong.Menu, true, 1f);
 		}
@@ -154,6 +164,7 @@ namespace MELTAZO
 			this.buttonsSlide.Start();
 			this.profileSlide.Start();
 			this.selectorSlide.Start();
+			this.puppetSlide.Start();
 		}
 
 		/// <summary>
