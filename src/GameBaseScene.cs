@@ -520,7 +520,7 @@ namespace MELTAZO
 				delete_resources = false;
 				FadeOutEffect fade_out = new FadeOutEffect(ui.RootWidget, Timings.SCENE_FADE_OUT);
 				fade_out.EffectStopped += delegate(object sender, EventArgs e) {
-					Director.Instance.PushScene(new OptionsScene());
+					Director.Instance.PushScene(new OptionsScene(isSurvivalGame));
 				};
 				fade_out.Start();
 				Music.PlaySound(Music.SFXSong.Click);

@@ -20,8 +20,12 @@ namespace MELTAZO
 		
 		private Music.ThemeSong prevSong = Music.ThemeSong.None;
 		
-		public OptionsScene() : base("Options")
+		// A survival game has changed the profile in memory only: it must not be saved.
+		private bool survival;
+		
+		public OptionsScene(bool survival = false) : base("Options")
 		{
+			this.survival = survival;
 			
 			//	INIT
 			sliderSound = new SliderSound(this,1.8f*AppMain.SCALE_MULTIPLIER,30.0f);
@@ -83,7 +87,7 @@ namespace MELTAZO
 					return;
 				exiting = true;
 				Game.options.paused = true;
-				Game.Save();
+				if(!survival) Game.Save();
 				FadeOutEffect fadeEffect = new FadeOutEffect(ui.RootWidget,Timings.SCENE_FADE_OUT);
 				
 				// Popping waits until the fade ends, so the screen is fully faded before the

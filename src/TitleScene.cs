@@ -30,6 +30,8 @@ namespace MELTAZO
 
 		public TitleScene () : base("Unnamed Scene")
 		{
+			// A survival game changes the profile in memory only, so the title starts from the saved one.
+			Game.Load();
 			this.background = new AnimatedBackground(this);
 			// Each widget gets its own scale factor; the profile plate and picker are sized
 			// slightly larger than the buttons.
