@@ -14,8 +14,6 @@ namespace MELTAZO.Tests
 		// A tap on the empty stage shows the minimap again; its middle shows the tower, its left end the castle.
 		const string ToTower = "tap 700 250\nwait 500\ntap 480 496\nwait 3000\n", ToCastle = "tap 800 250\nwait 500\ntap 265 496\nwait 3000\n";
 
-		static string[] Screens(string shown) { return shown.Split("scenes: ").Skip(1).ToArray(); }
-
 		/// <summary>The label texts of a top-level widget in one screen.</summary>
 		static string[] Labels(string screen, string widget)
 		{
@@ -55,7 +53,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void Scroll_DragMovesTheStageAndTheMinimapCentresTheTappedSpot()
 		{
-			string[] s = Screens(Play.Run(Fresh + "drag 300 800 300 200 300\nwait 2000\nscreen\ntap 480 496\nwait 3000\nscreen\ntap 690 496\nwait 3000\nscreen\n"));
+			string[] s = Play.Screens(Play.Run(Fresh + "drag 300 800 300 200 300\nwait 2000\nscreen\ntap 480 496\nwait 3000\nscreen\ntap 690 496\nwait 3000\nscreen\n"));
 			Assert.True(int.Parse(Regex.Match(s[0], @"Ground \((-?\d+),").Groups[1].Value) < -300);
 			Assert.Contains("Ground (-2592,0", s[1]);   // the stage's middle (3072) at the screen's middle (480)
 			Assert.Contains("Ground (-5184,0", s[2]);   // near the end: held at the stage's edge
@@ -64,7 +62,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void Inspect_SelectionPanelShowsUnitCastleTowerAndEnemyCastle()
 		{
-			string[] s = Screens(Resume(Live + "tap 380 454\nscreen\n" + Castle + "screen\n" + ToTower + Tower + "screen\ntap 800 250\nwait 500\ntap 690 496\nwait 3000\ntap 864 400\nscreen\n",
+			string[] s = Play.Screens(Resume(Live + "tap 380 454\nscreen\n" + Castle + "screen\n" + ToTower + Tower + "screen\ntap 800 250\nwait 500\ntap 690 496\nwait 3000\ntap 864 400\nscreen\n",
 				castle: "1500,1", tower: "350,1,0", walkers: "300,406,0,0,0,77/"));
 			Assert.Equal(new[] { "77", "8 - 12" }, Labels(s[0], "InGameSelection"));   // unit: life, attack
 			Assert.Equal(new[] { "1", "1500" }, Labels(s[1], "InGameSelection"));      // castle: level, life
@@ -79,7 +77,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void Train_CastlePaysTheCostAndTheUnitWalksOutWhenBuilt()
 		{
-			string[] s = Screens(Play.Run(Fresh + Castle + "screen\n" + Infantry + "screen\nwait 1700\nscreen\nwait 400\nscreen\nwait 1000\n"));
+			string[] s = Play.Screens(Play.Run(Fresh + Castle + "screen\n" + Infantry + "screen\nwait 1700\nscreen\nwait 400\nscreen\nwait 1000\n"));
 			Assert.Equal(40, Paid(s[0], s[1]));
 			Assert.Equal("1/9", Labels(s[1], "MoneyTime")[2]);
 			Assert.DoesNotContain("butterfly_infantry", s[2]);   // 2 s to build
@@ -92,7 +90,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void Train_RefusedWithTooLittleMoneyAndAtTheUnitCap()
 		{
-			string[] s = Screens(Resume(Live + Castle + Archer + Infantry + "wait 20000\nscreen\n" + Infantry + "screen\nwait 3000\n", money: 45, units: 8));
+			string[] s = Play.Screens(Resume(Live + Castle + Archer + Infantry + "wait 20000\nscreen\n" + Infantry + "screen\nwait 3000\n", money: 45, units: 8));
 			Assert.True(Money(s[0]) >= 40);   // enough for an infantry, but it would be the tenth unit
 			Assert.Equal(0, Paid(s[0], s[1]));
 			Assert.Equal("9/9", Labels(s[1], "MoneyTime")[2]);
@@ -102,7 +100,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void Cancel_TappingAQueuedItemRemovesItAndRefundsItsCost()
 		{
-			string[] s = Screens(Play.Run(Fresh + Castle + Infantry + Infantry + "screen\n" + Helmet2 + "screen\nwait 5000\n"));
+			string[] s = Play.Screens(Play.Run(Fresh + Castle + Infantry + Infantry + "screen\n" + Helmet2 + "screen\nwait 5000\n"));
 			Assert.Equal(-40, Paid(s[0], s[1]));
 			Assert.Equal("1/9", Labels(s[1], "MoneyTime")[2]);
 			Assert.Single(Ours());
@@ -112,7 +110,7 @@ namespace MELTAZO.Tests
 		public void Cancel_AnUpgradeRefundsItFreesNoUnitSlotAndCanBeQueuedAgain()
 		{
 			// Slip: cancelling an upgrade freed a unit slot it never took (0/9 became -1/9).
-			string[] s = Screens(Resume(Live + Castle + Upgrade + "screen\ntap 77 498\nscreen\n" + Upgrade + "wait 8500\n", pop: 100));
+			string[] s = Play.Screens(Resume(Live + Castle + Upgrade + "screen\ntap 77 498\nscreen\n" + Upgrade + "wait 8500\n", pop: 100));
 			Assert.Equal(-150, Paid(s[0], s[1]));
 			Assert.Equal("0/9", Labels(s[1], "MoneyTime")[2]);
 			Assert.Equal(1, SaveSceneData.Buildings[0].Level);
@@ -122,7 +120,7 @@ namespace MELTAZO.Tests
 		public void Upgrade_CastleTwiceAndTheTowerAsPopularityAndCastleLevelAllow()
 		{
 			// One tower: popularity +4 a second from 50, so level 1 (60) comes 3 s in and level 2 (600) about 140 s in.
-			string[] s = Screens(Resume(Live + Castle + "screen\n" + Upgrade + "screen\nwait 3500\n" + Upgrade + "wait 8500\n" + ToTower + Tower + TowerUpgrade
+			string[] s = Play.Screens(Resume(Live + Castle + "screen\n" + Upgrade + "screen\nwait 3500\n" + Upgrade + "wait 8500\n" + ToTower + Tower + TowerUpgrade
 				+ "wait 118000\nscreen\n" + TowerUpgrade + "screen\n" + ToCastle + Castle + Upgrade + "wait 12500\n" + ToTower + Tower + TowerUpgrade + "wait 9500\n",
 				tower: "0,0,0", money: 1000, pop: 50));
 			Assert.Equal(0, Paid(s[0], s[1], 1));   // castle level 1 refused before popularity level 1
@@ -134,7 +132,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void Repair_RestoresADamagedCastleOnce()
 		{
-			string[] s = Screens(Resume(Live + Castle + "screen\n" + Upgrade + Upgrade + "screen\nwait 5200\nscreen\n", castle: "400,0"));
+			string[] s = Play.Screens(Resume(Live + Castle + "screen\n" + Upgrade + Upgrade + "screen\nwait 5200\nscreen\n", castle: "400,0"));
 			Assert.Equal(new[] { "0", "400" }, Labels(s[0], "InGameSelection"));
 			Assert.Equal(60, Paid(s[0], s[1]));   // the second tap queues no second repair
 			Assert.Equal(new[] { "0", "1000" }, Labels(s[2], "InGameSelection"));
@@ -144,7 +142,7 @@ namespace MELTAZO.Tests
 		public void Repair_RestoresADamagedLevel1Tower()
 		{
 			// Slip: Repair's button state was the Archer's, locked on a level-1 tower.
-			string[] s = Screens(Resume(Live + Tower + TowerUpgrade + "wait 5200\nscreen\n", tower: "200,1,0", ground: -2592));
+			string[] s = Play.Screens(Resume(Live + Tower + TowerUpgrade + "wait 5200\nscreen\n", tower: "200,1,0", ground: -2592));
 			Assert.Equal(new[] { "1", "400" }, Labels(s[0], "InGameSelection"));
 		}
 
@@ -152,7 +150,7 @@ namespace MELTAZO.Tests
 		public void TowerQueue_TrainsAtTheTowerAndATapCancelsTheTappedUnit()
 		{
 			// Slip: the tower queue's taps took the slot pitch from its half-width background.
-			string[] s = Screens(Resume(Live + Tower + TowerArcher + TowerInfantry + "tap 400 498\nscreen\n" + Helmet2 + "screen\nwait 5000\n",
+			string[] s = Play.Screens(Resume(Live + Tower + TowerArcher + TowerInfantry + "tap 400 498\nscreen\n" + Helmet2 + "screen\nwait 5000\n",
 				castle: "2000,2", tower: "600,2,0", pop: 700, ground: -2592));
 			Assert.Equal("2/9", Labels(s[0], "MoneyTime")[2]);
 			Assert.Equal(-40, Paid(s[0], s[1], 1));
@@ -166,7 +164,7 @@ namespace MELTAZO.Tests
 		{
 			// Slip: the level-up offered UpgradeTower1 on the castle, whose completion read towers[-1]. The castle is tapped
 			// while the resumed battle fades in; popularity levels 1 and 2 come when it starts.
-			string[] s = Screens(Resume("wait 3500\n" + Castle + "wait 2000\nscreen\n" + Upgrade + "screen\nwait 8000\n", castle: "2000,2", pop: 700));
+			string[] s = Play.Screens(Resume("wait 3500\n" + Castle + "wait 2000\nscreen\n" + Upgrade + "screen\nwait 8000\n", castle: "2000,2", pop: 700));
 			Assert.Equal(0, Paid(s[0], s[1]));
 			Assert.Equal(2, SaveSceneData.Buildings[0].Level);
 			Assert.DoesNotContain(Game.OperaUnitType.UpgradeTower1, SaveSceneData.queues[3].QueueList);
@@ -184,7 +182,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void Capture_AUnitWalkingOntoTheNeutralTowerTakesIt()
 		{
-			string[] s = Screens(Resume(Live + "wait 3000\nscreen\n", ground: -2592, walkers: "2950,406,0,0,0,100/"));
+			string[] s = Play.Screens(Resume(Live + "wait 3000\nscreen\n", ground: -2592, walkers: "2950,406,0,0,0,100/"));
 			Assert.Contains("/butterfly_tower.png", s[0]);
 			Building tower = SaveSceneData.Buildings[2];
 			Assert.Equal((Game.BuildingType.Tower, Game.OperaType.Butterfly, 0), (tower.BuildingType, tower.Opera, tower.Alternative));

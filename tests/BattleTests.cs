@@ -10,8 +10,6 @@ namespace MELTAZO.Tests
 		const string Continue = "tap 760 130\nwait 4000\n", Pause = "tap 36 36\nwait 2000\n", DoubleTap = "tap 480 250\ntap 480 250\nwait 300\n";
 		const string Applause = "drag 800 480 140 425 155 385 195 370 250 385 305 425 345 480 360 535 345 575 305 590 250 575 195 535 155 480 140\nwait 200\n";
 
-		static string[] Screens(string shown) { return shown.Split("scenes: ").Skip(1).ToArray(); }
-
 		/// <summary>A save folder whose profiles.dat holds profile 1: a started Butterfly campaign, last played <paramref name="last"/>.</summary>
 		static string Docs(string professions = "0,0,0,0,0,0", int last = 7, int won = -1)
 		{
@@ -58,7 +56,7 @@ namespace MELTAZO.Tests
 		{
 			// We hold the site as a tower; our infantry meets an Aida archer of 5 life.
 			string docs = Battle(Docs(), "1000,358,0,0,0,100/1150,358,2,1,0,5/", "0,298,1000,0,0/6144,298,1000,0,2,0/3072,298,0,0,0,0/");
-			string[] s = Screens(Play.Run(Play.ToTitle + Continue + "wait 5000\nscreen\nwait 10000\nscreen\n", docs));
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + Continue + "wait 5000\nscreen\nwait 10000\nscreen\n", docs));
 			// Four a second each with one tower; the tick drops what passes the second, so 9 or 10 ticks.
 			Assert.Equal(Hud(s[1], 1) - Hud(s[0], 1), Hud(s[1], 2) - Hud(s[0], 2));
 			Assert.InRange(Hud(s[1], 2) - Hud(s[0], 2), 36, 40);
@@ -70,7 +68,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void ProfessionDialChargesInThirtySecondsThenADoubleTapArmsIt()
 		{
-			string[] s = Screens(Play.Run(Play.ToTitle + Continue + Play.ToBattle + "wait 10000\n" + DoubleTap + "wait 1000\nscreen\nwait 24000\n" + DoubleTap + "screen\n", Docs("1,0,0,0,0,0")));
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + Continue + Play.ToBattle + "wait 10000\n" + DoubleTap + "wait 1000\nscreen\nwait 24000\n" + DoubleTap + "screen\n", Docs("1,0,0,0,0,0")));
 			Assert.DoesNotContain("FireAnimation", s[0]);
 			Assert.Contains("\"Your profession is not ready yet.\"", s[0]);
 			Assert.Contains("FireAnimation", s[1]);
@@ -80,7 +78,7 @@ namespace MELTAZO.Tests
 		public void DrawnApplauseCheersTheTroopsOnScreenAndRestartsTheDial()
 		{
 			string train = "tap 100 400\nwait 1000\ntap 243 52\nwait 300\ntap 243 52\nwait 5000\n";
-			string[] s = Screens(Play.Run(Play.ToTitle + Continue + Play.ToBattle + "wait 22000\n" + train + DoubleTap + Applause + DoubleTap + "screen\n", Docs("1,0,0,0,0,0")));
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + Continue + Play.ToBattle + "wait 22000\n" + train + DoubleTap + Applause + DoubleTap + "screen\n", Docs("1,0,0,0,0,0")));
 			Assert.Equal(2, Units(Game.OperaType.Butterfly).Count(u => u.AlterationEffect == Game.ProfessionType.Applause));
 			Assert.DoesNotContain(Units(Game.OperaType.Aida), u => u.AlterationEffect != Game.ProfessionType.None);
 			Assert.DoesNotContain("FireAnimation", s[0]);
@@ -90,7 +88,7 @@ namespace MELTAZO.Tests
 		public void HintsShowAndTheOptionTurnsThemOff()
 		{
 			string options = Pause + "tap 455 307\nwait 3000\ntap 732 315\nwait 100\ntap 830 410\nwait 3000\ntap 455 75\nwait 1000\n";
-			string[] s = Screens(Play.Run(Play.ToTitle + Continue + Play.ToBattle + "screen\n" + options + "wait 40000\nscreen\n", Docs()));
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + Continue + Play.ToBattle + "screen\n" + options + "wait 40000\nscreen\n", Docs()));
 			Assert.Contains("\"Tap your castle to train troops!\"", s[0]);
 			Assert.False(Game.options.GameHints);
 			Assert.DoesNotContain("EventBillboard", s[1]);
@@ -100,7 +98,7 @@ namespace MELTAZO.Tests
 		public void PauseStopsTheBattleContinueResumesItLeaveGoesToTheMapAndDropsTheSave()
 		{
 			string docs = Honolulu(""), cont = "tap 455 75\nwait 5000\n", leave = "tap 465 170\nwait 4000\n";
-			string[] s = Screens(Play.Run(Play.ToTitle + Continue + Pause + "screen\nwait 5000\nscreen\n" + cont + "screen\n" + Pause + leave + "screen\n", docs));
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + Continue + Pause + "screen\nwait 5000\nscreen\n" + cont + "screen\n" + Pause + leave + "screen\n", docs));
 			Assert.Contains("GameBaseScene.PauseMenu", s[0]);
 			Assert.Equal(Hud(s[0], 1), Hud(s[1], 1));
 			Assert.InRange(Hud(s[2], 1) - Hud(s[1], 1), 8, 10);
@@ -117,7 +115,7 @@ namespace MELTAZO.Tests
 		public void CastleOrTimeEndsTheBattle(int city, string units, string buildings, int time, string title)
 		{
 			string docs = Battle(Docs(last: city), units, buildings, time + ",300,0,0,0/0,300,0,0,0/");
-			string[] s = Screens(Play.Run(Play.ToTitle + Continue + "wait 15000\nscreen\n", docs));
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + Continue + "wait 15000\nscreen\n", docs));
 			Assert.StartsWith("EndCityBillboardScene\n", s[0]);
 			Assert.Contains("\"" + title + "\"", s[0]);
 			Assert.Equal(title == "Defeat" ? Game.CityType.Lost : Game.CityType.Won, Game.profile[0].city_types[city]);
@@ -128,7 +126,7 @@ namespace MELTAZO.Tests
 		public void ResultsRecordTheCityAnnounceItsProfessionOnceAndTheMapOpensTheNeighbours()
 		{
 			const string win = "wait 15000\nscreen\ntap 772 488\nwait 2000\nscreen\n", santafe = "2150,298,0,0,5,0/3993,298,0,0,5,0/";
-			string[] s = Screens(Play.Run(Play.ToTitle + Continue + win, Honolulu("5600,358,0,1,0,70/", enemy: 5)));
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + Continue + win, Honolulu("5600,358,0,1,0,70/", enemy: 5)));
 			// The board lists popularity, time (Honolulu has no clock), money, units built here, the title and the points.
 			MoneyTime ours = SaveSceneData.alliedResource;
 			Assert.Contains($"\"{ours.Popularity}\"\n  \"0:00\"\n  \"{ours.Money}\"\n  \"0\"\n  \"Victory!\"\n  \"Total score: {ours.Points}\"\n", Regex.Replace(s[0], "Label \\S+ \\S+ ", ""));
@@ -140,12 +138,12 @@ namespace MELTAZO.Tests
 			Assert.Contains("caminos/santafe_honolulu.png", s[1]);
 			// Santa Fe gives Butterfly the Cabinetmaker: told on the first win, not on the next.
 			string docs = Battle(Docs(last: 9, won: 7), "5600,358,0,1,0,70/", "0,298,1000,0,0/6144,298,5,0,2,0/" + santafe, "0,300,900,0,1/0,300,0,0,0/");
-			s = Screens(Play.Run(Play.ToTitle + Continue + win + "tap 772 488\nwait 3000\nscreen\n", docs));
+			s = Play.Screens(Play.Run(Play.ToTitle + Continue + win + "tap 772 488\nwait 3000\nscreen\n", docs));
 			Assert.Contains("\"Congratulations!\"", s[1]);
 			Assert.StartsWith("ChooseCityScene\n", s[2]);
 			Assert.Equal((1, Game.CityType.Won), (Game.profile[0].professions[1], Game.profile[0].city_types[9]));
 			int best = Game.profile[0].city_points[9];
-			s = Screens(Play.Run(Play.ToTitle + Continue + win, Battle(docs, "5600,358,0,1,0,70/", "0,298,1000,0,0/6144,298,5,0,2,0/" + santafe)));
+			s = Play.Screens(Play.Run(Play.ToTitle + Continue + win, Battle(docs, "5600,358,0,1,0,70/", "0,298,1000,0,0/6144,298,5,0,2,0/" + santafe)));
 			Assert.StartsWith("ChooseCityScene\n", s[1]);
 			Assert.Equal(best, Game.profile[0].city_points[9]);
 		}
@@ -154,7 +152,7 @@ namespace MELTAZO.Tests
 		public void WinningNewYorkShowsTheTrophySavesTheWallpaperThenCreditsAndUnlocksSalome()
 		{
 			string docs = Battle(Docs(last: 20), "5600,358,0,1,0,70/", "0,298,1000,0,0/6144,298,5,0,4,0/1536,298,0,0,5,0/3072,298,0,0,5,0/4608,298,0,0,5,0/");
-			string[] s = Screens(Play.Run(Play.ToTitle + Continue + "wait 15000\ntap 772 488\nwait 2000\nscreen\ntap 811 297\nwait 500\ntap 772 488\nwait 3000\nscreen\n", docs));
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + Continue + "wait 15000\ntap 772 488\nwait 2000\nscreen\ntap 811 297\nwait 500\ntap 772 488\nwait 3000\nscreen\n", docs));
 			Assert.Contains("\"Quick Victory\"", s[0]);
 			Assert.Contains("\"Save wallpaper\"", s[0]);
 			Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(docs), "Pictures", "BattleOfPuppets", "Butterfly.png")));

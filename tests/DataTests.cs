@@ -41,7 +41,7 @@ namespace MELTAZO.Tests
 			string script = Play.ToTitle + "tap 160 440\nwait 4000\ntap 750 480\nwait 4000\n";
 			foreach (var (_, points) in strokes)
 				script += "tap 480 250\ntap 480 250\nwait 100\ndrag 800 " + points + "\nwait 300\nscreen\nwait 3000\n";
-			string[] screens = Play.Run(script).Split("scenes: ").Skip(1).ToArray();
+			string[] screens = Play.Screens(Play.Run(script));
 			Assert.Equal(strokes.Length, screens.Length);
 			for (int i = 0; i < strokes.Length; i++) {
 				var zoomed = screens[i].Split('\n').Where(l => l.Contains("TrainProfessionsScene.Profession") && l.Contains(" 180x180)"));

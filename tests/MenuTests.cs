@@ -9,9 +9,6 @@ namespace MELTAZO.Tests
 		const string Sign2 = "tap 300 440\nwait 3000\n", Back = "tap 180 473\nwait 4000\n", Activate = "tap 320 454\nwait 4000\n";
 		const string Options = "tap 800 260\nwait 3000\n", OptionsBack = "tap 830 410\nwait 3000\n", Pause = "tap 36 36\nwait 2000\n";
 
-		/// <summary>What each `screen` printed, in order.</summary>
-		static string[] Screens(string shown) { return shown.Split("scenes: ").Skip(1).ToArray(); }
-
 		/// <summary>profiles.dat with profile 2 a started Carmen campaign that won Honolulu; <paramref name="ny"/> is its New York state.</summary>
 		static string Docs(string ny = "1")
 		{
@@ -25,7 +22,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void IntroPlaysItsFramesAfterSelectAndATapSkipsToTheTutorial()
 		{
-			string[] s = Screens(Play.Run(Play.ToTitle + "tap 760 130\nwait 4000\ntap 800 60\nwait 4000\ntap 736 487\nwait 1100\nscreen\ntap 480 272\nwait 50\nscreen\n"));
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + "tap 760 130\nwait 4000\ntap 800 60\nwait 4000\ntap 736 487\nwait 1100\nscreen\ntap 480 272\nwait 50\nscreen\n"));
 			Assert.StartsWith("PlayVideoScene\n", s[0]);
 			Assert.Contains("/Application/Assets/images/menu/intro/Frames/frame_", s[0]);
 			Assert.StartsWith("NewGameTutorial\n", s[1]);
@@ -36,7 +33,7 @@ namespace MELTAZO.Tests
 		{
 			string drag = "drag 300 800 200 300 200\nwait 2000\nscreen\n";
 			string shown = Play.Run(Play.ToTitle + Sign2 + drag + drag + Activate + "screen\ntap 420 455\nwait 3000\n" + Back + "screen\n");
-			string[] s = Screens(shown);
+			string[] s = Play.Screens(shown);
 			Assert.Contains("\"1/2\"", s[0]);
 			Assert.Contains("\"2/2\"", s[1]);
 			Assert.Contains("\"Puppeteer 2\"", s[2]);
@@ -49,7 +46,7 @@ namespace MELTAZO.Tests
 		{
 			string docs = Play.NewDocuments();
 			string plate = "tap 100 30\nwait 100\n";
-			string[] s = Screens(Play.Run(Play.ToTitle + Sign2 + plate + "text Maria Callas\nwait 100\n" + plate + "cancel\nwait 100\nscreen\n"
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + Sign2 + plate + "text Maria Callas\nwait 100\n" + plate + "cancel\nwait 100\nscreen\n"
 				+ Activate + Sign2 + plate + "text\nwait 100\n" + Back + "screen\n", docs));
 			Assert.Contains("\"Maria Callas\"", s[0]);
 			Assert.StartsWith("PSPTitleScene\n", s[1]);
@@ -64,7 +61,7 @@ namespace MELTAZO.Tests
 			string docs = Docs();
 			File.WriteAllText(Path.Combine(docs, "ng_profile0.dat"), "0");
 			File.WriteAllText(Path.Combine(docs, "ng_profile1.dat"), "1");
-			string[] s = Screens(Play.Run(Play.ToTitle + Sign2 + "tap 417 500\nwait 1000\ntap 417 530\nwait 1000\nscreen\ntap 417 500\nwait 1000\ntap 417 420\nwait 4000\n", docs));
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + Sign2 + "tap 417 500\nwait 1000\ntap 417 530\nwait 1000\nscreen\ntap 417 500\nwait 1000\ntap 417 420\nwait 4000\n", docs));
 			Assert.Contains("\"DELETE\"", s[0]);
 			Assert.Contains("\"Carmen\"", s[0]);
 			Game.Profile p = Game.profile[1];
@@ -80,7 +77,7 @@ namespace MELTAZO.Tests
 		{
 			string skip = "tap 820 490\nwait 1500\n", drag = "drag 300 800 250 300 250\nwait 2000\n", topics = "";
 			foreach (int y in new[] { 100, 200, 300, 400 }) topics += "tap 380 " + y + "\nwait 1500\n" + drag + "screen\n" + skip;
-			string[] s = Screens(Play.Run(Play.ToTitle + Sign2 + "tap 588 455\nwait 4000\n" + topics + "screen\n" + skip + "wait 3000\nscreen\n"));
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + Sign2 + "tap 588 455\nwait 4000\n" + topics + "screen\n" + skip + "wait 3000\nscreen\n"));
 			string[] second = { "MODOS", "GENERAL", "CLIMA2", "TROPAS2" };
 			for (int i = 0; i < 4; i++)
 				Assert.Contains("\"" + Game.localization.GetValue(second[i]) + "\"", s[i]);
@@ -93,7 +90,7 @@ namespace MELTAZO.Tests
 		{
 			string shown = Play.Run(Play.ToTitle + Options + "drag 500 181 209 181 109\nwait 100\nscreen\ntap 193 34\nwait 100\nscreen\n"
 				+ "tap 360 420\nwait 100\ntap 672 216\nwait 100\ntap 732 315\nwait 100\n" + OptionsBack + "screen\n");
-			string[] s = Screens(shown);
+			string[] s = Play.Screens(shown);
 			Assert.Contains("volume 0.86", s[0]);
 			Assert.Contains("volume 0.97", s[1]);
 			Assert.Contains("TitleScene.Buttons", s[2]);
@@ -103,7 +100,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void OptionsFromPauseMenuSetTheMusicVolumeAndReturnToThePausedBattle()
 		{
-			string[] s = Screens(Play.Run(Play.ToTitle + Play.NewCampaign + Play.ToBattle + Pause + "tap 455 307\nwait 3000\ntap 193 384\nwait 100\ntap 193 384\nwait 100\n" + OptionsBack + "screen\n"));
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + Play.NewCampaign + Play.ToBattle + Pause + "tap 455 307\nwait 3000\ntap 193 384\nwait 100\ntap 193 384\nwait 100\n" + OptionsBack + "screen\n"));
 			Assert.StartsWith("GameBaseScene\n", s[0]);
 			Assert.Contains("\"Main menu\"", s[0]);
 			Assert.Contains("BOPGAME1.mp3 volume 0.28", s[0]);
@@ -112,7 +109,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void CreditsReturnToTitleOnATapOrAtTheEnd()
 		{
-			string[] s = Screens(Play.Run(Play.ToTitle + "tap 800 440\nwait 3000\nscreen\ntap 480 300\nwait 3000\nscreen\ntap 800 440\nwait 66000\nscreen\nwait 6000\nscreen\n"));
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + "tap 800 440\nwait 3000\nscreen\ntap 480 300\nwait 3000\nscreen\ntap 800 440\nwait 66000\nscreen\nwait 6000\nscreen\n"));
 			Assert.Equal(new[] { "CreditsScene", "PSPTitleScene", "CreditsScene", "PSPTitleScene" }, s.Select(x => x.Split('\n')[0]));
 		}
 
@@ -123,7 +120,7 @@ namespace MELTAZO.Tests
 			string shown = Play.Run(Play.ToTitle + "tap 760 130\nwait 4000\ntap 800 60\nwait 4000\ntap 288 309\nwait 300\nscreen\n" + fling + "screen\n"
 				+ fling.Replace("800 150 400", "400 150 800") + "tap 736 487\nwait 1100\ntap 480 272\nwait 4000\ntap 820 490\nwait 4000\n"
 				+ "drag 500 700 200 600 200\nwait 100\nscreen\ntap 395 410\nwait 2000\nscreen\ntap 880 200\nwait 2000\nscreen\ntap 395 410\nwait 2000\ntap 487 390\nwait 8000\n");
-			string[] s = Screens(shown);
+			string[] s = Play.Screens(shown);
 			Assert.Contains("\"100\"", s[0]);
 			Assert.Contains("\"8-12\"", s[0]);
 			Assert.Contains("\"Carmen\"", s[1]);
@@ -138,7 +135,7 @@ namespace MELTAZO.Tests
 		public void SalomeCanBeSelectedOnlyOnceAProfileHasWonNewYork()
 		{
 			string toSalome = Play.ToTitle + "tap 760 130\nwait 4000\ntap 800 60\nwait 4000\n" + string.Concat(Enumerable.Repeat("drag 200 800 150 400 150\nwait 3000\n", 4)) + "screen\n";
-			string locked = Screens(Play.Run(toSalome, Docs()))[0], open = Screens(Play.Run(toSalome, Docs("2")))[0];
+			string locked = Play.Screens(Play.Run(toSalome, Docs()))[0], open = Play.Screens(Play.Run(toSalome, Docs("2")))[0];
 			Assert.Contains("salome.png", locked);
 			Assert.DoesNotContain("\"Select\"", locked);
 			Assert.Contains("\"Select\"", open);
@@ -149,7 +146,7 @@ namespace MELTAZO.Tests
 		{
 			string docs = Play.NewDocuments(), toTitle = "tap 577 470\nwait 4000\n", cont = "tap 760 130\nwait 8000\nscreen\n";
 			string shown = Play.Run(Play.ToTitle + Play.NewCampaign + toTitle + cont + Play.ToBattle + "wait 20000\n" + Pause + "tap 460 427\nwait 4000\n" + cont, docs);
-			string[] s = Screens(shown);
+			string[] s = Play.Screens(shown);
 			Assert.StartsWith("ChooseCityScene\n", s[0]);
 			Assert.StartsWith("GameBaseScene\n", s[1]);
 			int saved = int.Parse(File.ReadAllText(Path.Combine(docs, "ng_profile0.dat")).Split(':')[4].Split(',')[1]);
@@ -163,7 +160,7 @@ namespace MELTAZO.Tests
 			// The icons from left to right: Atrezzista, Productor, Electricista, Publico, Ebanista, Tramoyista.
 			string script = Play.ToTitle + Sign2 + "tap 750 473\nwait 3000\n";
 			foreach (int x in new[] { 40, 216, 392, 568, 700, 900 }) script += "tap " + x + " 415\nwait 1500\nscreen\ntap " + x + " 415\nwait 1500\n";
-			string[] s = Screens(Play.Run(script));
+			string[] s = Play.Screens(Play.Run(script));
 			string[] cards = { "Applause", "Producer", "Electrician", "Public", "Cabinetmaker", "Sceneshifter" };
 			for (int i = 0; i < 6; i++)
 				Assert.Contains("\"" + Game.localization.GetValue(cards[i]) + "\"\n", s[i]);
@@ -175,7 +172,7 @@ namespace MELTAZO.Tests
 			string lang = Environment.GetEnvironmentVariable("LANG"), options = Options + "screen\ntap 672 216\nwait 100\ntap 732 315\nwait 100\nscreen\n";
 			Environment.SetEnvironmentVariable("LANG", "de_DE.UTF-8");
 			string[] s;
-			try { s = Screens(Play.Run(Play.ToTitle + options)); }
+			try { s = Play.Screens(Play.Run(Play.ToTitle + options)); }
 			finally { Environment.SetEnvironmentVariable("LANG", lang); }
 			Assert.Contains("\"Lebensbalken: AUS\"", s[0]);
 			Assert.Contains("\"Tipps: AN\"", s[0]);
@@ -186,7 +183,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void DifficultyLabelsAreCentredOnTheirOwnButtons()
 		{
-			string shown = Screens(Play.Run(Play.ToTitle + "tap 760 130\nwait 4000\nscreen\n"))[0];
+			string shown = Play.Screens(Play.Run(Play.ToTitle + "tap 760 130\nwait 4000\nscreen\n"))[0];
 			var font = Game.resource.font._19.GetFont();
 			float panel = float.Parse(Regex.Match(shown, "DifficultyScene.Options \\((\\d+),").Groups[1].Value);
 			string[] keys = { "Easy", "Normal", "Difficult", "Insane" };

@@ -32,6 +32,9 @@ namespace MELTAZO.Tests
 			return output.ToString();
 		}
 
+		/// <summary>What each `screen` command printed, in order.</summary>
+		public static string[] Screens(string shown) { return shown.Split("scenes: ").Skip(1).ToArray(); }
+
 		/// <summary>From the start to the title screen, its buttons in place.</summary>
 		public const string ToTitle = "wait 12000\n";
 
