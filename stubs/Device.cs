@@ -50,6 +50,13 @@ namespace Sce.PlayStation
 			mountedDocs = docs;
 		}
 
+		/// <summary>The device's loaders throw FileNotFoundException for a file that isn't there.</summary>
+		internal static void Require(string path)
+		{
+			MountFolders();
+			if (!File.Exists(path)) throw new FileNotFoundException("File not found: " + path, path);
+		}
+
 		static void Link(string root, string target)
 		{
 			var info = new DirectoryInfo(root);
@@ -220,8 +227,7 @@ namespace Sce.PlayStation.Core.Audio
 
 		public Bgm(string filename)
 		{
-			Device.MountFolders();
-			File.OpenRead(filename).Dispose();
+			Device.Require(filename);
 			Path = filename;
 		}
 
@@ -252,8 +258,7 @@ namespace Sce.PlayStation.Core.Audio
 	{
 		public Sound(string filename)
 		{
-			Device.MountFolders();
-			File.OpenRead(filename).Dispose();
+			Device.Require(filename);
 		}
 
 		public SoundPlayer CreatePlayer() { return new SoundPlayer(); }

@@ -22,7 +22,7 @@ namespace Sce.PlayStation.Core.Imaging
 
 		public Image(string filename)
 		{
-			Device.MountFolders();
+			Device.Require(filename);
 			byte[] head = new byte[24];
 			using (FileStream f = File.OpenRead(filename))
 				f.ReadExactly(head, 0, 24);

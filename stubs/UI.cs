@@ -7,7 +7,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
@@ -62,8 +61,7 @@ namespace Sce.PlayStation.HighLevel.UI
 
 		public UIFont(string filename, int size, FontStyle style)
 		{
-			Device.MountFolders();
-			File.OpenRead(filename).Dispose();
+			Device.Require(filename);
 			this.size = size;
 		}
 
