@@ -61,7 +61,7 @@ namespace Sce.PlayStation
 		{
 			var info = new DirectoryInfo(root);
 			if (info.LinkTarget == target) return;
-			if (info.LinkTarget != null) info.Delete();
+			if (info.LinkTarget != null) File.Delete(root);
 			else if (info.Exists) { Console.WriteLine("device: {0} is a folder, not a link; left as it is", root); return; }
 			Directory.CreateSymbolicLink(root, target);
 		}
