@@ -835,8 +835,8 @@ namespace MELTAZO
 
             public void OnCityPressed(City city)
             {
-                // A null city hides the table. A Closed city leaves the table as it is, but
-                // selected is still updated, so Play then refers to the last city touched.
+                // A null city hides the table. A Closed city leaves the table and selected as they
+                // are, so Play starts the city that the table shows.
                 if (city == null && Visible)
                 {
                     AnimateOut();
@@ -848,7 +848,8 @@ namespace MELTAZO
                     // slide was already running.
                     UpdateData(city);
                 }
-                selected = city;
+                if (city == null || city.Type != Game.CityType.Closed)
+                    selected = city;
             }
 
             public void AnimateIn()

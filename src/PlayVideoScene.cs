@@ -13,7 +13,7 @@ namespace MELTAZO
 {
 	/// <summary>
 	/// Plays the intro by swapping one full-screen ImageBox through the image files in the frames
-	/// folder, in the order Directory.GetFiles returns them. A tap or the last frame moves on to
+	/// folder, in name order. A tap or the last frame moves on to
 	/// NewGameTutorial.
 	/// </summary>
 	public class PlayVideoScene : MenuBase
@@ -40,6 +40,7 @@ namespace MELTAZO
 
 			//Cargamos todos los ficheros
 			files = Directory.GetFiles (animation_pathName);
+			Array.Sort (files, StringComparer.Ordinal);
 
 			//Cargamos el tamaño de la ventana
 			vid.SetSize (AppMain.viewport.Width,AppMain.viewport.Height);

@@ -347,9 +347,9 @@ namespace MELTAZO
 		{
 			popups = new Popup[] {
 				new Popup(this, Game.localization.GetValue("Applause"), Game.localization.GetValue("UseApplause"), "/Application/Assets/images/menu/common/circulo.png", 1.5f * AppMain.SCALE_MULTIPLIER),
-				new Popup(this, Game.localization.GetValue("Producer"), Game.localization.GetValue("UseProducer"), "/Application/Assets/images/menu/common/ese.png", 1.5f * AppMain.SCALE_MULTIPLIER),
+				new Popup(this, Game.localization.GetValue("Producer"), Game.localization.GetValue("UseProducer"), "/Application/Assets/images/menu/common/ceta.png", 1.5f * AppMain.SCALE_MULTIPLIER),
 				new Popup(this, Game.localization.GetValue("Electrician"), Game.localization.GetValue("UseElectrician"), "/Application/Assets/images/menu/common/rayo.png", 1.5f * AppMain.SCALE_MULTIPLIER),
-				new Popup(this, Game.localization.GetValue("Public"), Game.localization.GetValue("UsePublic"), "/Application/Assets/images/menu/common/ceta.png", 1.5f * AppMain.SCALE_MULTIPLIER),
+				new Popup(this, Game.localization.GetValue("Public"), Game.localization.GetValue("UsePublic"), "/Application/Assets/images/menu/common/ese.png", 1.5f * AppMain.SCALE_MULTIPLIER),
 				new Popup(this, Game.localization.GetValue("Cabinetmaker"), Game.localization.GetValue("UseCabinetmaker"), "/Application/Assets/images/menu/common/ene.png", 1.5f * AppMain.SCALE_MULTIPLIER),
 				new Popup(this, Game.localization.GetValue("Sceneshifter"), Game.localization.GetValue("UseSceneshifter"), "/Application/Assets/images/menu/common/gancho.png", 1.5f * AppMain.SCALE_MULTIPLIER)
 			};

@@ -44,7 +44,7 @@ namespace MELTAZO.Tests
 			string[] screens = Play.Screens(Play.Run(script));
 			Assert.Equal(strokes.Length, screens.Length);
 			for (int i = 0; i < strokes.Length; i++) {
-				var zoomed = screens[i].Split('\n').Where(l => l.Contains("TrainProfessionsScene.Profession") && l.Contains(" 180x180)"));
+				var zoomed = screens[i].Split('\n').Where(l => l.Contains("TrainProfessionsScene.Profession") && l.Contains(" 45x45)"));
 				Assert.Equal(strokes[i].Item1 == null ? new string[0] : new[] { strokes[i].Item1 + ".png" }, zoomed.Select(l => l.Substring(l.LastIndexOf('/') + 1)));
 			}
 		}

@@ -22,10 +22,10 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void IntroPlaysItsFramesAfterSelectAndATapSkipsToTheTutorial()
 		{
-			string[] s = Play.Screens(Play.Run(Play.ToTitle + "tap 760 130\nwait 4000\ntap 800 60\nwait 4000\ntap 736 487\nwait 1100\nscreen\ntap 480 272\nwait 50\nscreen\n"));
-			Assert.StartsWith("PlayVideoScene\n", s[0]);
-			Assert.Contains("/Application/Assets/images/menu/intro/Frames/frame_", s[0]);
-			Assert.StartsWith("NewGameTutorial\n", s[1]);
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + "tap 760 130\nwait 4000\ntap 800 60\nwait 4000\ntap 736 487\nwait 1000\nscreen\nwait 50\nscreen\nwait 100\nscreen\ntap 480 272\nwait 50\nscreen\n"));
+			string[] frames = s.Take(3).Select(f => Regex.Match(f, "^PlayVideoScene\n.*/intro/Frames/(frame_\\d+)").Groups[1].Value).ToArray();
+			Assert.Equal(new[] { "frame_000", "frame_001", "frame_002" }, frames);
+			Assert.StartsWith("NewGameTutorial\n", s[3]);
 		}
 
 		[Fact]
@@ -119,7 +119,7 @@ namespace MELTAZO.Tests
 			string fling = "drag 200 800 150 400 150\nwait 3000\n";
 			string shown = Play.Run(Play.ToTitle + "tap 760 130\nwait 4000\ntap 800 60\nwait 4000\ntap 288 309\nwait 300\nscreen\n" + fling + "screen\n"
 				+ fling.Replace("800 150 400", "400 150 800") + "tap 736 487\nwait 1100\ntap 480 272\nwait 4000\ntap 820 490\nwait 4000\n"
-				+ "drag 500 700 200 600 200\nwait 100\nscreen\ntap 395 410\nwait 2000\nscreen\ntap 880 200\nwait 2000\nscreen\ntap 395 410\nwait 2000\ntap 487 390\nwait 8000\n");
+				+ "drag 500 700 200 600 200\nwait 100\nscreen\ntap 395 410\nwait 2000\nscreen\ntap 880 200\nwait 2000\nscreen\ntap 395 410\nwait 2000\ntap 65 367\nwait 2000\ntap 487 390\nwait 8000\n");
 			string[] s = Play.Screens(shown);
 			Assert.Contains("\"100\"", s[0]);
 			Assert.Contains("\"8-12\"", s[0]);
@@ -128,6 +128,8 @@ namespace MELTAZO.Tests
 			Assert.Contains("\"HONOLULU\"", s[3]);
 			Assert.Contains("ChooseCityScene.MapTable", s[4]);
 			Assert.Matches("scene: PlayVideoScene\n(.*\n)*scene: NewGameTutorial\n(.*\n)*scene: ChooseCityScene\n(.*\n)*scene: LoadingScene\n(.*\n)*scene: GameBaseScene\n", shown);
+			// Play after a tap on Closed Anchorage starts Honolulu, the city that the table shows.
+			Assert.Contains("CityName'honolulu=>", shown);
 			Assert.Equal((Game.OperaType.Butterfly, Game.Difficulty.Easy, true), (Game.profile[0].opera, Game.profile[0].difficulty, Game.profile[0].started));
 		}
 
@@ -159,11 +161,15 @@ namespace MELTAZO.Tests
 		{
 			// The icons from left to right: Atrezzista, Productor, Electricista, Publico, Ebanista, Tramoyista.
 			string script = Play.ToTitle + Sign2 + "tap 750 473\nwait 3000\n";
-			foreach (int x in new[] { 40, 216, 392, 568, 700, 900 }) script += "tap " + x + " 415\nwait 1500\nscreen\ntap " + x + " 415\nwait 1500\n";
+			foreach (int x in new[] { 264, 351, 437, 523, 609, 696 }) script += "tap " + x + " 509\nwait 1500\nscreen\ntap " + x + " 509\nwait 1500\n";
 			string[] s = Play.Screens(Play.Run(script));
+			// Each card with the symbol whose gesture fires its profession (gestures.dat).
 			string[] cards = { "Applause", "Producer", "Electrician", "Public", "Cabinetmaker", "Sceneshifter" };
-			for (int i = 0; i < 6; i++)
+			string[] symbols = { "circulo", "ceta", "rayo", "ese", "ene", "gancho" };
+			for (int i = 0; i < 6; i++) {
 				Assert.Contains("\"" + Game.localization.GetValue(cards[i]) + "\"\n", s[i]);
+				Assert.Contains("/common/" + symbols[i] + ".png\n", s[i]);
+			}
 		}
 
 		[Fact]

@@ -47,8 +47,9 @@ FILES = {
         " hud_tiempo:130x130 hud_pausa:48x96 hud_wave:128x48 minimap:300x40"
         " popularity_icon:24x24 queue_time:40x400 "
         + each_opera("constru_hud_%s:111x364") + " " + each_opera("queue_hud_%s:80x240"),
-    "images/menu/hud/Profesiones": "Atrezzista:80x80 Ebanista:80x80 Electricista:80x80"
-        " Productor:80x80 Publico:80x80 Tramoyista:80x80 bak:" + SCREEN +
+    # The Train strip of six icons (1.5x, 56-px gaps) fits between the screen's left edge and Back.
+    "images/menu/hud/Profesiones": "Atrezzista:20x20 Ebanista:20x20 Electricista:20x20"
+        " Productor:20x20 Publico:20x20 Tramoyista:20x20 bak:" + SCREEN +
         " profesion_hud:256x64 profesion_hud_simbolos:32x192"
         " profesion_hud_simbolos_map:32x192 profesiones_esfera_tiempo:48x48",
     "images/menu/intro/Frames": seq("frame_%03d:", 4, SCREEN),
