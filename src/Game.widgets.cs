@@ -444,9 +444,9 @@ namespace MELTAZO
 			else
 				text.Text = text.Text.Replace ("\\n", "\n");
 			
-			// x is in unscaled units. Y keeps the value set in the constructor, above the bottom
-			// strip.
-			SetPosition(x*scale_xy, Y);
+			// x is in the ground's own pixels, as RaiseHint gives it. Y keeps the value set in the
+			// constructor, above the bottom strip.
+			SetPosition(x, Y);
 			
             slideIn.Start();
 
@@ -465,7 +465,7 @@ namespace MELTAZO
 			else
 				text.Text = text.Text.Replace ("\\n", "\n");
 			
-			SetPosition(x*scale_xy, Y);
+			SetPosition(x, Y);
 		}
 		
         public void Hide()

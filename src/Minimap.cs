@@ -98,8 +98,9 @@ namespace MELTAZO
 
 			var tapDetector = new TapGestureDetector();
 			tapDetector.TapDetected += (object sender, TapEventArgs e) => {
-				// The tap is passed on as a 0 to 1 fraction of the widget width.
-				var offset = e.LocalPosition.X / this.Width;
+				// The tap is passed on as a 0 to 1 fraction of the width between the margins, where
+				// SetPuppet, SetFlag and the castles draw the ground.
+				var offset = (e.LocalPosition.X - _margin * scale_xy) / (this.Width - 2 * _margin * scale_xy);
 				Console.WriteLine("Target Offset: {0}", offset);
 				if(OnTranslateRequest != null)
 					OnTranslateRequest(offset);

@@ -26,6 +26,9 @@ namespace Sce.PlayStation
 
 		internal static void Reset()
 		{
+			// The device's runtime has no locale: numbers are written and read in the invariant
+			// culture whatever the system language (SystemParameters.Language) is.
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 			Now = 0;
 			Touches.Clear();
 			OpenDialog = null;

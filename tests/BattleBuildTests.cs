@@ -53,10 +53,14 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void Scroll_DragMovesTheStageAndTheMinimapCentresTheTappedSpot()
 		{
-			string[] s = Play.Screens(Play.Run(Fresh + "drag 300 800 300 200 300\nwait 2000\nscreen\ntap 480 496\nwait 3000\nscreen\ntap 690 496\nwait 3000\nscreen\n"));
+			string[] s = Play.Screens(Play.Run(Fresh + "drag 300 800 300 200 300\nwait 2000\nscreen\ntap 480 496\nwait 3000\nscreen\ntap 690 496\nwait 3000\nscreen\n"
+				+ "tap 321 496\nwait 3000\nscreen\ntap 639 496\nwait 3000\nscreen\n"));
 			Assert.True(int.Parse(Regex.Match(s[0], @"Ground \((-?\d+),").Groups[1].Value) < -300);
 			Assert.Contains("Ground (-2592,0", s[1]);   // the stage's middle (3072) at the screen's middle (480)
 			Assert.Contains("Ground (-5184,0", s[2]);   // near the end: held at the stage's edge
+			// A tap on either castle's icon brings that castle on screen.
+			Assert.Contains("Building (0,298 192x192) /Application/Assets/images/armies/army_butterfly/constructions/butterfly_castle_1.png", s[3]);
+			Assert.Contains("Building (768,298 192x192) /Application/Assets/images/armies/army_aida/constructions/aida_castle_1.png", s[4]);
 		}
 
 		[Fact]

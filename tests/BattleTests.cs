@@ -88,10 +88,14 @@ namespace MELTAZO.Tests
 		public void HintsShowAndTheOptionTurnsThemOff()
 		{
 			string options = Pause + "tap 455 307\nwait 3000\ntap 732 315\nwait 100\ntap 830 410\nwait 3000\ntap 455 75\nwait 1000\n";
-			string[] s = Play.Screens(Play.Run(Play.ToTitle + Continue + Play.ToBattle + "screen\n" + options + "wait 40000\nscreen\n", Docs()));
+			string far = "drag 300 800 280 200 280\ndrag 300 800 280 200 280\nwait 12000\nscreen\n";
+			string[] s = Play.Screens(Play.Run(Play.ToTitle + Continue + Play.ToBattle + "screen\n" + far + options + "wait 40000\nscreen\n", Docs()));
 			Assert.Contains("\"Tap your castle to train troops!\"", s[0]);
+			// A quarter of the screen from the left, at home and with the stage scrolled far right.
+			Assert.Contains("  EventBillboard (240,", s[0]);
+			Assert.Matches("Ground \\(-\\d{4},0 (.*\n)*  EventBillboard \\(240,", s[1]);
 			Assert.False(Game.options.GameHints);
-			Assert.DoesNotContain("EventBillboard", s[1]);
+			Assert.DoesNotContain("EventBillboard", s[2]);
 		}
 
 		[Fact]

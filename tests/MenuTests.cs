@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -146,14 +147,30 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void ContinueOpensTheMapAndResumesABattleSavedFromThePauseMenu()
 		{
-			string docs = Play.NewDocuments(), toTitle = "tap 577 470\nwait 4000\n", cont = "tap 760 130\nwait 8000\nscreen\n";
-			string shown = Play.Run(Play.ToTitle + Play.NewCampaign + toTitle + cont + Play.ToBattle + "wait 20000\n" + Pause + "tap 460 427\nwait 4000\n" + cont, docs);
+			// Played in French on a French host, whose decimal comma is also the save's field separator.
+			string lang = Environment.GetEnvironmentVariable("LANG");
+			CultureInfo host = CultureInfo.CurrentCulture;
+			Environment.SetEnvironmentVariable("LANG", "fr_FR.UTF-8");
+			CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+			string shown, docs = Play.NewDocuments(), toTitle = "tap 577 470\nwait 4000\n", cont = "tap 760 130\nwait 8000\nscreen\n";
+			try {
+				shown = Play.Run(Play.ToTitle + Play.NewCampaign + toTitle + cont + Play.ToBattle + "tap 96 400\nwait 300\ntap 243 52\ntap 188 129\nwait 20000\n"
+					+ Pause + "screen\ntap 460 427\nwait 4000\n" + cont, docs);
+			} finally {
+				Environment.SetEnvironmentVariable("LANG", lang);
+				CultureInfo.CurrentCulture = host;
+			}
 			string[] s = Play.Screens(shown);
 			Assert.StartsWith("ChooseCityScene\n", s[0]);
-			Assert.StartsWith("GameBaseScene\n", s[1]);
+			Assert.StartsWith("GameBaseScene\n", s[2]);
+			// Money, popularity and units on the HUD: as paused, then as resumed.
+			string[][] hud = s.Skip(1).Select(screen => Regex.Match(screen, "MoneyTime.*\n  Label \\S+ \\S+ \"(\\d+)\"\n  Label \\S+ \\S+ \"(\\d+)\"\n  Label \\S+ \\S+ \"(\\S+)\"")
+				.Groups.Values.Skip(1).Select(g => g.Value).ToArray()).ToArray();
 			int saved = int.Parse(File.ReadAllText(Path.Combine(docs, "ng_profile0.dat")).Split(':')[4].Split(',')[1]);
-			Assert.InRange(int.Parse(Regex.Match(s[1], "MoneyTime.*\n  Label \\S+ \\S+ \"(\\d+)\"").Groups[1].Value), saved, saved + 30);
-			Assert.True(saved > 330);
+			Assert.Equal(saved.ToString(), hud[0][0]);
+			Assert.InRange(int.Parse(hud[1][0]), saved, saved + 30);
+			Assert.InRange(int.Parse(hud[1][1]), int.Parse(hud[0][1]), int.Parse(hud[0][1]) + 5);
+			Assert.Equal(("2/9", "2/9"), (hud[0][2], hud[1][2]));
 		}
 
 		[Fact]
