@@ -288,6 +288,7 @@ namespace MELTAZO {
 			_states[2] = OperaUnitButtonState.Disabled;
 			_states[3] = OperaUnitButtonState.Disabled;
 			_states[4] = OperaUnitButtonState.Disabled;
+			UpdateIndexes();
 		}
 		
 		public void UpdateIndexes() {

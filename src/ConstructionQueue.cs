@@ -262,12 +262,14 @@ namespace MELTAZO
 		public void CancelEverything()
 		{
 			// Every slot is cleared and the count with them, so the next unit starts the timer
-			// again; the timer itself is left unchanged.
+			// again; the timer is hidden and the helmets redrawn empty.
 			for (int i = 0; i < unitType.Length; i++)
 			{
 				unitType[i] = Game.OperaUnitType.None;
 			}
 			_count = 0;
+			iTime.Visible = false;
+			UpdateQueue();
 		}
 
 		/// <summary>

@@ -46,6 +46,8 @@ namespace MELTAZO
 			animOut.EffectStopped += (object sender, EventArgs e) => {
 				obj.Visible = false;
 				Visible = false;
+				// Back to the pool only now, so Create never hands out a unit still on the rope.
+				UnitAI.units.Enqueue(obj);
 			};
 			
 			// Chaining the slide-outs to the end of the slide-in makes the rope reach the body

@@ -442,7 +442,6 @@ namespace MELTAZO
 			
 			constru_buts_castle.OnConstructPressed += new ChooseArmyUnitEvent(RequestContruction);
 			constru_buts_tower.OnConstructPressed += new ChooseArmyUnitEvent(RequestContruction);
-			enemy_castleQueue.OnUnitCancelConstruction += new ArmyUnitCancelConstructionEvent(CancelConstruction);
 			
 			// Eventos relacionados ao rock n' roll
 			DoubleTapGestureDetector dgd = new DoubleTapGestureDetector();
@@ -1538,7 +1537,7 @@ namespace MELTAZO
 					Vector2 v = ConvertLocalToScreen(t.LocalPosition);
 					if(t.Type == TouchEventType.Down)
 					{
-						
+						last_touched = null;
 						if(cont.HitTest(v))
 						{
 							last_touched = cont;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.Core.Graphics;
@@ -141,7 +142,7 @@ namespace MELTAZO
 
 			DragSpeed *= DragFriction;
 			// A pending GoTo blocks dragging until the speed has decayed below 0.01.
-			if (disableDragging && DragSpeed < 0.01f) {
+			if (disableDragging && FMath.Abs(DragSpeed) < 0.01f) {
 				disableDragging = false;
 			}
 			var newPos = new Vector2 (X + DragSpeed, Y);
@@ -162,7 +163,7 @@ namespace MELTAZO
 				layers[i].X = -X * th;
 			}
 
-			foreach (var ele in Children) {
+			foreach (var ele in new List<Widget>(Children)) {
 				if(!ele.Visible)
 					RemoveChild(ele);
 			}

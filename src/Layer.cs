@@ -322,7 +322,7 @@ namespace MELTAZO
 	{
 		public SlopedInvertedX()
 		{
-			rot = Matrix4.RotationZ(0.0f);
+			rot = Matrix4.RotationZ(FMath.PiOver2) * Matrix4.Scale(-1.0f,1.0f,1.0f);
 		}
 	}
 	

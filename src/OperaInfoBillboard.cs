@@ -344,15 +344,15 @@ namespace MELTAZO
 			AddChildLast(papers);
 			AddChildLast(profile);
 			AddChildLast(blocked);
-			AddChildLast(infantry);
-			AddChildLast(archer);
-			AddChildLast(cavalry);
-			AddChildLast(siege);
-			// Shadows are added after the unit icons, so they draw on top of them.
+			// Shadows are added before the unit icons, so they draw behind them.
 			AddChildLast(shadow1);
 			AddChildLast(shadow2);
 			AddChildLast(shadow3);
 			AddChildLast(shadow4);
+			AddChildLast(infantry);
+			AddChildLast(archer);
+			AddChildLast(cavalry);
+			AddChildLast(siege);
 			
 			AddChildLast(armieName);
 			AddChildLast(armieDesc);
@@ -392,6 +392,7 @@ namespace MELTAZO
 				if (touchEvent.Type == TouchEventType.Down)
 				{
 					last_touchPos=touchPosition;
+					last_touched=null;
 					if(infantry.HitTest(touchPosition) )
 					{	//only if the touch is inside will be considered as the last touch, other will discard this one
 						last_touched=infantry; 

@@ -52,10 +52,9 @@ namespace MELTAZO
                 maxY = Math.Max(Points[i + 1], maxY);
             }
 
-            // Sums are divided by the float count, not the pair count, so the centroid comes out
-            // at half the mean point; four points with mean x 10 give 5.
-            sumX /= Points.Length;
-            sumY /= Points.Length;
+            // Sums are divided by the point count, so the centroid is the mean point.
+            sumX /= NumPoints;
+            sumY /= NumPoints;
 
             centroid = new Vector2(sumX, sumY);
             bounds = new Rectangle(minX, minY, maxX - minX, maxY - minY);

@@ -12,7 +12,7 @@ namespace MELTAZO
 	/// </summary>
 	public class UnitAI : UnitsAnimations
 	{
-		private static Queue<UnitAI>					units = null;
+		internal static Queue<UnitAI>					units = null;
 		
 		public static float CollissionMultiplier = 0.25f;
 		
@@ -47,6 +47,8 @@ namespace MELTAZO
 			fadeout = new FadeOutEffect(this,Timings.DEATH_ANIMATION,FadeOutEffectInterpolator.Linear);
 			fadeout.EffectStopped += (object sender, EventArgs e) => {
 				Visible = false;
+				// Back to the pool only now, so Create never hands out a unit still fading out.
+				units.Enqueue(this);
 			};
 		}
 		
@@ -85,21 +87,18 @@ namespace MELTAZO
 		}
 						
 		/// <summary>
-		/// Returns null once all 18 pooled units are in use. Event handlers are cleared so that a
-		/// reused unit does not fire the callbacks of its previous life.
+		/// Makes a new unit when every pooled one is in use or still dying. Event handlers are
+		/// cleared so that a reused unit does not fire the callbacks of its previous life.
 		/// </summary>
 		public static UnitAI Create(MenuBase container,Game.OperaType opera,Game.OperaUnitType unit,int alternative_unit = 0,float scale_xy = 1.5f) {
-			if(units.Count > 0) {
-				UnitAI obj = units.Dequeue ();
-				obj.Reload(container,opera,unit,alternative_unit,scale_xy);
-				obj.Visible = true;
-				obj.ClearOnDead();
-				obj.ClearOnEndOfOpera();
-				obj.ClearOnSelected();
-				
-				return obj;
-			} else return null;
-				
+			UnitAI obj = units.Count > 0 ? units.Dequeue () : new UnitAI(container,opera,unit,alternative_unit,scale_xy);
+			obj.Reload(container,opera,unit,alternative_unit,scale_xy);
+			obj.Visible = true;
+			obj.ClearOnDead();
+			obj.ClearOnEndOfOpera();
+			obj.ClearOnSelected();
+			
+			return obj;
 		}
 		
 
@@ -119,10 +118,10 @@ namespace MELTAZO
 		
 		/// <summary>
 		/// Stored in pixels per millisecond-scale units: setting 5 stores 0.005, and the getter
-		/// returns 0.5, not 5, so get and set do not round-trip.
+		/// returns 5 again.
 		/// </summary>
 		public float Speed {
-			get { return _speed*100; }
+			get { return _speed*1000; }
 			set { _speed = ( value )*0.001f; }
 		}
 		
@@ -198,10 +197,12 @@ namespace MELTAZO
 		/// <summary>
 		/// Returns the unit to the pool and removes it from SceneUnits, shifting the later entries
 		/// down so that the array stays packed and each unit's index matches its slot. If the unit
-		/// is not found, nothing else changes.
+		/// is not found, nothing else changes. A dying unit goes back to the pool only when its
+		/// rope or fade-out ends.
 		/// </summary>
 		public void Recover() {
-			units.Enqueue(this);
+			if(State != Game.OperaUnitAnimationType.Die)
+				units.Enqueue(this);
 			
 			int i = -1;
 			if(SceneUnits[index] == this) {
@@ -236,7 +237,8 @@ namespace MELTAZO
 		
 		/// <summary>
 		/// Recover runs first so the dead unit stops being targeted while its death animation
-		/// plays. Siege units fade out; the others are hauled away by the rope.
+		/// plays; the end of that animation returns it to the pool. Siege units fade out; the
+		/// others are hauled away by the rope.
 		/// </summary>
 		public void Destroy() {
 			Recover();
@@ -456,9 +458,10 @@ namespace MELTAZO
 				TakeDamage (percent, false);
 			}
 			
-			// Direction flips only when the unit goes from not inverted to inverted, so a second
-			// inverting effect does not turn the unit back.
-			if(multiplier.Inverted && !Game.professionEffectMultipliers[(int)AlterationEffect].Inverted)
+			// Direction flips only when the new effect inverts and the old one did not, or the other
+			// way round, so a second inverting effect does not turn the unit back and a
+			// non-inverting one does.
+			if(multiplier.Inverted != Game.professionEffectMultipliers[(int)AlterationEffect].Inverted)
 				ChangeDirection ();
 			AlterationEffect = profession;
 			

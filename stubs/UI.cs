@@ -155,7 +155,8 @@ namespace Sce.PlayStation.HighLevel.UI
 		public virtual void SetPosition(float x, float y) { X = x; Y = y; }
 		public virtual void SetSize(float width, float height) { Width = width; Height = height; }
 
-		protected IEnumerable<Widget> Children { get { return children.ToArray(); } }
+		// The live list, as on the device: changing it while it is enumerated throws.
+		protected IEnumerable<Widget> Children { get { return children; } }
 
 		protected void AddChildFirst(Widget child) { Insert(0, child); }
 		protected void AddChildLast(Widget child) { Insert(children.Count, child); }

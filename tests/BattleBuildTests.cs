@@ -92,6 +92,16 @@ namespace MELTAZO.Tests
 		}
 
 		[Fact]
+		public void Train_AUnitBuiltWhileTheRopeHaulsADeadOneOffStaysOnTheStage()
+		{
+			// Slip: the dead unit went back to the pool at once, so the new one was it and the rope dragged it away.
+			string full = "500,406,0,0,0,100/600,406,2,0,0,1/" + string.Concat(Enumerable.Repeat("1500,406,0,0,0,100/5500,406,2,0,0,100/", 8));
+			Resume(Live + "wait 4500\n", units: 9, walkers: full, queues: "0/0,0/");
+			Assert.Equal(10, Ours().Count());
+			Assert.All(Ours(), u => Assert.True(u.Visible && u.Parent != null));
+		}
+
+		[Fact]
 		public void Train_RefusedWithTooLittleMoneyAndAtTheUnitCap()
 		{
 			string[] s = Play.Screens(Resume(Live + Castle + Archer + Infantry + "wait 20000\nscreen\n" + Infantry + "screen\nwait 3000\n", money: 45, units: 8));
@@ -178,9 +188,10 @@ namespace MELTAZO.Tests
 		public void Capture_LeavesTheTowerQueueEmptyAndWorkingForItsNewOwner()
 		{
 			// Slip: clearing the queue on capture kept its count, so what the new owner queued never started.
-			Resume(Live + "wait 1000\n" + Tower + TowerUpgrade + "wait 6500\n", castle: "1500,1", tower: "0,0,2", pop: 100, ground: -2592,
-				walkers: "3000,406,0,0,0,100/", queues: "0,0/");   // an enemy tower with an infantry queued, our unit at its foot
+			string[] s = Play.Screens(Resume(Live + "wait 1000\n" + Tower + "screen\n" + TowerUpgrade + "wait 6500\n", castle: "1500,1", tower: "0,0,2", pop: 100, ground: -2592,
+				walkers: "3000,406,0,0,0,100/", queues: "0,0/"));   // an enemy tower with an infantry queued, our unit at its foot
 			Assert.Equal((Game.OperaType.Butterfly, 1), (SaveSceneData.Buildings[2].Opera, SaveSceneData.Buildings[2].Level));
+			Assert.Matches("ConstructionQueue .*queue_hud_butterfly.png\n", s[0]);   // and its timer hidden
 		}
 
 		[Fact]

@@ -124,6 +124,7 @@ namespace MELTAZO.Tests
 			string[] s = Play.Screens(shown);
 			Assert.Contains("\"100\"", s[0]);
 			Assert.Contains("\"8-12\"", s[0]);
+			Assert.Matches("/shadow.png\n +ImageBox .*/ejercitos.png", s[0]);   // the tapped unit's shadow drawn behind the icons
 			Assert.Contains("\"Carmen\"", s[1]);
 			Assert.Contains("ChooseCityScene.Country (-100,", s[2]);
 			Assert.Contains("\"HONOLULU\"", s[3]);
