@@ -59,6 +59,7 @@ namespace MELTAZO
 			public void Disable ()
 			{
 				this.CropArea = stateUp;
+				dialog.Dispose ();
 				dialog = null;
 			}
 
@@ -739,6 +740,7 @@ namespace MELTAZO
 					var pos = ConvertLocalToScreen (touch.LocalPosition);
 
 					if (touch.Type == TouchEventType.Down) {
+						last_pressed = null;
 						if (back.HitTest (pos)) {back.Visible = true; last_pressed = back;}
 						else if (activate.HitTest (pos)) {activate.Visible = true; last_pressed = activate;}
 						else if (delete.HitTest (pos) &&  delOpt.Visible == true) {delete.Visible = true;last_pressed = delete;}
@@ -826,10 +828,11 @@ namespace MELTAZO
 			};
 			buttons.OnDeletePressed += delegate {
 				if( exiting)return;
-				// Deleting resets the profile data in place and never calls Game.Save here, and
-				// Game.active_profile stays on the deleted profile. Whether that reset reaches
-				// storage depends on the title scene opened next.
+				// Reset clears the viewed profile's battle save and saves it; the previous profile
+				// is then restored and saved, as on Back.
 				Game.profile [iProfile].Reset ();
+				Game.active_profile = current_active_profile;
+				Game.Save ();
 				ChangeScene (delegate {
 					return new PSPTitleScene ();
 				}, true);

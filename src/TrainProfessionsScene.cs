@@ -112,6 +112,7 @@ namespace MELTAZO
 					Vector2 point = ConvertLocalToScreen(touch_event.LocalPosition);
 					if(touch_event.Type == TouchEventType.Down)
 					{
+						last_touch = null;
 						foreach(Profession profession in professions)
 						{
 							if(profession.HitTest(point))
@@ -125,8 +126,6 @@ namespace MELTAZO
 					if(touch_event.Type == TouchEventType.Up)
 					{
 						// A press counts only if the finger goes down and lifts on the same icon.
-						// last_touch is never cleared, so a lift on the icon from an earlier
-						// press, after a down that hit nothing, still fires.
 						if(last_touch != null && last_touch.HitTest(point) && OnProfessionPressed != null)
 							OnProfessionPressed(last_touch.ProfessionType);
 					}
@@ -229,9 +228,8 @@ namespace MELTAZO
 					if(touch_event.Type == TouchEventType.Up)
 					{
 						CropArea = up;
-						// OnPressed fires on any lift event sent to the button, without checking
-						// that the lift lands inside it.
-						if(OnPressed != null) OnPressed();
+						// OnPressed fires only when the lift lands inside the button.
+						if(OnPressed != null && HitTest(ConvertLocalToScreen(touch_event.LocalPosition))) OnPressed();
 					}
 				}
 			}

@@ -153,7 +153,7 @@ namespace MELTAZO
 				this.mode.SetPosition ( 27f * scale_xy, 37f * scale_xy);
 				// Shows only the right part of tutorial_button.png, starting at half its width.
 				// The other three buttons reuse this crop.
-				this.mode.CropArea = new ImageRect ( this.mode.Image.Width / 2, 0, this.mode.Image.Width, this.mode.Image.Height);
+				this.mode.CropArea = new ImageRect ( this.mode.Image.Width / 2, 0, this.mode.Image.Width / 2, this.mode.Image.Height);
 
 				this.game.Image = ib;
 				this.game.SetSize( this.game.Image.Width * scale_xy, this.game.Image.Height * scale_xy);

@@ -41,7 +41,7 @@ namespace MELTAZO
 
 			for (int i = 0; i < billboard.Length; i++)
 			{
-				float billboardPos = this.ConvertLocalToScreen(new Vector2(billboard[i].X, 0)).X;
+				float billboardPos = billboard[i].X;
 				if (FMath.Abs(currentPos - billboardPos) < FMath.Abs(minDistance))
 				{
 					// The distance is kept signed so the snap below moves pages toward the centre

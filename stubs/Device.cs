@@ -198,7 +198,7 @@ namespace Sce.PlayStation.Core.Environment
 	public enum CommonDialogResult { OK = 0, Canceled = 1 }
 
 	/// <summary>The system's text entry: open until the device input answers it with text (OK) or cancel.</summary>
-	public class TextInputDialog
+	public class TextInputDialog : IDisposable
 	{
 		public string Text { get; set; }
 		public CommonDialogState State { get; private set; }
@@ -215,6 +215,12 @@ namespace Sce.PlayStation.Core.Environment
 			if (ok) Text = text;
 			Result = ok ? CommonDialogResult.OK : CommonDialogResult.Canceled;
 			State = CommonDialogState.Finished;
+		}
+
+		/// <summary>Releases the dialog; one still open is closed without an answer.</summary>
+		public void Dispose()
+		{
+			if (Device.OpenDialog == this) Device.OpenDialog = null;
 		}
 	}
 }

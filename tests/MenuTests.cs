@@ -71,6 +71,7 @@ namespace MELTAZO.Tests
 			Assert.False(File.Exists(Path.Combine(docs, "ng_profile1.dat")));
 			Assert.True(File.Exists(Path.Combine(docs, "ng_profile0.dat")));
 			Assert.Contains("\nPuppeteer 2\n", File.ReadAllText(Path.Combine(docs, "profiles.dat")));
+			Assert.Equal(0, Game.active_profile);   // the profile that was active stays so
 		}
 
 		[Fact]
