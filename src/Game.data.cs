@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using Sce.PlayStation.HighLevel.UI;
 
 
@@ -280,11 +281,12 @@ namespace MELTAZO
             try
             {
                 string[] lines = File.ReadAllLines(profiles_file);
-                int active = int.Parse(lines[0]);
+                CultureInfo ic = CultureInfo.InvariantCulture;
+                int active = int.Parse(lines[0], ic);
                 string[] o = lines[1].Split(',');
                 GameOptions opts = new GameOptions();
-                opts.GameSound = float.Parse(o[0]);
-                opts.GameSFX = float.Parse(o[1]);
+                opts.GameSound = float.Parse(o[0], ic);
+                opts.GameSFX = float.Parse(o[1], ic);
                 opts.GameLife = bool.Parse(o[2]);
                 opts.GameHints = bool.Parse(o[3]);
                 opts.BlockedSalome = bool.Parse(o[4]);
@@ -294,15 +296,15 @@ namespace MELTAZO
                 for (int i = 0; i < profs.Length; ++i)
                 {
                     string[] h = lines[2 + i * 5].Split(',');
-                    Profile p = new Profile(int.Parse(h[0]));
+                    Profile p = new Profile(int.Parse(h[0], ic));
                     p.difficulty = ParseEnum<Difficulty>(h[1]);
                     p.opera = ParseEnum<OperaType>(h[2]);
                     p.started = bool.Parse(h[3]);
                     p.last_played_city = ParseEnum<CityName>(h[4]);
                     p.name = lines[3 + i * 5];
-                    p.city_points = Array.ConvertAll(lines[4 + i * 5].Split(','), int.Parse);
+                    p.city_points = Array.ConvertAll(lines[4 + i * 5].Split(','), s => int.Parse(s, ic));
                     p.city_types = Array.ConvertAll(lines[5 + i * 5].Split(','), ParseEnum<CityType>);
-                    p.professions = Array.ConvertAll(lines[6 + i * 5].Split(','), int.Parse);
+                    p.professions = Array.ConvertAll(lines[6 + i * 5].Split(','), s => int.Parse(s, ic));
                     if (p.city_points.Length != (int)CityName.num_cities || p.city_types.Length != (int)CityName.num_cities || p.professions.Length != 6)
                         throw new InvalidDataException(profiles_file);
                     profs[i] = p;
@@ -325,23 +327,24 @@ namespace MELTAZO
         /// <summary>
         /// Writes the active profile, the options (not the pause flag) and, for each profile, a
         /// line id,difficulty,opera,started,last_played_city, a line with its name and one line
-        /// each for city_points, city_types and professions. Numbers are in the device's invariant
-        /// culture and enums their numeric value. Any failure is swallowed.
+        /// each for city_points, city_types and professions. Numbers use the invariant culture
+        /// and enums their numeric value. Any failure is swallowed.
         /// </summary>
         public static void Save()
         {
             try
             {
-                string data = active_profile + "\n";
-                data += options.GameSound + "," + options.GameSFX + "," + options.GameLife + "," + options.GameHints + "," + options.BlockedSalome + "\n";
+                CultureInfo ic = CultureInfo.InvariantCulture;
+                string data = active_profile.ToString(ic) + "\n";
+                data += options.GameSound.ToString(ic) + "," + options.GameSFX.ToString(ic) + "," + options.GameLife + "," + options.GameHints + "," + options.BlockedSalome + "\n";
                 foreach (Profile p in profile)
                 {
-                    data += p.Id + "," + (int)p.difficulty + "," + (int)p.opera + "," + p.started + "," + (int)p.last_played_city + "\n";
+                    data += p.Id.ToString(ic) + "," + ((int)p.difficulty).ToString(ic) + "," + ((int)p.opera).ToString(ic) + "," + p.started + "," + ((int)p.last_played_city).ToString(ic) + "\n";
                     // The name fills its own line, so only line breaks have to go.
                     data += (p.name ?? "").Replace('\r', ' ').Replace('\n', ' ') + "\n";
-                    data += string.Join(",", p.city_points) + "\n";
-                    data += string.Join(",", Array.ConvertAll(p.city_types, t => (int)t)) + "\n";
-                    data += string.Join(",", p.professions) + "\n";
+                    data += string.Join(",", Array.ConvertAll(p.city_points, v => v.ToString(ic))) + "\n";
+                    data += string.Join(",", Array.ConvertAll(p.city_types, t => ((int)t).ToString(ic))) + "\n";
+                    data += string.Join(",", Array.ConvertAll(p.professions, v => v.ToString(ic))) + "\n";
                 }
                 File.WriteAllText(profiles_file, data);
             }
@@ -353,7 +356,7 @@ namespace MELTAZO
         /// </summary>
         private static T ParseEnum<T>(string text)
         {
-            object value = Enum.ToObject(typeof(T), int.Parse(text));
+            object value = Enum.ToObject(typeof(T), int.Parse(text, CultureInfo.InvariantCulture));
             if (!Enum.IsDefined(typeof(T), value))
                 throw new InvalidDataException(text);
             return (T)value;

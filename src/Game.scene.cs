@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Input;
@@ -33,7 +34,7 @@ namespace MELTAZO
         private static string GetGroundPosition()
         {
             string SaveBytes = "";
-            SaveBytes += ground.X;
+            SaveBytes += ground.X.ToString(CultureInfo.InvariantCulture);
             SaveBytes += ":";
             return SaveBytes;
         }
@@ -45,8 +46,8 @@ namespace MELTAZO
                 UnitAI unit = Units[i];
                 if (unit != null)
                 {
-                    SaveBytes += unit.X + ",";
-                    SaveBytes += unit.Y + ",";
+                    SaveBytes += unit.X.ToString(CultureInfo.InvariantCulture) + ",";
+                    SaveBytes += unit.Y.ToString(CultureInfo.InvariantCulture) + ",";
                     SaveBytes += (int)unit.OperaType + ",";
                     SaveBytes += (int)unit.UnitType + ",";
                     SaveBytes += unit.Alternative + ",";
@@ -67,8 +68,8 @@ namespace MELTAZO
                 Building building = Buildings[i];
                 if (building != null)
                 {
-                    SaveBytes += building.X + ",";
-                    SaveBytes += building.Y + ",";
+                    SaveBytes += building.X.ToString(CultureInfo.InvariantCulture) + ",";
+                    SaveBytes += building.Y.ToString(CultureInfo.InvariantCulture) + ",";
                     SaveBytes += building.Life + ",";
                     SaveBytes += building.Level + ",";
                     SaveBytes += (int)building.Opera + ",";
@@ -87,7 +88,7 @@ namespace MELTAZO
                 ConstructionQueue queue = queues[i];
                 if (queue != null)
                 {
-                    SaveBytes += queue.CurrentTime;
+                    SaveBytes += queue.CurrentTime.ToString(CultureInfo.InvariantCulture);
                     for (int j = 0; j < queue.QueueList.Length; j++)
                     {
                         SaveBytes += "," + (int)queue.QueueList[j];
@@ -104,13 +105,13 @@ namespace MELTAZO
         {
             string SaveBytes = "";
 
-            SaveBytes += alliedResource.CurrentTime + ",";
+            SaveBytes += alliedResource.CurrentTime.ToString(CultureInfo.InvariantCulture) + ",";
             SaveBytes += alliedResource.Money + ",";
             SaveBytes += alliedResource.Points + ",";
             SaveBytes += alliedResource.Popularity + ",";
             SaveBytes += alliedResource.Units + "/";
 
-            SaveBytes += enemyResource.CurrentTime + ",";
+            SaveBytes += enemyResource.CurrentTime.ToString(CultureInfo.InvariantCulture) + ",";
             SaveBytes += enemyResource.Money + ",";
             SaveBytes += enemyResource.Points + ",";
             SaveBytes += enemyResource.Popularity + ",";
@@ -122,8 +123,8 @@ namespace MELTAZO
         {
             string SaveBytes = "";
 
-            SaveBytes += alliedProfession.CurrentRotation + "/";
-            SaveBytes += enemyProfession.CurrentRotation + "/:" ;
+            SaveBytes += alliedProfession.CurrentRotation.ToString(CultureInfo.InvariantCulture) + "/";
+            SaveBytes += enemyProfession.CurrentRotation.ToString(CultureInfo.InvariantCulture) + "/:" ;
 
             return SaveBytes;
         }
@@ -186,7 +187,7 @@ namespace MELTAZO
         //Setters!'
         public static void SetGround(string data)
         {
-            ground.X = float.Parse(data);
+            ground.X = float.Parse(data, CultureInfo.InvariantCulture);
             //Reset Layers
             for (int i = 0; i < ground.layers.Length; i++)
             {
@@ -216,8 +217,8 @@ namespace MELTAZO
                 else
                 {
                     string[] data2 = buildingData[i].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    float X = float.Parse(data2[0]);
-                    float Y = float.Parse(data2[1]);
+                    float X = float.Parse(data2[0], CultureInfo.InvariantCulture);
+                    float Y = float.Parse(data2[1], CultureInfo.InvariantCulture);
                     int Life = int.Parse(data2[2]);
                     int Level = int.Parse(data2[3]);
                     Game.OperaType type = (Game.OperaType)int.Parse(data2[4]);
@@ -247,8 +248,8 @@ namespace MELTAZO
             for (int i = 0; i < unitData.Length; i++)
             {
                 string[] data2 = unitData[i].Split(',');
-                float X = float.Parse(data2[0]);
-                float Y = float.Parse(data2[1]);
+                float X = float.Parse(data2[0], CultureInfo.InvariantCulture);
+                float Y = float.Parse(data2[1], CultureInfo.InvariantCulture);
                 int OperaType = int.Parse(data2[2]);
                 int UnitType = int.Parse(data2[3]);
                 int Alternative = int.Parse(data2[4]);
@@ -285,7 +286,7 @@ namespace MELTAZO
                 for(int j = 1; j < data2.Length; j++)
                     queue.Construct((Game.OperaUnitType)int.Parse(data2[j]));
                 // The time is set after re-queueing, so the saved value is what remains.
-                queue.CurrentTime = float.Parse(data2[0]);
+                queue.CurrentTime = float.Parse(data2[0], CultureInfo.InvariantCulture);
             }
         }
 
@@ -296,13 +297,13 @@ namespace MELTAZO
             // order in GetResourceBytes.
             string[] allied = Resources [0].Split(','), enemy = Resources [1].Split(',');
 
-            alliedResource.CurrentTime = float.Parse(allied [0]);
+            alliedResource.CurrentTime = float.Parse(allied [0], CultureInfo.InvariantCulture);
             alliedResource.Money = int.Parse(allied [1]);
             alliedResource.Points = int.Parse(allied [2]);
             alliedResource.Popularity = int.Parse(allied [3]);
             alliedResource.Units = int.Parse(allied [4]);
 
-            enemyResource.CurrentTime = float.Parse(enemy [0]);
+            enemyResource.CurrentTime = float.Parse(enemy [0], CultureInfo.InvariantCulture);
             enemyResource.Money = int.Parse(enemy [1]);
             enemyResource.Points = int.Parse(enemy [2]);
             enemyResource.Popularity = int.Parse(enemy [3]);
@@ -312,8 +313,8 @@ namespace MELTAZO
         public static void SetTimes(string data)
         {
             string[] ProfessionData = data.Split(new char[] {'/'}, StringSplitOptions.RemoveEmptyEntries);
-            alliedProfession.CurrentRotation = float.Parse(ProfessionData [0]);
-            enemyProfession.CurrentRotation = float.Parse(ProfessionData [1]);
+            alliedProfession.CurrentRotation = float.Parse(ProfessionData [0], CultureInfo.InvariantCulture);
+            enemyProfession.CurrentRotation = float.Parse(ProfessionData [1], CultureInfo.InvariantCulture);
         }
 		
 		/// <summary>

@@ -26,9 +26,8 @@ namespace Sce.PlayStation
 
 		internal static void Reset()
 		{
-			// The device's runtime has no locale: numbers are written and read in the invariant
-			// culture whatever the system language (SystemParameters.Language) is.
-			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+			// The runtime formats and reads numbers in the system language's culture.
+			CultureInfo.CurrentCulture = new CultureInfo(SystemParameters.Language);
 			Now = 0;
 			Touches.Clear();
 			OpenDialog = null;

@@ -149,7 +149,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void ContinueOpensTheMapAndResumesABattleSavedFromThePauseMenu()
 		{
-			// Played in French on a French host, whose decimal comma is also the save's field separator.
+			// Played in French, whose decimal comma is also the save's field separator, and resumed after a restart.
 			string lang = Environment.GetEnvironmentVariable("LANG");
 			CultureInfo host = CultureInfo.CurrentCulture;
 			Environment.SetEnvironmentVariable("LANG", "fr_FR.UTF-8");
@@ -157,7 +157,7 @@ namespace MELTAZO.Tests
 			string shown, docs = Play.NewDocuments(), toTitle = "tap 577 470\nwait 4000\n", cont = "tap 760 130\nwait 8000\nscreen\n";
 			try {
 				shown = Play.Run(Play.ToTitle + Play.NewCampaign + toTitle + cont + Play.ToBattle + "tap 96 400\nwait 300\ntap 243 52\ntap 188 129\nwait 20000\n"
-					+ Pause + "screen\ntap 460 427\nwait 4000\n" + cont, docs);
+					+ Pause + "screen\ntap 460 427\nwait 4000\n", docs) + Play.Run(Play.ToTitle + cont, docs);
 			} finally {
 				Environment.SetEnvironmentVariable("LANG", lang);
 				CultureInfo.CurrentCulture = host;
