@@ -153,7 +153,6 @@ namespace MELTAZO.Tests
 			string lang = Environment.GetEnvironmentVariable("LANG");
 			CultureInfo host = CultureInfo.CurrentCulture;
 			Environment.SetEnvironmentVariable("LANG", "fr_FR.UTF-8");
-			CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
 			string shown, docs = Play.NewDocuments(), toTitle = "tap 577 470\nwait 4000\n", cont = "tap 760 130\nwait 8000\nscreen\n";
 			try {
 				shown = Play.Run(Play.ToTitle + Play.NewCampaign + toTitle + cont + Play.ToBattle + "tap 96 400\nwait 300\ntap 243 52\ntap 188 129\nwait 20000\n"
