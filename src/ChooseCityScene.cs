@@ -499,7 +499,7 @@ namespace MELTAZO
                 difficulty.Font = font;
                 difficulty.SetPosition(150 * scale_xy, 7 * scale_xy);
 
-                butText.VerticalAlignment = VerticalAlignment.Center;
+                butText.VerticalAlignment = VerticalAlignment.Middle;
                 butText.HorizontalAlignment = HorizontalAlignment.Center;
                 butText.Text = Game.localization.GetValue("StartMenu");
                 butText.SetSize(but.Width, but.Height);
@@ -695,14 +695,14 @@ namespace MELTAZO
                 CityName.TouchResponse = false;
                 CityName.Font = lblfont;
                 CityName.HorizontalAlignment = HorizontalAlignment.Center;
-                CityName.VerticalAlignment = VerticalAlignment.Center;
+                CityName.VerticalAlignment = VerticalAlignment.Middle;
                 CityName.SetSize(Width - 5 * scale_xy, lblfont.GetFont().Metrics.Height + 5 * scale_xy);
                 CityName.SetPosition(sx, 10 * scale_xy + sy);
 
                 CityOpera.TouchResponse = false;
                 CityOpera.Font = lblfont;
                 CityOpera.HorizontalAlignment = HorizontalAlignment.Center;
-                CityOpera.VerticalAlignment = VerticalAlignment.Center;
+                CityOpera.VerticalAlignment = VerticalAlignment.Middle;
                 CityOpera.SetSize(Width - 5 * scale_xy, lblfont.GetFont().Metrics.Height + 5 * scale_xy);
                 CityOpera.SetPosition(sx, 205 * scale_xy + sy);
 
@@ -710,42 +710,42 @@ namespace MELTAZO
                 CityGameType.TouchResponse = false;
                 CityGameType.Font = Game.resource.font._19;
                 CityGameType.HorizontalAlignment = HorizontalAlignment.Center;
-                CityGameType.VerticalAlignment = VerticalAlignment.Center;
+                CityGameType.VerticalAlignment = VerticalAlignment.Middle;
                 CityGameType.SetSize(Width - 5 * scale_xy, lblfont.GetFont().Metrics.Height + 5 * scale_xy);
                 CityGameType.SetPosition(sx, 45 * scale_xy + sy);
 
                 CityResources.TouchResponse = false;
                 CityResources.Font = smallFont;
                 CityResources.HorizontalAlignment = HorizontalAlignment.Left;
-                CityResources.VerticalAlignment = VerticalAlignment.Center;
+                CityResources.VerticalAlignment = VerticalAlignment.Middle;
                 CityResources.SetSize(Width - 5 * scale_xy, smallFont.GetFont().Metrics.Height + 5 * scale_xy);
                 CityResources.SetPosition(sx + 15 * scale_xy, 115 * scale_xy + sy);
 
                 CityTimeLimit.TouchResponse = false;
                 CityTimeLimit.Font = smallFont;
                 CityTimeLimit.HorizontalAlignment = HorizontalAlignment.Left;
-                CityTimeLimit.VerticalAlignment = VerticalAlignment.Center;
+                CityTimeLimit.VerticalAlignment = VerticalAlignment.Middle;
                 CityTimeLimit.SetSize(Width - 5 * scale_xy, smallFont.GetFont().Metrics.Height + 5 * scale_xy);
                 CityTimeLimit.SetPosition(sx + 15 * scale_xy, 135 * scale_xy + sy);
 
                 CityPrice.TouchResponse = false;
                 CityPrice.Font = smallFont;
                 CityPrice.HorizontalAlignment = HorizontalAlignment.Left;
-                CityPrice.VerticalAlignment = VerticalAlignment.Center;
+                CityPrice.VerticalAlignment = VerticalAlignment.Middle;
                 CityPrice.SetSize(Width - 5 * scale_xy, smallFont.GetFont().Metrics.Height + 5 * scale_xy);
                 CityPrice.SetPosition(sx + 15 * scale_xy, 155 * scale_xy + sy);
 
                 CityScore.TouchResponse = false;
                 CityScore.Font = smallFont;
                 CityScore.HorizontalAlignment = HorizontalAlignment.Left;
-                CityScore.VerticalAlignment = VerticalAlignment.Center;
+                CityScore.VerticalAlignment = VerticalAlignment.Middle;
                 CityScore.SetSize(Width - 5 * scale_xy, smallFont.GetFont().Metrics.Height + 5 * scale_xy);
                 CityScore.SetPosition(sx + 15 * scale_xy, 175 * scale_xy + sy);
 
                 butText.TouchResponse = false;
                 butText.Font = butfont;
                 butText.HorizontalAlignment = HorizontalAlignment.Center;
-                butText.VerticalAlignment = VerticalAlignment.Center;
+                butText.VerticalAlignment = VerticalAlignment.Middle;
                 butText.SetSize(but.Width, but.Height);
                 butText.SetPosition(but.X,but.Y);
                 butText.Text = Game.localization.GetValue("Play");

@@ -1,7 +1,6 @@
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.HighLevel.GameEngine2D;
-using Sce.PlayStation.HighLevel.GameEngine2D.SceneTransitions;
 using Sce.PlayStation.HighLevel.UI;
 
 
@@ -36,7 +35,7 @@ namespace MELTAZO
         {
 
             curtain.Image = container.LoadImage("/Application/Assets/images/menu/common/curtain_close.png");
-            curtain.ShaderType = ShaderType.TextureRgba;
+            curtain.ShaderType = ShaderType.Texture;
             curtain.SetPosition(0, 0);
 
 

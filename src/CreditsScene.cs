@@ -132,7 +132,7 @@ namespace MELTAZO
 				title_label.Text = title;
 				title_label.Font = titleFont;
 				title_label.HorizontalAlignment = HorizontalAlignment.Center;
-				title_label.VerticalAlignment = VerticalAlignment.Center;
+				title_label.VerticalAlignment = VerticalAlignment.Middle;
 				// Each label's height is the font line height plus 5 * scale_xy, but last_offset
 				// advances by TextHeight, so the next label's position follows the text, not the
 				// box.
@@ -150,7 +150,7 @@ namespace MELTAZO
 						label.Text = str;
 						label.Font = namesFont;
 						label.HorizontalAlignment = HorizontalAlignment.Center;
-						label.VerticalAlignment = VerticalAlignment.Center;
+						label.VerticalAlignment = VerticalAlignment.Middle;
 						label.SetSize (AppMain.viewport.Width, label.Font.GetFont().Metrics.Height + 5f * scale_xy);
 						label.SetPosition (0, last_offset);
 						last_offset += label.TextHeight;
@@ -175,13 +175,13 @@ namespace MELTAZO
 				UISprite copyright = new UISprite(1);
 				
 				//Set options
-				norvevel_logo.ShaderType = ShaderType.TextureRgba;
-				dormetix_logo.ShaderType = ShaderType.TextureRgba;
-				sw_logo.ShaderType = ShaderType.TextureRgba;
-				cocos_logo.ShaderType = ShaderType.TextureRgba;
-				norvevel_logo_2.ShaderType = ShaderType.TextureRgba;
-				ministerio_cultura.ShaderType = ShaderType.TextureRgba;
-				copyright.ShaderType = ShaderType.TextureRgba;
+				norvevel_logo.ShaderType = ShaderType.Texture;
+				dormetix_logo.ShaderType = ShaderType.Texture;
+				sw_logo.ShaderType = ShaderType.Texture;
+				cocos_logo.ShaderType = ShaderType.Texture;
+				norvevel_logo_2.ShaderType = ShaderType.Texture;
+				ministerio_cultura.ShaderType = ShaderType.Texture;
+				copyright.ShaderType = ShaderType.Texture;
 				
 				norvevel_logo.Image = container.LoadImage ("/Application/Assets/images/menu/credits/logo_velnelin.png");
 				dormetix_logo.Image = container.LoadImage ("/Application/Assets/images/menu/credits/logo_dormetix.png");

@@ -24,10 +24,10 @@ namespace MELTAZO
 			this.obj = obj;
 			this.scale_xy = scale_xy;
 			sprite.Image = asset;
-			sprite.ShaderType = ShaderType.TextureBlendColor;
+			sprite.ShaderType = ShaderType.Texture;
 			// The image is rotated a quarter turn, so the widget takes the unit's height as its
 			// width and its width as its height.
-			sprite.Transform3D = Matrix4.RotationZ(FMath.PI_HALF);
+			sprite.Transform3D = Matrix4.RotationZ(FMath.PI / 2);
 			UISpriteUnit unit = sprite.GetUnit(0);
 			unit.SetSize(sprite.Image.Width * scale_xy, sprite.Image.Height * scale_xy);
 			unit.SetPosition(0,0);

@@ -78,7 +78,7 @@ namespace MELTAZO
 						AddUIChild(endGame);
 						RemoveUIChild(billboard);
 						screen++;
-						SlideInEffect fin = new SlideInEffect(endGame,Timings.UI_SLIDE_IN,FourWayDirection.Bottom);
+						SlideInEffect fin = new SlideInEffect(endGame,Timings.UI_SLIDE_IN,FourWayDirection.Down);
 						fin.Start();
 					}else if (screen == 1){
 						ChangeScene(()=> new CreditsScene(), true);
@@ -119,7 +119,7 @@ namespace MELTAZO
 			}
 			// The effect is only created here. It starts in OnEnter, so the slide plays once the
 			// scene is on screen, not during construction.
-			slideIn = new SlideInEffect(billboard,Timings.UI_SLIDE_IN,Sce.PlayStation.HighLevel.UI.FourWayDirection.Bottom);
+			slideIn = new SlideInEffect(billboard,Timings.UI_SLIDE_IN,Sce.PlayStation.HighLevel.UI.FourWayDirection.Down);
 		}
 		
 		/// <summary>
@@ -188,7 +188,7 @@ namespace MELTAZO
 			{
 				this.scale_xy = scale_xy;
 				sprite.Image = container.LoadImage("/Application/Assets/images/menu/map/boton.png");
-				sprite.ShaderType = ShaderType.TextureColor;
+				sprite.ShaderType = ShaderType.Texture;
 				unit = sprite.GetUnit(0);
 				// The button texture holds two states side by side. U 0 to 0.5 is the normal face
 				// and 0.5 to 1 is the pressed face. The width factor of 0.75 scales one half of
@@ -208,7 +208,7 @@ namespace MELTAZO
 				buttonText.Font = Game.resource.font._18;
 				buttonText.SetSize(Width,Height);
 				buttonText.HorizontalAlignment = HorizontalAlignment.Center;
-				buttonText.VerticalAlignment = VerticalAlignment.Center;
+				buttonText.VerticalAlignment = VerticalAlignment.Middle;
 				buttonText.TextColor = new UIColor(1,1,1,1);
 				
 				AddChildLast(buttonText);
@@ -225,7 +225,7 @@ namespace MELTAZO
 			}
 			
 			/// <summary>
-			/// Down and Move show the pressed face, and Up and Cancel restore it. Only Up fires
+			/// Down and Move show the pressed face, and Up and Leave restore it. Only Up fires
 			/// OnTouched, so a cancelled touch does nothing. The sound plays after the handler,
 			/// even if the handler changes scene.
 			/// </summary>
@@ -237,10 +237,10 @@ namespace MELTAZO
 					if (touchEvent.Type == TouchEventType.Down || touchEvent.Type == TouchEventType.Move){
 						unit.U1 = 0.5f;
 						unit.U2 = 1.0f;
-					}else if (touchEvent.Type == TouchEventType.Up || touchEvent.Type == TouchEventType.Cancel){
+					}else if (touchEvent.Type == TouchEventType.Up || touchEvent.Type == TouchEventType.Leave){
 						unit.U1 = 0;
 						unit.U2 = 0.5f;
-						if (touchEvent.Type != TouchEventType.Cancel && OnTouched != null){
+						if (touchEvent.Type != TouchEventType.Leave && OnTouched != null){
 							OnTouched();
 							Music.PlaySound(Music.SFXSong.ButtonYes1);
 						}
@@ -315,7 +315,7 @@ namespace MELTAZO
 			public Billboard(MenuBase container, float scale_xy = 1.5f)
 			{
 				UISprite board = new UISprite(1);
-				board.ShaderType = ShaderType.TextureColor;
+				board.ShaderType = ShaderType.Texture;
 				
 				board.Image = container.LoadImage("/Application/Assets/images/menu/statistics/statistics_frame.png");
 				SetSize(board.Image.Width * scale_xy,board.Image.Height * scale_xy);
@@ -359,9 +359,9 @@ namespace MELTAZO
 				AddChildLast(pointsText);
 				
 				pointsText.HorizontalAlignment = HorizontalAlignment.Center;
-				pointsText.VerticalAlignment = VerticalAlignment.Center;
+				pointsText.VerticalAlignment = VerticalAlignment.Middle;
 				title.HorizontalAlignment = HorizontalAlignment.Center;
-				title.VerticalAlignment = VerticalAlignment.Center;
+				title.VerticalAlignment = VerticalAlignment.Middle;
 				title.PivotType = PivotType.TopCenter;
 				
 				// Positions are fractions of the scaled frame size, so the layout follows
@@ -409,7 +409,7 @@ namespace MELTAZO
 				Visible = false;
 				//creamos el baner
 				billboard.Image = container.LoadImage("/Application/Assets/images/menu/statistics/statistics_frame_empty.png");
-				billboard.ShaderType = ShaderType.TextureColor;
+				billboard.ShaderType = ShaderType.Texture;
 				
 				UISpriteUnit b = billboard.GetUnit(0);
 				b.U1 = 0.0f;
@@ -423,7 +423,7 @@ namespace MELTAZO
 				
 				//creamos la copa
 				cup.Image = container.LoadImage(cups[level]);
-				cup.ShaderType = ShaderType.TextureColor;
+				cup.ShaderType = ShaderType.Texture;
 				
 				UISpriteUnit cu = cup.GetUnit(0);
 				cu.U1 = 0.0f;
@@ -484,7 +484,7 @@ namespace MELTAZO
 				TouchResponse = false;
 				
 				puppet.Image = container.LoadImage("/Application/Assets/images/menu/end_of_game/marionetista.png");
-				puppet.ShaderType = ShaderType.TextureColor;
+				puppet.ShaderType = ShaderType.Texture;
 				
 				UISpriteUnit leg = puppet.GetUnit(0);
 				leg.U1 = 0.0f;
@@ -516,8 +516,8 @@ namespace MELTAZO
 			public WonProfession(MenuBase container, string title, string text, string img, float scale_xy = 1.5f)
 			{
 				this.scale_xy = scale_xy;
-				slideIn = new SlideInEffect(this,Timings.UI_SLIDE_IN,FourWayDirection.Bottom, SlideInEffectInterpolator.Easing);
-				slideOut = new SlideOutEffect(this,Timings.UI_SLIDE_IN,FourWayDirection.Top, SlideOutEffectInterpolator.Easing);
+				slideIn = new SlideInEffect(this,Timings.UI_SLIDE_IN,FourWayDirection.Down, SlideInEffectInterpolator.EaseOutQuad);
+				slideOut = new SlideOutEffect(this,Timings.UI_SLIDE_IN,FourWayDirection.Up, SlideOutEffectInterpolator.EaseOutQuad);
 				
 				slideIn.EffectStopped += (object sender, EventArgs e) => {
 					animating = false;
@@ -549,7 +549,7 @@ namespace MELTAZO
 				labelTitle.Text = title;
 				labelTitle.Font = Game.resource.font._15;
 				labelTitle.HorizontalAlignment = HorizontalAlignment.Center;
-				labelTitle.VerticalAlignment = VerticalAlignment.Center;
+				labelTitle.VerticalAlignment = VerticalAlignment.Middle;
 				labelTitle.SetSize(200*scale_xy,50*scale_xy);
 				labelTitle.SetPosition((this.Width-25*scale_xy)/2 -labelTitle.Width/2 + 25*scale_xy,50*scale_xy);
 				
@@ -561,7 +561,7 @@ namespace MELTAZO
 				labelText.Text = text;
 				labelText.Font = Game.resource.font._15;
 				labelText.HorizontalAlignment = HorizontalAlignment.Left;
-				labelText.VerticalAlignment = VerticalAlignment.Center;
+				labelText.VerticalAlignment = VerticalAlignment.Middle;
 				labelText.SetSize(this.Width/2-20*scale_xy,150*scale_xy);
 				labelText.SetPosition(this.Width/2,100*scale_xy);
 				

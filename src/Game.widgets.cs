@@ -27,7 +27,7 @@ namespace MELTAZO
 			{
 				height = h;
 				sprite.Image = container.LoadImage ("/Application/Assets/images/backgrounds/common/fire.png");
-				sprite.ShaderType = ShaderType.Add;
+				sprite.ShaderType = ShaderType.Texture;
 				sprite.SetPosition (0, 0);
 				float sprite_height = sprite.Image.Height;
 				float sprite_width = sprite.Image.Width;
@@ -101,7 +101,7 @@ namespace MELTAZO
 			{
 				height = h;
 				sprite.Image = container.LoadImage ("/Application/Assets/images/backgrounds/common/lluvia.png");
-				sprite.ShaderType = ShaderType.Add;
+				sprite.ShaderType = ShaderType.Texture;
 				sprite.SetPosition (0, 0);
 				float sprite_height = sprite.Image.Height;
 				float sprite_width = sprite.Image.Width;
@@ -166,7 +166,7 @@ namespace MELTAZO
             SetPosition(AppMain.viewport.Width / 2 - Width / 2, (AppMain.viewport.Height - 75 * scale_xy) / 2 - (Height/2));
 
 			sprite.Image = img;
-			sprite.ShaderType = ShaderType.Add;
+			sprite.ShaderType = ShaderType.Texture;
 			dests = new float[sprite.UnitCount*2];
 
 			for (int i = 0; i < sprite.UnitCount; ++i)
@@ -271,7 +271,7 @@ namespace MELTAZO
             unit = sprite.GetUnit(0);
 
 			sprite.Image = asset;
-			sprite.ShaderType = ShaderType.Add;
+			sprite.ShaderType = ShaderType.Texture;
 
 			// One frame is a sixth of the sheet's width.
 			unit.SetSize (asset.Width / 6 * scale_xy, asset.Height * scale_xy);
@@ -373,7 +373,7 @@ namespace MELTAZO
 			Visible = false;
 
             sprite.Image = image;
-			sprite.ShaderType = ShaderType.Add;
+			sprite.ShaderType = ShaderType.Texture;
 			var billboard_unit = sprite.GetUnit (0);
 
 			billboard_unit.SetPosition (0, 0);

@@ -1468,7 +1468,7 @@ namespace MELTAZO
 				tcont.Text = Game.localization.GetValue("Continue");
 				tcont.SetSize(cont.Width, cont.Height);
 				tcont.SetPosition(cont.X, cont.Y + 10 * scale_xy);
-				tcont.VerticalAlignment = VerticalAlignment.Center;
+				tcont.VerticalAlignment = VerticalAlignment.Middle;
 				tcont.HorizontalAlignment = HorizontalAlignment.Center;
 				tcont.TextColor = new UIColor(1f, 0.5f, 0, 1);
 				tsurr.TouchResponse = false;
@@ -1477,7 +1477,7 @@ namespace MELTAZO
 				tsurr.Text = Game.localization.GetValue("Leave");
 				tsurr.SetSize(surr.Width, surr.Height);
 				tsurr.SetPosition(surr.X + 15 * scale_xy, surr.Y);
-				tsurr.VerticalAlignment = VerticalAlignment.Center;
+				tsurr.VerticalAlignment = VerticalAlignment.Middle;
 				tsurr.HorizontalAlignment = HorizontalAlignment.Center;
 				tsurr.TextColor = new UIColor(1f, 0.5f, 0, 1);
 				topts.TouchResponse = false;
@@ -1486,7 +1486,7 @@ namespace MELTAZO
 				topts.Text = Game.localization.GetValue("Options");
 				topts.SetSize(opts.Width, opts.Height);
 				topts.SetPosition(opts.X, opts.Y + 10 * scale_xy);
-				topts.VerticalAlignment = VerticalAlignment.Center;
+				topts.VerticalAlignment = VerticalAlignment.Middle;
 				topts.HorizontalAlignment = HorizontalAlignment.Center;
 				topts.TextColor = new UIColor(1f, 0.5f, 0, 1);
 				tmain.TouchResponse = false;
@@ -1495,7 +1495,7 @@ namespace MELTAZO
 				tmain.Text = Game.localization.GetValue("StartMenu");
 				tmain.SetSize(main.Width, main.Height);
 				tmain.SetPosition(main.X, main.Y + 15 * scale_xy);
-				tmain.VerticalAlignment = VerticalAlignment.Center;
+				tmain.VerticalAlignment = VerticalAlignment.Middle;
 				tmain.HorizontalAlignment = HorizontalAlignment.Center;
 				tmain.TextColor = new UIColor(1f, 0.5f, 0, 1);
 				

@@ -198,7 +198,7 @@ namespace MELTAZO
 				this._bottom = new UISprite (ground_chunks);
 				var ground_asset = container.LoadImage ("/Application/Assets/images/backgrounds/common/escenario_120.png");
 				_bottom.Image = ground_asset;
-				_bottom.ShaderType = ShaderType.TextureRgba;
+				_bottom.ShaderType = ShaderType.Texture;
 				_bottom.SetPosition (0, 0);
 				var baseWidth = ground_asset.Width;
 				var baseHeight = ground_asset.Height;
@@ -221,7 +221,7 @@ namespace MELTAZO
 			{
 				this.scale_xy = scale_xy;
 				TouchResponse = false;
-				this._curtain.ShaderType = ShaderType.TextureRgba;
+				this._curtain.ShaderType = ShaderType.Texture;
 				this._curtain.Image = container.LoadImage ("/Application/Assets/images/menu/hud/courtain.png");
 				this._curtain.SetPosition (0, 0);
 				var unit = _curtain.GetUnit (0);
@@ -250,7 +250,7 @@ namespace MELTAZO
 				this._ground = new UISprite (ground_chunks);
 				var ground_asset = container.LoadImage ("/Application/Assets/images/backgrounds/common/suelo_escenario.png");
 				_ground.Image = ground_asset;
-				_ground.ShaderType = ShaderType.TextureRgba;
+				_ground.ShaderType = ShaderType.Texture;
 				// The floor rests on the bottom strip, overlapping it by 6 scaled units.
 				_ground.SetPosition (0, bottomY - ground_asset.Height * scale_xy + 6 * scale_xy);
 				for (int i = 0; i < ground_chunks; i++)

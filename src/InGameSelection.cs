@@ -40,9 +40,9 @@ namespace MELTAZO
 			icoLeft.Image = _imgs[0];
 			icoRight.Image = _imgs[1];
 			
-			bgStats.ShaderType = ShaderType.TextureBlendColor;
-			icoLeft.ShaderType = ShaderType.TextureBlendColor;
-			icoRight.ShaderType = ShaderType.TextureBlendColor;
+			bgStats.ShaderType = ShaderType.Texture;
+			icoLeft.ShaderType = ShaderType.Texture;
+			icoRight.ShaderType = ShaderType.Texture;
 			
 			UISpriteUnit bgStatsUnit = bgStats.GetUnit(0);
 			UISpriteUnit icoLUnit = icoLeft.GetUnit(0);

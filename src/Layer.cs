@@ -70,7 +70,7 @@ namespace MELTAZO
 			if (resource.objType == Game.BGResourceObject.None || resource.type == Game.BGResourceType.DayAndNight) return;
 			if (Visible)
 			{
-				FourWayDirection[] dirs = {FourWayDirection.Upwards, FourWayDirection.Downwards};
+				FourWayDirection[] dirs = {FourWayDirection.Up, FourWayDirection.Down};
 				UISlideOut slideOut = new UISlideOut(this,Timings.BACKGROUND_SWITCH_DAY_NIGHT,dirs[(int)resource.objType]);
 				slideOut.EffectStopped += (object sender, EventArgs e) =>
 				{
@@ -82,7 +82,7 @@ namespace MELTAZO
 			}
 			else
 			{
-				FourWayDirection[] dirs2 = {FourWayDirection.Downwards, FourWayDirection.Upwards};
+				FourWayDirection[] dirs2 = {FourWayDirection.Down, FourWayDirection.Up};
 				UISlideIn slideIn = new UISlideIn (this,Timings.BACKGROUND_SWITCH_DAY_NIGHT,dirs2[(int)resource.objType]);
 				slideIn.EffectStopped += (object sender, EventArgs e) =>
 				{
@@ -115,7 +115,7 @@ namespace MELTAZO
 		{
 			// totalTime runs from StartOffset to StartOffset + AnimationTime, so angle sweeps one
 			// full turn from 0 to 2π; the sine lifts the sprite up to 300 units and back.
-			float angle = FMath.TwoPi * ( (totalTime - StartOffset) / AnimationTime);
+			float angle = 2 * FMath.PI * ( (totalTime - StartOffset) / AnimationTime);
 			Transform3D = Matrix4.RotationZ(angle);
 			
 			SetPosition(0.0f, -FMath.Sin(angle) * 300);
@@ -278,8 +278,8 @@ namespace MELTAZO
 			// Position is cleared while the rotation is set and then put back.
 			var ow = X; var oh = Y;
 			SetPosition(0.0f,0.0f);
-			if (!inverse) Transform3D = Matrix4.RotationZ(FMath.TwoPi / Timings.ROTATION_BALL_TIME * totalTime);
-			else Transform3D = Matrix4.RotationZ(-FMath.TwoPi / Timings.ROTATION_BALL_TIME * totalTime);
+			if (!inverse) Transform3D = Matrix4.RotationZ(2 * FMath.PI / Timings.ROTATION_BALL_TIME * totalTime);
+			else Transform3D = Matrix4.RotationZ(-2 * FMath.PI / Timings.ROTATION_BALL_TIME * totalTime);
 			SetPosition(ow, oh);
 		}
 	}
@@ -314,7 +314,7 @@ namespace MELTAZO
 	{
 		public LiedSprite()
 		{
-			rot = Matrix4.RotationZ(FMath.PiOver2);
+			rot = Matrix4.RotationZ(FMath.PI / 2);
 		}
 	}
 	
@@ -322,7 +322,7 @@ namespace MELTAZO
 	{
 		public SlopedInvertedX()
 		{
-			rot = Matrix4.RotationZ(FMath.PiOver2) * Matrix4.Scale(-1.0f,1.0f,1.0f);
+			rot = Matrix4.RotationZ(FMath.PI / 2) * Matrix4.Scale(-1.0f,1.0f,1.0f);
 		}
 	}
 	
@@ -339,7 +339,7 @@ namespace MELTAZO
 		
 		protected override void Update()
 		{
-			float angle = FMath.TwoPi;
+			float angle = 2 * FMath.PI;
 			float c = (totalTime - StartOffset) / AnimationTime;
 			Transform3D = Matrix4.RotationZ(c * angle);
 		}
@@ -410,7 +410,7 @@ namespace MELTAZO
 					}
 					sprite.resource = res;
 					sprite.Image = image;
-					sprite.ShaderType = ShaderType.Unlit;
+					sprite.ShaderType = ShaderType.Texture;
 					
 					var unit = sprite.GetUnit(0);
 					// Stretches height for screens taller than 544: at 1088 high scale_y is 0.5,

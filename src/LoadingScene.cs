@@ -76,7 +76,7 @@ namespace MELTAZO
 			text.SetSize(AppMain.viewport.Width, text.Font.GetFont().Metrics.Height + 5 * scale_xy * AppMain.SCALE_MULTIPLIER);
 			
 			//Alineamos el texto en el centro verticalmente
-			text.VerticalAlignment = VerticalAlignment.Center;
+			text.VerticalAlignment = VerticalAlignment.Middle;
 			
 			//Alineamos el texto en el centro horizontalmente
 			text.HorizontalAlignment = HorizontalAlignment.Center;

@@ -59,7 +59,7 @@ namespace MELTAZO
 			this.scale_xy = scale_xy;
 
 			bg.Image = container.LoadImage("/Application/Assets/images/menu/hud/minimap.png");
-			bg.ShaderType = ShaderType.TextureRgba;
+			bg.ShaderType = ShaderType.Texture;
 			var bg_unit = bg.GetUnit(0);
 			bg_unit.SetSize(bg.Image.Width * scale_xy, bg.Image.Height * scale_xy);
 			this.SetSize(bg_unit.Width, bg_unit.Height);
@@ -67,15 +67,15 @@ namespace MELTAZO
 			SetPosition(AppMain.viewport.Width/2f - this.Width/2f, AppMain.viewport.Height - this.Height - 12 * scale_xy);
 
 			castles.Image = image_assets[0];
-			castles.ShaderType = ShaderType.TextureRgba;
+			castles.ShaderType = ShaderType.Texture;
 			castles.SetPosition(0, 8 * scale_xy);
 
 			flags.Image = image_assets[1];
-			flags.ShaderType = ShaderType.TextureRgba;
+			flags.ShaderType = ShaderType.Texture;
 			flags.SetPosition(0, 0 * scale_xy);
 
 			puppets.Image = image_assets[2];
-			puppets.ShaderType = ShaderType.TextureRgba;
+			puppets.ShaderType = ShaderType.Texture;
 			puppets.SetPosition(0, 4 * scale_xy);
 
 			RootUIElement.AddChildLast(bg);

@@ -169,7 +169,7 @@ namespace MELTAZO {
 			
 			if(showWave){
 				wave = new UISprite(1);
-				wave.ShaderType = ShaderType.TextureRgba;
+				wave.ShaderType = ShaderType.Texture;
 				
 				wave.Image = hudWave;
 				
@@ -192,7 +192,7 @@ namespace MELTAZO {
 				AddChildLast(lWave);
 			}
 			
-			sprite.ShaderType = ShaderType.TextureRgba;
+			sprite.ShaderType = ShaderType.Texture;
 			// The time background is used whenever a time label will be shown.
 			sprite.Image = images[(timed||showWave)?1:0];
 			

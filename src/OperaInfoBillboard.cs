@@ -370,7 +370,7 @@ namespace MELTAZO
 			armieDesc.VerticalAlignment=VerticalAlignment.Top;
 			
 			armieName.Font=Game.resource.font._19;
-			armieName.VerticalAlignment=VerticalAlignment.Center;
+			armieName.VerticalAlignment=VerticalAlignment.Middle;
 			int width_t = armieName.Font.GetFont().GetTextWidth(armieName.Text);
 			armieName.SetSize(title.Width, title.Height);
 			armieName.SetPosition(title.X + title.Width/2 - width_t/2f, title.Y);

@@ -143,7 +143,7 @@ namespace MELTAZO
 				opera.Image = new ImageAsset (profiles [(int)Game.profile [profile].opera], false);
 				professions.Image = new ImageAsset ("/Application/Assets/images/menu/profiles/simbols.png", false);
 
-				professions.ShaderType = ShaderType.Round;
+				professions.ShaderType = ShaderType.Texture;
 
 				// The portrait is drawn at the scale minus 0.5, so it is smaller than the frame.
 				// It is sized before SetLabels because the labels are placed from it.
@@ -174,7 +174,7 @@ namespace MELTAZO
 				// height.
 				int height = simb.Height / 6;
 				simbols.SetPosition (professions.X, professions.Y);
-				simbols.ShaderType = ShaderType.Round;
+				simbols.ShaderType = ShaderType.Texture;
 
 				// This maps profession index i to the sheet row and slot position j. For example,
 				// profession 1 draws row 4 at the fifth slot.
@@ -208,49 +208,49 @@ namespace MELTAZO
 				Title.Font = font;
 				Title.Text = Game.localization.GetValue ("STATISTICS");
 				Title.SetSize (font.GetFont ().GetTextWidth (Title.Text) + 25.0f * scale_xy, Title.TextHeight + 5.0f * scale_xy);
-				Title.VerticalAlignment = VerticalAlignment.Center;
+				Title.VerticalAlignment = VerticalAlignment.Middle;
 				Title.HorizontalAlignment = HorizontalAlignment.Center;
 
 				difficulty.TouchResponse = false;
 				difficulty.Font = normFont;
 				difficulty.Text = Game.localization.GetValue (DifficultyKey [(int)Game.profile [profile].difficulty]);
 				difficulty.SetSize (opera.Width, difficulty.TextHeight + 5.0f * scale_xy);
-				difficulty.VerticalAlignment = VerticalAlignment.Center;
+				difficulty.VerticalAlignment = VerticalAlignment.Middle;
 				difficulty.HorizontalAlignment = HorizontalAlignment.Center;
 
 				points.TouchResponse = false;
 				points.Font = normFont;
 				points.Text = Game.localization.GetValue ("TOTAL SCORE:");
 				points.SetSize (115.0f * scale_xy, points.TextHeight + 5.0f * scale_xy);
-				points.VerticalAlignment = VerticalAlignment.Center;
+				points.VerticalAlignment = VerticalAlignment.Middle;
 				points.HorizontalAlignment = HorizontalAlignment.Right;
 
 				pVal.TouchResponse = false;
 				pVal.Font = normFont;
 				pVal.Text = Game.profile [profile].TotalPoints.ToString ();
 				pVal.SetSize (pVal.Width, pVal.TextHeight + 5.0f * scale_xy);
-				pVal.VerticalAlignment = VerticalAlignment.Center;
+				pVal.VerticalAlignment = VerticalAlignment.Middle;
 				pVal.HorizontalAlignment = HorizontalAlignment.Left;
 
 				completed.TouchResponse = false;
 				completed.Font = normFont;
 				completed.Text = Game.localization.GetValue ("COMPLETED:");
 				completed.SetSize (115.0f * scale_xy, completed.TextHeight + 5.0f * scale_xy);
-				completed.VerticalAlignment = VerticalAlignment.Center;
+				completed.VerticalAlignment = VerticalAlignment.Middle;
 				completed.HorizontalAlignment = HorizontalAlignment.Right;
 
 				completedVal.TouchResponse = false;
 				completedVal.Font = normFont;
 				completedVal.Text = Game.profile [profile].TotalCompleted.ToString () + " %";
 				completedVal.SetSize (completedVal.Width, completedVal.TextHeight + 5.0f * scale_xy);
-				completedVal.VerticalAlignment = VerticalAlignment.Center;
+				completedVal.VerticalAlignment = VerticalAlignment.Middle;
 				completedVal.HorizontalAlignment = HorizontalAlignment.Left;
 
 				profession.TouchResponse = false;
 				profession.Font = normFont;
 				profession.Text = Game.localization.GetValue ("PROFESSIONS:");
 				profession.SetSize (115.0f * scale_xy, profession.TextHeight + 5.0f * scale_xy);
-				profession.VerticalAlignment = VerticalAlignment.Center;
+				profession.VerticalAlignment = VerticalAlignment.Middle;
 				profession.HorizontalAlignment = HorizontalAlignment.Right;
 
 				// Setting position
@@ -308,7 +308,7 @@ namespace MELTAZO
 						cityPoints.SetPosition (cityName.X + cityName.Width + 10.0f * scale_xy, cityName.Y);
 						cityPoints.Font = normFont;
 						cityPoints.HorizontalAlignment = HorizontalAlignment.Left;
-						cityPoints.VerticalAlignment = VerticalAlignment.Center;
+						cityPoints.VerticalAlignment = VerticalAlignment.Middle;
 
 						cityName.TouchResponse = false;
 						cityPoints.TouchResponse = false;
@@ -363,7 +363,7 @@ namespace MELTAZO
 						cityPoints.SetPosition (cityName.X + cityName.Width + 10.0f * scale_xy, cityName.Y);
 						cityPoints.Font = normFont;
 						cityPoints.HorizontalAlignment = HorizontalAlignment.Left;
-						cityPoints.VerticalAlignment = VerticalAlignment.Center;
+						cityPoints.VerticalAlignment = VerticalAlignment.Middle;
 
 						cityName.TouchResponse = false;
 						cityPoints.TouchResponse = false;
@@ -669,7 +669,7 @@ namespace MELTAZO
 				deletOK.Font = font;
 
 				training.HorizontalAlignment = HorizontalAlignment.Center;
-				training.VerticalAlignment = VerticalAlignment.Center;
+				training.VerticalAlignment = VerticalAlignment.Middle;
 				training.LineBreak = LineBreak.Word;
 
 				delet.HorizontalAlignment = HorizontalAlignment.Center;

@@ -57,7 +57,7 @@ namespace MELTAZO {
 			//background
 			UISprite background = new UISprite(1);
 			background.Image = container.LoadImage("/Application/Assets/images/menu/hud/Profesiones/profesion_hud.png");
-			background.ShaderType = ShaderType.TextureRgba;
+			background.ShaderType = ShaderType.Texture;
 			UISpriteUnit unit = background.GetUnit(0);
 			unit.SetSize (background.Image.Width * scale_xy,background.Image.Height * scale_xy);
 			unit.SetPosition(0f,0f);
@@ -68,7 +68,7 @@ namespace MELTAZO {
 			
 			//timer
 			sphere.Image = container.LoadImage("/Application/Assets/images/menu/hud/Profesiones/profesiones_esfera_tiempo.png");
-			sphere.ShaderType = ShaderType.TextureRgba;
+			sphere.ShaderType = ShaderType.Texture;
 			sphere.Transform3D = Matrix4.RotationZ(rot);
 			sphere.SetPosition(Width/2.0f - 1.5f*scale_xy,Height/2.0f + 1.5f*scale_xy);
 			UISpriteUnit unit_sphere = sphere.GetUnit(0);
@@ -79,7 +79,7 @@ namespace MELTAZO {
 			//highlights
 			highlight.Alpha = 1f;
 			highlight.Image = container.LoadImage("/Application/Assets/images/menu/hud/Profesiones/profesion_hud_simbolos.png");
-			highlight.ShaderType = ShaderType.TextureRgba;
+			highlight.ShaderType = ShaderType.Texture;
 			highlight.SetPosition(12f*scale_xy,12f*scale_xy);
 			int sprite_width = highlight.Image.Width;
 			int sprite_height = highlight.Image.Height/6;

@@ -44,20 +44,20 @@ namespace MELTAZO
 			// with the same duration so they arrive together.
 			this.buttonsSlide = new SlideInEffect(this.buttons, 
 			                                     Timings.UI_SLIDE_IN, 
-			                                     FourWayDirection.RIGHT, 
-			                                     SlideInEffectInterpolator.LINEAR);
+			                                     FourWayDirection.Right, 
+			                                     SlideInEffectInterpolator.Linear);
 			this.profileSlide = new SlideInEffect(this.profile, 
 			                                     Timings.UI_SLIDE_IN, 
-			                                     FourWayDirection.RIGHT, 
-			                                     SlideInEffectInterpolator.LINEAR);
+			                                     FourWayDirection.Right, 
+			                                     SlideInEffectInterpolator.Linear);
 			this.selectorSlide = new SlideInEffect(this.selector, 
 			                                     Timings.UI_SLIDE_IN, 
-			                                     FourWayDirection.LEFT, 
-			                                     SlideInEffectInterpolator.LINEAR);
+			                                     FourWayDirection.Left, 
+			                                     SlideInEffectInterpolator.Linear);
 			this.puppetSlide = new SlideInEffect(this.puppet, 
 			                                     Timings.UI_SLIDE_IN, 
-			                                     FourWayDirection.LEFT, 
-			                                     SlideInEffectInterpolator.LINEAR);
+			                                     FourWayDirection.Left, 
+			                                     SlideInEffectInterpolator.Linear);
 			
 			// Add order is draw order: background first so everything else renders over it.
 			this.AddUIChild(this.background);
@@ -117,7 +117,7 @@ namespace MELTAZO
 
 				// The push waits until the fade-out has finished, so the options scene never
 				// appears over a half-faded menu.
-				FadeOutEffect fadeOut = new FadeOutEffect(this.ui.RootWidget, Timings.SCENE_FADE_OUT, FadeOutEffectInterpolator.LINEAR);
+				FadeOutEffect fadeOut = new FadeOutEffect(this.ui.RootWidget, Timings.SCENE_FADE_OUT, FadeOutEffectInterpolator.Linear);
 				fadeOut.EffectStopped += delegate {
 					Director.Instance.PushScene(new OptionsScene());
 				};
@@ -244,17 +244,17 @@ namespace MELTAZO
 					// converted first.
 					point = this.ConvertLocalToScreen(e.LocalPosition);
 					
-					if(e.Type == TouchEventType.START) {
+					if(e.Type == TouchEventType.Down) {
 						if(this.endlessButton.HitTest(point)) {
 							this.endlessButton.CropArea = this.endlessDown;
 						}
-					} else if(e.Type == TouchEventType.MOVE) {
+					} else if(e.Type == TouchEventType.Move) {
 						this.endlessButton.CropArea = this.endlessUp;
 						
 						if(this.endlessButton.HitTest(point)) {
 							this.endlessButton.CropArea = this.endlessDown;
 						}
-					} else if(e.Type == TouchEventType.END) {
+					} else if(e.Type == TouchEventType.Up) {
 						this.endlessButton.CropArea = this.endlessUp;
 						
 						if(this.endlessButton.HitTest(point)) {
@@ -391,7 +391,7 @@ namespace MELTAZO
 					
 					// At most one button is highlighted per event; the else-if chain gives new
 					// priority over options, then credits, where hit areas overlap.
-					if(e.Type == TouchEventType.START) {
+					if(e.Type == TouchEventType.Down) {
 						if(this.newButton.HitTest(point)) {
 							this.newButton.Visible = true;
 						} else if(this.optionsButton.HitTest(point)) {
@@ -399,7 +399,7 @@ namespace MELTAZO
 						} else if(this.creditsButton.HitTest(point)) {
 							this.creditsButton.Visible = true;
 						}
-					} else if(e.Type == TouchEventType.MOVE) {
+					} else if(e.Type == TouchEventType.Move) {
 						this.newButton.Visible = false;
 						this.optionsButton.Visible = false;
 						this.creditsButton.Visible = false;
@@ -411,7 +411,7 @@ namespace MELTAZO
 						} else if(this.creditsButton.HitTest(point)) {
 							this.creditsButton.Visible = true;
 						}
-					} else if(e.Type == TouchEventType.END) {
+					} else if(e.Type == TouchEventType.Up) {
 						this.newButton.Visible = false;
 						this.optionsButton.Visible = false;
 						this.creditsButton.Visible = false;
@@ -577,7 +577,7 @@ namespace MELTAZO
 				foreach(TouchEvent e in touchEvents) {
 					point = this.ConvertLocalToScreen(e.LocalPosition);
 					
-					if(e.Type == TouchEventType.START) {
+					if(e.Type == TouchEventType.Down) {
 						if(this.firstDown.HitTest(point)) {
 							this.firstDown.Visible = true;
 						} else if(this.secondDown.HitTest(point)) {
@@ -585,7 +585,7 @@ namespace MELTAZO
 						} else if(this.thirdDown.HitTest(point)) {
 							this.thirdDown.Visible = true;
 						}
-					} else if(e.Type == TouchEventType.MOVE) {
+					} else if(e.Type == TouchEventType.Move) {
 						this.firstDown.Visible = false;
 						this.secondDown.Visible = false;
 						this.thirdDown.Visible = false;
@@ -597,7 +597,7 @@ namespace MELTAZO
 						} else if(this.thirdDown.HitTest(point)) {
 							this.thirdDown.Visible = true;
 						}
-					} else if(e.Type == TouchEventType.END) {
+					} else if(e.Type == TouchEventType.Up) {
 						this.firstDown.Visible = false;
 						this.secondDown.Visible = false;
 						this.thirdDown.Visible = false;

@@ -174,7 +174,7 @@ namespace MELTAZO
 			{
 				SetSize(AppMain.viewport.Width / 4.5f, AppMain.viewport.Height / 5f);
 				HorizontalAlignment = HorizontalAlignment.Center;
-				VerticalAlignment = VerticalAlignment.Center;
+				VerticalAlignment = VerticalAlignment.Middle;
 				LineBreak = LineBreak.Word;
 				Font = Game.resource.font._14;
 				Text = Game.localization.GetValue(tips[tip]);
@@ -210,7 +210,7 @@ namespace MELTAZO
 				text.SetSize(this.Width, this.Height);
 				text.SetPosition(0, 0);
 				text.HorizontalAlignment = HorizontalAlignment.Center;
-				text.VerticalAlignment = VerticalAlignment.Center;
+				text.VerticalAlignment = VerticalAlignment.Middle;
 				AddChildLast(text);
 			}
 			
@@ -282,7 +282,7 @@ namespace MELTAZO
 				label.Text = title;
 				label.Font = Game.resource.font._15;
 				label.HorizontalAlignment = HorizontalAlignment.Center;
-				label.VerticalAlignment = VerticalAlignment.Center;
+				label.VerticalAlignment = VerticalAlignment.Middle;
 				label.SetSize(200f * scale_xy, 50f * scale_xy);
 				label.SetPosition(((this.Width - 25f * scale_xy) / 2f) - label.Width / 2f + 25f * scale_xy, 50f * scale_xy);
 				
@@ -294,7 +294,7 @@ namespace MELTAZO
 				body.Text = text;
 				body.Font = Game.resource.font._15;
 				body.HorizontalAlignment = HorizontalAlignment.Left;
-				body.VerticalAlignment = VerticalAlignment.Center;
+				body.VerticalAlignment = VerticalAlignment.Middle;
 				body.SetSize(this.Width / 2f - 20f * scale_xy, 150f * scale_xy);
 				body.SetPosition(this.Width / 2f, 100f * scale_xy);
 				

@@ -168,7 +168,7 @@ namespace MELTAZO
 			text.Text = Game.localization.GetValue("Back");
 			
 			//Alineamos todo el texto verticalmente por el centro
-			text.VerticalAlignment = VerticalAlignment.Center;
+			text.VerticalAlignment = VerticalAlignment.Middle;
 			
 			//Alineamos todo el texto horizontalmente por el centro
 			text.HorizontalAlignment = HorizontalAlignment.Center;
@@ -195,7 +195,7 @@ namespace MELTAZO
 			skip.Font = text.Font;
 			
 			//Alineamos todo el texto verticalmente por el centro
-			skip.VerticalAlignment = VerticalAlignment.Center;
+			skip.VerticalAlignment = VerticalAlignment.Middle;
 			
 			//Alineamos todo el texto horizontalmente por el centro
 			skip.HorizontalAlignment = HorizontalAlignment.Center;
@@ -221,7 +221,7 @@ namespace MELTAZO
 			map.Font = text.Font;
 
 			//Alineamos todo el texto verticalmente por el centro
-			map.VerticalAlignment = VerticalAlignment.Center;
+			map.VerticalAlignment = VerticalAlignment.Middle;
 			
 			//Alineamos todo el texto horizontalmente por el centro
 			map.HorizontalAlignment = HorizontalAlignment.Center;

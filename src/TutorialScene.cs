@@ -100,7 +100,7 @@ namespace MELTAZO
 		{
 			base.AfterFadeInEffects( sender, e );
 			// Runs after the base fade-in so the panel slides in once the scene is on screen.
-			var slideIn = new SlideInEffect( buttons, Timings.UI_SLIDE_IN, FourWayDirection.Right, SlideInEffectInterpolator.EaseOut);
+			var slideIn = new SlideInEffect( buttons, Timings.UI_SLIDE_IN, FourWayDirection.Right, SlideInEffectInterpolator.EaseOutQuad);
 			slideIn.Start();
 		}
 
@@ -131,8 +131,8 @@ namespace MELTAZO
 				ImageAsset ib;
 
 				this.scale_xy = scale_xy;
-				this.slideIn = new SlideInEffect (this, Timings.BILLBOARD_SLIDE, FourWayDirection.Down, SlideInEffectInterpolator.EaseOut);
-				this.slideOut = new SlideOutEffect (this, Timings.BILLBOARD_SLIDE, FourWayDirection.Up, SlideOutEffectInterpolator.EaseOut);
+				this.slideIn = new SlideInEffect (this, Timings.BILLBOARD_SLIDE, FourWayDirection.Down, SlideInEffectInterpolator.EaseOutQuad);
+				this.slideOut = new SlideOutEffect (this, Timings.BILLBOARD_SLIDE, FourWayDirection.Up, SlideOutEffectInterpolator.EaseOutQuad);
 				// Hiding the panel after it slides out keeps it from catching touches meant for
 				// the topic page.
 				this.slideOut.EffectStopped += delegate {
@@ -204,7 +204,7 @@ namespace MELTAZO
 				// centring the text in that half.
 				this.mod.SetSize (this.mode.Width/2, this.mode.Height);
 				this.mod.SetPosition (this.mode.X, this.mode.Y);
-				this.mod.VerticalAlignment = VerticalAlignment.Center;
+				this.mod.VerticalAlignment = VerticalAlignment.Middle;
 				this.mod.HorizontalAlignment = HorizontalAlignment.Center;
 
 				this.gam.TouchResponse = false;
@@ -213,7 +213,7 @@ namespace MELTAZO
 				this.gam.Text = Game.localization.GetValue("JUEGO");
 				this.gam.SetSize (this.game.Width/2, this.game.Height);
 				this.gam.SetPosition (this.game.X, this.game.Y);
-				this.gam.VerticalAlignment = VerticalAlignment.Center;
+				this.gam.VerticalAlignment = VerticalAlignment.Middle;
 				this.gam.HorizontalAlignment = HorizontalAlignment.Center;
 
 				this.weathe.TouchResponse = false;
@@ -222,7 +222,7 @@ namespace MELTAZO
 				this.weathe.Text = Game.localization.GetValue("CLIMA");
 				this.weathe.SetSize (this.weather.Width/2, this.weather.Height);
 				this.weathe.SetPosition (this.weather.X, this.weather.Y);
-				this.weathe.VerticalAlignment = VerticalAlignment.Center;
+				this.weathe.VerticalAlignment = VerticalAlignment.Middle;
 				this.weathe.HorizontalAlignment = HorizontalAlignment.Center;
 
 				this.unit.TouchResponse = false;
@@ -231,7 +231,7 @@ namespace MELTAZO
 				this.unit.Text = Game.localization.GetValue("TROPAS");
 				this.unit.SetSize (this.units.Width/2, this.units.Height);
 				this.unit.SetPosition (this.units.X, this.units.Y);
-				this.unit.VerticalAlignment = VerticalAlignment.Center;
+				this.unit.VerticalAlignment = VerticalAlignment.Middle;
 				this.unit.HorizontalAlignment = HorizontalAlignment.Center;
 
 				// Labels are added after the highlights so the text draws above a pressed

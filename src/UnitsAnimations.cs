@@ -170,7 +170,7 @@ namespace MELTAZO {
             // a base image and an _alt image. Unit 2 with alternative 1 reads column 5.
             // Alternative must be 0 or 1, and unit 0 to 3.
             sprite.Image = container.LoadImage(opera_unit[(int)opera, (int)unit * 2 + alternative_unit]);
-            sprite.ShaderType = Sce.PlayStation.HighLevel.UI.ShaderType.Textured;
+            sprite.ShaderType = Sce.PlayStation.HighLevel.UI.ShaderType.Texture;
             sprite.SetPosition(0f, 0f);
             // The sheet is 6 frames across and 4 animation rows down. A 600 x 400 image gives 100
             // x 100 cells, drawn at 150 x 150 with the default scale of 1.5.
@@ -187,7 +187,7 @@ namespace MELTAZO {
             // Starts centred in the viewport. Callers reposition it afterwards.
             this.SetPosition(AppMain.viewport.Width / 2f - this.Width / 2f, AppMain.viewport.Height / 2f - this.Height / 2f);
             RootUIElement.AddChildLast(sprite);
-            effect.ShaderType = Sce.PlayStation.HighLevel.UI.ShaderType.Textured;
+            effect.ShaderType = Sce.PlayStation.HighLevel.UI.ShaderType.Texture;
             Sce.PlayStation.HighLevel.UI.UISpriteUnit effect0 = effect.GetUnit(0);
             // The effect strip holds EffectAnimSteps frames side by side, so one frame is the
             // image width / 4. The size comes from effects[0], so all effect images should share

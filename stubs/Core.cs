@@ -7,9 +7,6 @@ namespace Sce.PlayStation.Core
 	public static class FMath
 	{
 		public const float PI = (float)Math.PI;
-		public const float PI_HALF = PI / 2;
-		public const float PiOver2 = PI_HALF;
-		public const float TwoPi = PI * 2;
 
 		public static float Abs(float x) { return Math.Abs(x); }
 		public static float Cos(float x) { return (float)Math.Cos(x); }

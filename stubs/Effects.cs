@@ -8,10 +8,10 @@ namespace Sce.PlayStation.HighLevel.UI
 {
 	public enum EffectUpdateResponse { Continue = 0, Finish = 1 }
 	/// <summary>A direction names the way the widget moves.</summary>
-	public enum FourWayDirection { Up = 0, Down = 1, Left = 2, Right = 3, Upwards = Up, Top = Up, Downwards = Down, Bottom = Down, LEFT = Left, RIGHT = Right }
-	public enum FadeOutEffectInterpolator { Linear = 0, LINEAR = Linear }
-	public enum SlideInEffectInterpolator { Linear = 0, EaseOut = 1, Elastic = 3, LINEAR = Linear, Easing = EaseOut }
-	public enum SlideOutEffectInterpolator { Linear = 0, EaseOut = 1, Elastic = 3, Easing = EaseOut }
+	public enum FourWayDirection { Up = 0, Down = 1, Left = 2, Right = 3 }
+	public enum FadeOutEffectInterpolator { Linear = 0 }
+	public enum SlideInEffectInterpolator { Linear = 0, EaseOutQuad = 1, Elastic = 3 }
+	public enum SlideOutEffectInterpolator { Linear = 0, EaseOutQuad = 1, Elastic = 3 }
 
 	public abstract class Effect
 	{
@@ -128,7 +128,7 @@ namespace Sce.PlayStation.HighLevel.UI
 	/// <summary>Shows the widget and brings it from one screen away back to where it stands.</summary>
 	public class SlideInEffect : SlideEffect
 	{
-		public SlideInEffect(Widget widget, float time, FourWayDirection direction = FourWayDirection.Left, SlideInEffectInterpolator interpolator = SlideInEffectInterpolator.EaseOut)
+		public SlideInEffect(Widget widget, float time, FourWayDirection direction = FourWayDirection.Left, SlideInEffectInterpolator interpolator = SlideInEffectInterpolator.EaseOutQuad)
 			: base(widget, time, direction, (int)interpolator) { }
 
 		protected override void OnStart()
@@ -143,7 +143,7 @@ namespace Sce.PlayStation.HighLevel.UI
 	/// <summary>Takes the widget one screen away, then hides it and puts it back where it stood.</summary>
 	public class SlideOutEffect : SlideEffect
 	{
-		public SlideOutEffect(Widget widget, float time, FourWayDirection direction = FourWayDirection.Left, SlideOutEffectInterpolator interpolator = SlideOutEffectInterpolator.EaseOut)
+		public SlideOutEffect(Widget widget, float time, FourWayDirection direction = FourWayDirection.Left, SlideOutEffectInterpolator interpolator = SlideOutEffectInterpolator.EaseOutQuad)
 			: base(widget, time, direction, (int)interpolator) { }
 
 		protected override void OnStart()

@@ -104,9 +104,3 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 	// The game imports this namespace but uses none of its types.
 	internal static class Unused { }
 }
-
-namespace Sce.PlayStation.HighLevel.GameEngine2D.SceneTransitions
-{
-	// The game imports this namespace but uses none of its types.
-	internal static class Unused { }
-}

@@ -17,10 +17,10 @@ namespace Sce.PlayStation.HighLevel.UI
 {
 	public enum PivotType { TopLeft = 0, TopCenter = 1, TopRight = 2, MiddleCenter = 17, BottomCenter = 33 }
 	public enum HorizontalAlignment { Left = 0, Center = 1, Right = 2 }
-	public enum VerticalAlignment { Top = 0, Middle = 1, Center = Middle }
+	public enum VerticalAlignment { Top = 0, Middle = 1 }
 	public enum LineBreak { Word = 1, Hyphenation = 2 }
 	public enum ImageScaleType { AspectOutside = 3 }
-	public enum ShaderType { Texture = 1, TextureRgba = Texture, TextureColor = Texture, TextureBlendColor = Texture, Textured = Texture, Add = Texture, Round = Texture, Unlit = Texture }
+	public enum ShaderType { Texture = 1 }
 
 	public struct UIColor
 	{
@@ -405,7 +405,7 @@ namespace Sce.PlayStation.HighLevel.UI
 		}
 	}
 
-	public enum TouchEventType { Up = 0, Down = 1, Move = 2, Enter = 3, Leave = 4, END = Up, START = Down, MOVE = Move, Cancel = Leave }
+	public enum TouchEventType { Up = 0, Down = 1, Move = 2, Enter = 3, Leave = 4 }
 
 	public class TouchEvent
 	{
