@@ -192,10 +192,10 @@ namespace MELTAZO {
 					if(smokeElapsedTime >= smokeAnimationTime)
 						smokeElapsedTime = 0;
 					int index = (int)(smokeElapsedTime/smokeAnimationTime*5f);
-					float part_locked_8 = .2f;
+					float frameHeight = .2f;
 					UISpriteUnit smoke_unit = smoke.GetUnit(0);
-					smoke_unit.V1 = (part_locked_8)*index;
-					smoke_unit.V2 = (part_locked_8)*(index+1);
+					smoke_unit.V1 = frameHeight*index;
+					smoke_unit.V2 = frameHeight*(index+1);
 				}
 			}
 		}

@@ -5,5 +5,5 @@ namespace MELTAZO
 	/// <summary>
 	/// Handlers receive the building the event concerns.
 	/// </summary>
-	public delegate void BuildingEvent(Building obj);
+	public delegate void BuildingEvent(Building building);
 }

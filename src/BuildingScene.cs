@@ -80,10 +80,9 @@ namespace MELTAZO {
 				// Neutral buildings and level-0 towers have no life, so TakeDamage ignores them.
 				if(_bType == Game.BuildingType.Neutral || (_bType == Game.BuildingType.Tower && _level == 0))
 					return 0;
-				// Stat column is 4 + level + 2*type; for example a building with level 1 and type
-				// value 1 reads column 7, so the unitStats row must hold these building entries
-				// after the first four columns.
-				return Game.unitStats[(int)opera, 4+_level+2*(int)_bType].Life;
+				// Stat column is Castle0 + level + 2*type; for example a building with level 1 and type
+				// value 1 reads column 7 (UpgradeTower1).
+				return Game.unitStats[(int)opera, (int)Game.OperaUnitType.Castle0+_level+2*(int)_bType].Life;
 			}
 		}
 		public void RestoreLife() {

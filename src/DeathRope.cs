@@ -15,13 +15,13 @@ namespace MELTAZO
 		private SlideInEffect		animIn;
 		
 		private UISprite			sprite = new UISprite();
-		private UnitAI 				obj;
+		private UnitAI 				deadUnit;
 		private float				scale_xy;
 		
-		public DeathRope(MenuBase container,UnitAI obj,float scale_xy = 1.5f) : base()
+		public DeathRope(MenuBase container,UnitAI deadUnit,float scale_xy = 1.5f) : base()
 		{
 			asset = container.LoadImage ("/Application/Assets/images/menu/profiles/profile_string.png");
-			this.obj = obj;
+			this.deadUnit = deadUnit;
 			this.scale_xy = scale_xy;
 			sprite.Image = asset;
 			sprite.ShaderType = ShaderType.Texture;
@@ -39,15 +39,15 @@ namespace MELTAZO
 			
 			animIn = new SlideInEffect(this, Timings.DEATH_ANIMATION/2, FourWayDirection.Down, SlideInEffectInterpolator.Linear);
 			SlideOutEffect animOut = new SlideOutEffect(this,Timings.DEATH_ANIMATION/2,FourWayDirection.Up,SlideOutEffectInterpolator.Linear);
-			SlideOutEffect unitOut = new SlideOutEffect(obj,Timings.DEATH_ANIMATION/2,FourWayDirection.Up,SlideOutEffectInterpolator.Linear);
+			SlideOutEffect unitOut = new SlideOutEffect(deadUnit,Timings.DEATH_ANIMATION/2,FourWayDirection.Up,SlideOutEffectInterpolator.Linear);
 			
 			// Hiding both only after the slide-out ends keeps the body visible while it is pulled
 			// upward.
 			animOut.EffectStopped += (object sender, EventArgs e) => {
-				obj.Visible = false;
+				deadUnit.Visible = false;
 				Visible = false;
 				// Back to the pool only now, so Create never hands out a unit still on the rope.
-				UnitAI.units.Enqueue(obj);
+				UnitAI.units.Enqueue(deadUnit);
 			};
 			
 			// Chaining the slide-outs to the end of the slide-in makes the rope reach the body
@@ -61,7 +61,7 @@ namespace MELTAZO
 		public void startAnimation() {
 			// Horizontally centred on the unit; the rope's lower end overlaps the unit's top by 10
 			// scaled pixels, for example 15 at scale 1.5.
-			SetPosition(obj.X + obj.Width/2,(obj.Y - Height) + (10 * scale_xy));
+			SetPosition(deadUnit.X + deadUnit.Width/2,(deadUnit.Y - Height) + (10 * scale_xy));
 			animIn.Start();
 		}
 	}

@@ -305,7 +305,7 @@ namespace MELTAZO
                     p.city_points = Array.ConvertAll(lines[4 + i * 5].Split(','), s => int.Parse(s, ic));
                     p.city_types = Array.ConvertAll(lines[5 + i * 5].Split(','), ParseEnum<CityType>);
                     p.professions = Array.ConvertAll(lines[6 + i * 5].Split(','), s => int.Parse(s, ic));
-                    if (p.city_points.Length != (int)CityName.num_cities || p.city_types.Length != (int)CityName.num_cities || p.professions.Length != 6)
+                    if (p.city_points.Length != (int)CityName.num_cities || p.city_types.Length != (int)CityName.num_cities || p.professions.Length != (int)ProfessionType.num_professions)
                         throw new InvalidDataException(profiles_file);
                     profs[i] = p;
                 }

@@ -140,7 +140,7 @@ namespace MELTAZO
             string ResourceData = GetResourceBytes();
             string TimesData = GetTimings();
 
-            // This section order must match the rr[0] to rr[5] indices in Load.
+            // This section order must match the sections[0] to sections[5] indices in Load.
             result = GroundData + UnitsData + BuildingData + QueueData + ResourceData + TimesData;
 			
             try
@@ -159,25 +159,24 @@ namespace MELTAZO
         {
             try
             {
-                String Path2Test = "/Documents/ng_profile" + Game.active_profile + ".dat";
-                bool Exist = File.Exists(Path2Test);
+                String path = "/Documents/ng_profile" + Game.active_profile + ".dat";
 
-                if (Exist)
+                if (File.Exists(path))
                 {
-                    StreamReader reader = new StreamReader(Path2Test);
+                    StreamReader reader = new StreamReader(path);
                     string data = reader.ReadToEnd();
                     reader.Close();
                     reader.Dispose();
 
                     // A file with fewer than six sections throws on indexing and is caught.
                     // Sections already applied stay applied.
-                    string[] rr = data.Split(':');
-                    SetGround(rr[0]);
-                    SetUnits(rr[1]);
-                    SetBuildings(rr[2]);
-					SetQueues(rr[3]);
-					SetResources(rr[4]);
-					SetTimes (rr[5]);
+                    string[] sections = data.Split(':');
+                    SetGround(sections[0]);
+                    SetUnits(sections[1]);
+                    SetBuildings(sections[2]);
+					SetQueues(sections[3]);
+					SetResources(sections[4]);
+					SetTimes (sections[5]);
                 }
             }
             catch (System.Exception) { }
@@ -193,7 +192,7 @@ namespace MELTAZO
             {
                 // Layer i is shifted by i/n of the ground offset. For example, with 4 layers and X
                 // = 200, layer 2 moves to -100, and layer 0 does not move.
-                float increment = ((float)1 / ground.layers.Length) * i;
+                float increment = (1f / ground.layers.Length) * i;
                 ground.layers[i].X = -ground.X * increment;
             }
         }
@@ -216,16 +215,16 @@ namespace MELTAZO
                 }
                 else
                 {
-                    string[] data2 = buildingData[i].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    float X = float.Parse(data2[0], CultureInfo.InvariantCulture);
-                    float Y = float.Parse(data2[1], CultureInfo.InvariantCulture);
-                    int Life = int.Parse(data2[2]);
-                    int Level = int.Parse(data2[3]);
-                    Game.OperaType type = (Game.OperaType)int.Parse(data2[4]);
+                    string[] fields = buildingData[i].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    float X = float.Parse(fields[0], CultureInfo.InvariantCulture);
+                    float Y = float.Parse(fields[1], CultureInfo.InvariantCulture);
+                    int Life = int.Parse(fields[2]);
+                    int Level = int.Parse(fields[3]);
+                    Game.OperaType type = (Game.OperaType)int.Parse(fields[4]);
                     // A castle record is read without its Alternative and is never conquered.
                     if (!(building.BuildingType == Game.BuildingType.Castle))
                     {
-                        int Alternative = int.Parse(data2[5]); 
+                        int Alternative = int.Parse(fields[5]); 
                         if(type != Game.OperaType.None)
                             building.Conquer(type, Alternative);
                     }
@@ -247,13 +246,13 @@ namespace MELTAZO
             string[] unitData = data.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < unitData.Length; i++)
             {
-                string[] data2 = unitData[i].Split(',');
-                float X = float.Parse(data2[0], CultureInfo.InvariantCulture);
-                float Y = float.Parse(data2[1], CultureInfo.InvariantCulture);
-                int OperaType = int.Parse(data2[2]);
-                int UnitType = int.Parse(data2[3]);
-                int Alternative = int.Parse(data2[4]);
-                int Life = int.Parse(data2[5]);
+                string[] fields = unitData[i].Split(',');
+                float X = float.Parse(fields[0], CultureInfo.InvariantCulture);
+                float Y = float.Parse(fields[1], CultureInfo.InvariantCulture);
+                int OperaType = int.Parse(fields[2]);
+                int UnitType = int.Parse(fields[3]);
+                int Alternative = int.Parse(fields[4]);
+                int Life = int.Parse(fields[5]);
                 UnitAI unit = UnitAI.Create(scene, (Game.OperaType)OperaType, (Game.OperaUnitType)UnitType, Alternative, SaveSceneData.scale_xy);
                 unit.SetPosition(X, Y);
                 unit.Life = Life;
@@ -282,20 +281,20 @@ namespace MELTAZO
                     continue;
                 }
                 current++;
-                string[] data2 = queueData[i].Split(',');
-                for(int j = 1; j < data2.Length; j++)
-                    queue.Construct((Game.OperaUnitType)int.Parse(data2[j]));
+                string[] fields = queueData[i].Split(',');
+                for(int j = 1; j < fields.Length; j++)
+                    queue.Construct((Game.OperaUnitType)int.Parse(fields[j]));
                 // The time is set after re-queueing, so the saved value is what remains.
-                queue.CurrentTime = float.Parse(data2[0], CultureInfo.InvariantCulture);
+                queue.CurrentTime = float.Parse(fields[0], CultureInfo.InvariantCulture);
             }
         }
 
         public static void SetResources(string data)
         {
-            string[] Resources = data.Split (new char[]{ '/' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] records = data.Split (new char[]{ '/' }, StringSplitOptions.RemoveEmptyEntries);
             // The first record is the allied side and the second is the enemy side, matching the
             // order in GetResourceBytes.
-            string[] allied = Resources [0].Split(','), enemy = Resources [1].Split(',');
+            string[] allied = records [0].Split(','), enemy = records [1].Split(',');
 
             alliedResource.CurrentTime = float.Parse(allied [0], CultureInfo.InvariantCulture);
             alliedResource.Money = int.Parse(allied [1]);
@@ -322,9 +321,9 @@ namespace MELTAZO
 		/// </summary>
 		public static void Delete()
 		{
-			string Path2Test = "/Documents/ng_profile" + Game.active_profile + ".dat";
-			if(File.Exists(Path2Test))
-				File.Delete (Path2Test);
+			string path = "/Documents/ng_profile" + Game.active_profile + ".dat";
+			if(File.Exists(path))
+				File.Delete (path);
 		}
     }
 

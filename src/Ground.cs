@@ -109,9 +109,9 @@ namespace MELTAZO
 
 			SetSize (floor.Width, floor.Height);
 
-			var cities = Game.cities_resources[(int) city.CityName].Length;
-			layers = new Layer[cities];
-			for (int i = 0; i < cities; i++) 
+			var layerCount = Game.cities_resources[(int) city.CityName].Length;
+			layers = new Layer[layerCount];
+			for (int i = 0; i < layerCount; i++) 
 			{
 				layers[i] = new Layer(container, city, i, scale_xy);
 			}
@@ -159,8 +159,8 @@ namespace MELTAZO
 			{
 				// Layer i moves by i/n of the ground's scroll, so layer 0 stays fixed and later
 				// layers move faster, e.g. with 4 layers: 0, 0.25, 0.5, 0.75.
-				var th = 1.0f / layers.Length * i;
-				layers[i].X = -X * th;
+				var increment = 1.0f / layers.Length * i;
+				layers[i].X = -X * increment;
 			}
 
 			foreach (var ele in new List<Widget>(Children)) {

@@ -165,7 +165,6 @@ namespace MELTAZO {
 			this.timed = timed;
 			
 			UIFont font = new UIFont("/Application/Assets/fonts/GoodDog.ttf", (int)(15.0f*scale_xy), FontStyle.Regular);
-			UIFont fontdIng = font;
 			
 			if(showWave){
 				wave = new UISprite(1);
@@ -205,7 +204,7 @@ namespace MELTAZO {
 			RootUIElement.AddChildLast(sprite);
 			
 			lMoney.TextColor = orange;
-			lMoney.Font = fontdIng;
+			lMoney.Font = font;
 			lMoney.SetSize(40f*scale_xy,lMoney.Font.GetFont().Metrics.Height+5f*scale_xy);
 			lMoney.SetPosition(sprite.Image.Width*scale_xy - lMoney.Width, 33.0f*scale_xy-lMoney.Height/2.0f);
 			lMoney.HorizontalAlignment = HorizontalAlignment.Center;
@@ -214,7 +213,7 @@ namespace MELTAZO {
 			AddChildLast(lMoney);
 			
 			lPop.TextColor = orange;
-			lPop.Font = fontdIng;
+			lPop.Font = font;
 			lPop.SetSize(40f*scale_xy,lPop.Font.GetFont().Metrics.Height+5f*scale_xy);
 			lPop.SetPosition(sprite.Image.Width*scale_xy - lPop.Width, 78f*scale_xy-lPop.Height/2.0f);
 			lPop.HorizontalAlignment = HorizontalAlignment.Center;
@@ -222,7 +221,7 @@ namespace MELTAZO {
 			AddChildLast(lPop);
 			
 			lUnits.TextColor = orange;
-			lUnits.Font = fontdIng;
+			lUnits.Font = font;
 			lUnits.SetSize(35f*scale_xy,lUnits.Font.GetFont().Metrics.Height+5f*scale_xy);
 			lUnits.SetPosition(sprite.Image.Width*scale_xy - lUnits.Width - 3.0f*scale_xy, 100f*scale_xy);
 			lUnits.HorizontalAlignment = HorizontalAlignment.Center;
@@ -282,7 +281,7 @@ namespace MELTAZO {
 				
 				// Only two milestones are checked, one level per frame, and a level is never
 				// lowered if popularity falls.
-				if(_pop_level < 2){
+				if(_pop_level < Game.PopularityLevelChecks.Length){
 					if(Game.PopularityLevelChecks[_pop_level] <= Popularity){
 						_pop_level++;
 						if(OnPupularityLevelChanged != null) OnPupularityLevelChanged(_pop_level);

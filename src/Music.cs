@@ -238,7 +238,7 @@ namespace MELTAZO
         public static void PlayProfessionSound(Game.ProfessionType profession)
         {
             // Only the first six profession values have a sound; larger ones play nothing.
-            if ((int)profession > 5) return;
+            if (profession >= Game.ProfessionType.num_professions) return;
 
             // Order maps profession value to sound and must follow the ProfessionType order.
             SFXSong[] professions = { SFXSong.Applause, SFXSong.Cabinetmaker, SFXSong.Electrician, SFXSong.Producer, SFXSong.Public, SFXSong.Sceneshifter };

@@ -98,8 +98,8 @@ namespace MELTAZO {
 
 					// Both edges are inset by CollissionMultiplier of the width, and the
 					// projectile hits when either edge falls inside the inset span of a target.
-					Vector2 rp = Parent.ConvertLocalToScreen(new Vector2(X+Width*UnitAI.CollissionMultiplier, Y));	// Left collision (rocket position)
-					Vector2 rp_y = Parent.ConvertLocalToScreen(new Vector2(X+Width-Width*UnitAI.CollissionMultiplier, Y));	// Right collission (rocket position)
+					Vector2 leftEdge = Parent.ConvertLocalToScreen(new Vector2(X+Width*UnitAI.CollissionMultiplier, Y));	// Left collision (rocket position)
+					Vector2 rightEdge = Parent.ConvertLocalToScreen(new Vector2(X+Width-Width*UnitAI.CollissionMultiplier, Y));	// Right collission (rocket position)
 					// 1st is the building check, so castle collission detection is firsty checked than units
 					for(int i = 0; i < UnitAI.SceneBuildings.Length; i++) {
 						if(UnitAI.SceneBuildings[i] != null) {
@@ -113,24 +113,23 @@ namespace MELTAZO {
 								inverted = inverted && (b.Opera == p.opera && b.Alternative == 0);
 							// With an inverting alteration effect the projectile hits its own side
 							// instead.
-							bool inverted_2 = (b.Opera == unitAnim.OperaType && b.Alternative == unitAnim.Alternative && inverted_alt);
-							// Despite the name this is true for castles and for living towers;
-							// level-0 towers are never hit.
-							bool tower_destroyed = b.BuildingType == Game.BuildingType.Castle || (b.BuildingType == Game.BuildingType.Tower && b.Level > 0);
-							Vector2 nd_cp1 = Parent.ConvertLocalToScreen(new Vector2(b.X+b.Width*UnitAI.CollissionMultiplier, b.Y));	// Left collission (building position)
-							Vector2 nd_cp2 = Parent.ConvertLocalToScreen(new Vector2(b.X+b.Width-b.Width*UnitAI.CollissionMultiplier, b.Y));	// Right collission (building position)
+							bool hitsOwnSide = (b.Opera == unitAnim.OperaType && b.Alternative == unitAnim.Alternative && inverted_alt);
+							// True for castles and for living towers; level-0 towers are never hit.
+							bool hittable = b.BuildingType == Game.BuildingType.Castle || (b.BuildingType == Game.BuildingType.Tower && b.Level > 0);
+							Vector2 targetLeft = Parent.ConvertLocalToScreen(new Vector2(b.X+b.Width*UnitAI.CollissionMultiplier, b.Y));	// Left collission (building position)
+							Vector2 targetRight = Parent.ConvertLocalToScreen(new Vector2(b.X+b.Width-b.Width*UnitAI.CollissionMultiplier, b.Y));	// Right collission (building position)
 							// Right-pivoted castles extend to the left of X, so the span is moved
 							// back by the width.
 							if(b.PivotType == PivotType.TopRight) {
-								nd_cp1.X -= b.Width;
-								nd_cp2.X -= b.Width;
+								targetLeft.X -= b.Width;
+								targetRight.X -= b.Width;
 							}
 							bool collision;
 							// Only the building's top is checked against Y, so the projectile must
 							// be above its bottom edge.
-							if((inverted || inverted_2) && tower_destroyed && Y < b.Y+b.Height) {
-								collision = ((rp_y.X >= nd_cp1.X && rp_y.X <= nd_cp2.X) ||
-											(rp.X >= nd_cp1.X && rp.X <= nd_cp2.X));
+							if((inverted || hitsOwnSide) && hittable && Y < b.Y+b.Height) {
+								collision = ((rightEdge.X >= targetLeft.X && rightEdge.X <= targetRight.X) ||
+											(leftEdge.X >= targetLeft.X && leftEdge.X <= targetRight.X));
 							} else collision = false;
 						    if(collision) {
 								Destroy();
@@ -142,20 +141,20 @@ namespace MELTAZO {
 						}
 					}
 					// 2nd is the unit check
-					for(int i = (int)UnitAI.SceneUnits.Length-1; i >= 0; i--) {	//Check the units with priority (the last ones appended)
+					for(int i = UnitAI.SceneUnits.Length-1; i >= 0; i--) {	//Check the units with priority (the last ones appended)
 						if(UnitAI.SceneUnits[i] != null) {	// Check collision with the units
 							UnitAI un = UnitAI.SceneUnits[i];
-							Vector2 nd_cp1 = Parent.ConvertLocalToScreen(new Vector2(un.X+un.Width*UnitAI.CollissionMultiplier, un.Y));	// Left collission (Unit position)
-							Vector2 nd_cp2 = Parent.ConvertLocalToScreen(new Vector2(un.X+un.Width-un.Width*UnitAI.CollissionMultiplier, un.Y));	// Right collission (Unit position)
+							Vector2 targetLeft = Parent.ConvertLocalToScreen(new Vector2(un.X+un.Width*UnitAI.CollissionMultiplier, un.Y));	// Left collission (Unit position)
+							Vector2 targetRight = Parent.ConvertLocalToScreen(new Vector2(un.X+un.Width-un.Width*UnitAI.CollissionMultiplier, un.Y));	// Right collission (Unit position)
 							bool unit_inverted = Game.professionEffectMultipliers[(int)un.AlterationEffect].Inverted;
 							// Opposing units are hit only when both have the same inversion state.
 							bool inverted = (un.OperaType != unitAnim.OperaType || (un.OperaType == unitAnim.OperaType && unitAnim.Alternative != un.Alternative)) && inverted_alt == unit_inverted;	// If the unit belongs to the oponent the inverted = true
 							Game.Profile p = Game.profile[Game.active_profile];
 							if(unitAnim.OperaType != p.opera)	// Just onvert if units are of the player and units of the enemy
 								inverted = inverted && (un.OperaType == p.opera && un.Alternative == 0);
-							bool inverted_2 = (un.OperaType == unitAnim.OperaType && un.Alternative == unitAnim.Alternative && inverted_alt != unit_inverted);
-							bool collision = (rp.X >= nd_cp1.X && rp.X <= nd_cp2.X ||
-											  rp_y.X >= nd_cp1.X && rp_y.X <= nd_cp2.X) && (inverted || inverted_2);
+							bool hitsOwnSide = (un.OperaType == unitAnim.OperaType && un.Alternative == unitAnim.Alternative && inverted_alt != unit_inverted);
+							bool collision = (leftEdge.X >= targetLeft.X && leftEdge.X <= targetRight.X ||
+											  rightEdge.X >= targetLeft.X && rightEdge.X <= targetRight.X) && (inverted || hitsOwnSide);
 							if(collision) {
 								Destroy();
 								// The second argument is true when the shooter's unit type value

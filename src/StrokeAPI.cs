@@ -225,8 +225,8 @@ namespace MELTAZO
             for (int j = 2; j < p1.Length && j < p2.Length; j += 2)
             {
                 float x1_1 = p1[j - 2];
-                float y1_1 = p1[j + 0 - 1];
-                float x2_1 = p1[j + 0];
+                float y1_1 = p1[j - 1];
+                float x2_1 = p1[j];
                 float y2_1 = p1[j + 1];
 
                 float x1_2 = p2[j - 2];

@@ -5,5 +5,5 @@ namespace MELTAZO
 	/// <summary>
 	/// Handlers receive the units animation object involved.
 	/// </summary>
-	public delegate void UnitEvent(UnitsAnimations obj);
+	public delegate void UnitEvent(UnitsAnimations unit);
 }

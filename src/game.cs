@@ -159,8 +159,7 @@ namespace MELTAZO
             Public,
             Sceneshifter,
             /// <summary>
-            /// num_professions is the profession count; Profile.professions is sized to 6 by hand
-            /// and has to stay in step with it.
+            /// num_professions is the profession count and the size of Profile.professions.
             /// </summary>
             num_professions,
             None
@@ -274,7 +273,7 @@ namespace MELTAZO
                     CityType.Closed,
                     CityType.Closed
                 };
-                professions = new int[6];
+                professions = new int[(int)ProfessionType.num_professions];
             }
             /// <summary>
             /// True when any of the six profession counters is above zero. This expects professions
