@@ -410,10 +410,10 @@ namespace MELTAZO
             IndexInfoOpera index_info = new IndexInfoOpera(this, 3f * AppMain.SCALE_MULTIPLIER);
 
 
-            // The army stays locked only while entry 20 is not Won in any of profiles 0, 1 and 2.
-            opera_switcher.BlockedSalome = Game.profile[0].city_types[20] != Game.CityType.Won &&
-                Game.profile[1].city_types[20] != Game.CityType.Won &&
-                Game.profile[2].city_types[20] != Game.CityType.Won;
+            // The army stays locked only while New York is not Won in any of profiles 0, 1 and 2.
+            opera_switcher.BlockedSalome = Game.profile[0].city_types[(int)Game.CityName.newyork] != Game.CityType.Won &&
+                Game.profile[1].city_types[(int)Game.CityName.newyork] != Game.CityType.Won &&
+                Game.profile[2].city_types[(int)Game.CityName.newyork] != Game.CityType.Won;
 
             // Survival runs never lock it.
             if ( survival)  opera_switcher.BlockedSalome = false;

@@ -88,7 +88,7 @@ namespace MELTAZO {
 		private Label upgrade = new Label();
 		private UIColor orange = new UIColor(1.0f, 0.5f, 0.0f, 1.0f);
 		
-		private ChooseArmyUnitEvent gv;
+		private ChooseArmyUnitEvent onConstructPressed;
 		
 		private BuildingType type;
 		private OperaType opera;
@@ -105,15 +105,15 @@ namespace MELTAZO {
 		private MenuBase container;
 		
 		/// <summary>
-		/// Handlers are kept in gv and called when a button is released.
+		/// Handlers are kept in onConstructPressed and called when a button is released.
 		/// </summary>
 		public event ChooseArmyUnitEvent OnConstructPressed {
 			add {
-				gv = (ChooseArmyUnitEvent) Delegate.Combine(gv, value);
+				onConstructPressed = (ChooseArmyUnitEvent) Delegate.Combine(onConstructPressed, value);
 			}
 
 			remove {
-				gv = (ChooseArmyUnitEvent) Delegate.Remove(gv, value);
+				onConstructPressed = (ChooseArmyUnitEvent) Delegate.Remove(onConstructPressed, value);
 			}
 		}
 		
@@ -170,7 +170,7 @@ namespace MELTAZO {
 			
 			// Top-left of each slot in unscaled pixels. The castle uses pairs 0 to 4 and the tower
 			// starts at element 10, which is pairs 5 to 7.
-			float[] lalala = {
+			float[] slotPositions = {
 				94f, 8.5f,
 				57f, 60f,
 				130f, 60f,
@@ -195,7 +195,7 @@ namespace MELTAZO {
 				j = i * 2 + 10 * (int) type;
 				
 				unit.SetSize(width * scale_xy, height * scale_xy);
-				unit.SetPosition(lalala[j] * scale_xy, lalala[j+1] * scale_xy);
+				unit.SetPosition(slotPositions[j] * scale_xy, slotPositions[j+1] * scale_xy);
 			}
 			
 			// Must run after the units are sized, so each slot shows its cell instead of the whole
@@ -267,7 +267,7 @@ namespace MELTAZO {
 			_states[4] = state;
 			// Castle levels 0 and 1 give unit types 5 and 6, tower levels give 7 and 8. The label
 			// shows that type's cost for the current opera.
-			_army[4] = (OperaUnitType) (5 + level + (2 * (int) type)); // castle = 0, 1; tower = 2, 3
+			_army[4] = (OperaUnitType) ((int) OperaUnitType.UpgradeCastle1 + level + (2 * (int) type)); // castle = 0, 1; tower = 2, 3
 			
 			UnitStat stats = unitStats[(int) opera, (int) _army[4]];
 			
@@ -377,7 +377,7 @@ namespace MELTAZO {
 							_states[op] = OperaUnitButtonState.Up;
 							
 							if (helper.HitTest(touchv)) {
-								if(gv != null) gv(_army[op]);
+								if(onConstructPressed != null) onConstructPressed(_army[op]);
 							}
 						}
 					}

@@ -440,12 +440,12 @@ namespace MELTAZO
 				{
 					time += elapsedTime;
 					float section = 1.0f / 10.0f;
-					float realTime = (_totalTime / 10);
-					float realElapsed = _totalTime-time;
+					float partDuration = (_totalTime / 10);
+					float remainingTime = _totalTime-time;
 					// The frame index counts down with the remaining time. With _totalTime 20,
 					// each tenth is 2 s. At time 5, 15 s remain, so part 7 is shown, which is V
 					// from 0.7 to 0.8.
-					int actualPart = (int)FMath.Floor(realElapsed / realTime);
+					int actualPart = (int)FMath.Floor(remainingTime / partDuration);
 					unitT.U1 = 0;
 					unitT.V1 = section * actualPart;
 					unitT.U2 = 1;

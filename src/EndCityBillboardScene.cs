@@ -486,13 +486,13 @@ namespace MELTAZO
 				puppet.Image = container.LoadImage("/Application/Assets/images/menu/end_of_game/marionetista.png");
 				puppet.ShaderType = ShaderType.Texture;
 				
-				UISpriteUnit leg = puppet.GetUnit(0);
-				leg.U1 = 0.0f;
-				leg.V1 = 0.0f;
-				leg.U2 = 1.0f;
-				leg.V2 = 1.0f;
-				leg.SetSize(puppet.Image.Width * scale_xy,puppet.Image.Height * scale_xy);
-				leg.SetPosition(0,0);
+				UISpriteUnit puppetUnit = puppet.GetUnit(0);
+				puppetUnit.U1 = 0.0f;
+				puppetUnit.V1 = 0.0f;
+				puppetUnit.U2 = 1.0f;
+				puppetUnit.V2 = 1.0f;
+				puppetUnit.SetSize(puppet.Image.Width * scale_xy,puppet.Image.Height * scale_xy);
+				puppetUnit.SetPosition(0,0);
 				
 				RootUIElement.AddChildLast(puppet);
 				

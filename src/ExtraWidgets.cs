@@ -24,8 +24,8 @@ namespace MELTAZO {
 
         private ShaderProgram simple = new ShaderProgram("/Application/shaders/planeColor.cgx");
         private Vector4 line_color = new Vector4( 0, 1, 0, 1 );
-        private Vector2[] line = new Vector2[32];
-        private Vector4[] lineColor = new Vector4[32];
+        private Vector2[] line = new Vector2[NumVertex];
+        private Vector4[] lineColor = new Vector4[NumVertex];
         /// <summary>
         /// Each segment between two trail points emits 12 vertices, so 32 points give at most 31 *
         /// 12 = 372, within the 384 slots.
@@ -341,9 +341,9 @@ namespace MELTAZO {
                 strokedata[i] = linePoints[i];
             // ID -1 marks the user's stroke so it cannot be confused with a template index.
             Stroke st = new Stroke(-1, strokedata, 0, true);
-            // The stroke is resampled to 30 points, the same as GestureDetectors.NumSamples, so
+            // The stroke is resampled to GestureDetectors.NumSamples points, as the templates are, so
             // points can be compared one by one with the templates.
-            st.Resample(30);
+            st.Resample(GestureDetectors.NumSamples);
             st.Normalize();
             st.Translate(0, 0);
             st.Scale(1, 1);
@@ -456,12 +456,12 @@ namespace MELTAZO {
                     string[] subStr = tempStr[i + 1].Split(new char[] { ',' }, StringSplitOptions.None);
 
                     float[] data = new float[subStr.Length];
-                    float points = float.Parse(tempStr[i]);
+                    float handicap = float.Parse(tempStr[i]);
                     for (int ii = 0; ii < subStr.Length; ii++)
                         data[ii] = float.Parse(subStr[ii]);
                     // The entry's position i / 2 is both the template ID and the index into the
                     // profession table, so at most six templates can be read.
-                    Strokes[i / 2] = new Stroke(i/2, data, points, Game.profile[Game.active_profile].professions[(int)t[i/2]] == 1 ? true : enable_all);
+                    Strokes[i / 2] = new Stroke(i/2, data, handicap, Game.profile[Game.active_profile].professions[(int)t[i/2]] == 1 ? true : enable_all);
                     Strokes[i / 2].Resample(NumSamples);
                     Strokes[i / 2].Normalize();
                     Strokes[i / 2].Translate(0, 0);

@@ -276,11 +276,11 @@ namespace MELTAZO
 			}
 			
 			// Position is cleared while the rotation is set and then put back.
-			var ow = X; var oh = Y;
+			var oldX = X; var oldY = Y;
 			SetPosition(0.0f,0.0f);
 			if (!inverse) Transform3D = Matrix4.RotationZ(2 * FMath.PI / Timings.ROTATION_BALL_TIME * totalTime);
 			else Transform3D = Matrix4.RotationZ(-2 * FMath.PI / Timings.ROTATION_BALL_TIME * totalTime);
-			SetPosition(ow, oh);
+			SetPosition(oldX, oldY);
 		}
 	}
 	

@@ -157,7 +157,7 @@ namespace MELTAZO
 			// Reassigning Army while army 4 is shown refreshes the lock overlay at once; for any
 			// other army the new lock state is applied the next time army 4 is shown.
 			set {_blocked=value;
-				if (_shown_army == 4)
+				if (_shown_army == (int)Game.OperaType.Salome)
 					Army=_shown_army;
 				}
 		}
@@ -177,8 +177,8 @@ namespace MELTAZO
 				return;
 			}
 			_shown_army = value;
-			int width =  (int)infantry.Image.Width / 4;
-			int height = (int)infantry.Image.Height / 5;
+			int width =  infantry.Image.Width / 4;
+			int height = infantry.Image.Height / 5;
 			
 			// The unit sheet is a 4-column by 5-row grid: columns are infantry, archer, cavalry,
 			// siege, and rows are armies in sheet order, which differs from the menu order.
@@ -195,7 +195,7 @@ namespace MELTAZO
 			armieName.SetPosition(title.X + title.Width/2 - w/2f, title.Y);
 			
 			// Only army 4 can be locked.
-			if (value==4 && _blocked)
+			if (value==(int)Game.OperaType.Salome && _blocked)
 				blocked.Visible=true;
 			else
 				blocked.Visible=false;
@@ -207,7 +207,7 @@ namespace MELTAZO
 			
 			// profileList is static, so building a second billboard replaces the portraits used by
 			// every instance.
-			profile.Image=profileList[(int)value];
+			profile.Image=profileList[value];
 			infantry.CropArea = new ImageRect(0				,h,width,height);
 			archer.CropArea = new ImageRect(width		,h,width,height);
 			cavalry.CropArea = new ImageRect(width*2	,h,width,height);

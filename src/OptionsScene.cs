@@ -503,11 +503,11 @@ namespace MELTAZO
 				var def = Game.resource.font._19;
 				// The font size follows the asset scale, so text stays in proportion with the
 				// scaled images.
-				var purple = new UIFont("/Application/Assets/fonts/GoodDog.ttf",(int)((float)19*Game.resource.AssetScale), FontStyle.Regular);
+				var goodDogFont = new UIFont("/Application/Assets/fonts/GoodDog.ttf",(int)(19*Game.resource.AssetScale), FontStyle.Regular);
 				
 				backLabel.Font = def;
-				hintsLabel.Font = purple;
-				lifeLabel.Font = purple;
+				hintsLabel.Font = goodDogFont;
+				lifeLabel.Font = goodDogFont;
 				titleLabel.Font = def;
 				
 				titleLabel.TextColor = new UIColor(0.3f,0.8f,0.0f,1.0f);

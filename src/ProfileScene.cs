@@ -110,7 +110,7 @@ namespace MELTAZO
 				SetSize (Image.Width * scale_xy, Image.Height * scale_xy);
 			}
 		}
-		private class Billboard_02 : ProfileBillboard
+		private class StatisticsBillboard : ProfileBillboard
 		{
 			static string[] profiles = {
 				"/Application/Assets/images/menu/choose_armie/butterfly.png",
@@ -136,7 +136,7 @@ namespace MELTAZO
 			Label completed = new Label ();
 			Label profession = new Label ();
 			Label difficulty = new Label ();
-			public Billboard_02 (int profile, float scale_xy = 1.5f) : base (scale_xy)
+			public StatisticsBillboard (int profile, float scale_xy = 1.5f) : base (scale_xy)
 			{
 				// The opera value indexes the image list directly. Its last entry is the default
 				// "no_cartel" image.
@@ -178,11 +178,11 @@ namespace MELTAZO
 
 				// This maps profession index i to the sheet row and slot position j. For example,
 				// profession 1 draws row 4 at the fifth slot.
-				int[] or = {0, 4, 2, 1, 3, 5};
+				int[] slotOrder = {0, 4, 2, 1, 3, 5};
 
 				for (int i = 0; i < simbols.MaxUnitCount; i++) {
 					
-					int j = or [i];
+					int j = slotOrder [i];
 					// Each symbol is scaled by the profession value, so a value of 0 gives a
 					// zero-size symbol and 1 gives full size.
 					float scale_on_progress =  (float)Game.profile [profile].professions [i];
@@ -263,7 +263,7 @@ namespace MELTAZO
 				completedVal.SetPosition (completed.X + completed.Width + 5.0f*scale_xy, completed.Y);
 			}
 		}
-		private class Billboard_12 : ProfileBillboard
+		private class CityPointsBillboard1 : ProfileBillboard
 		{
 			static string[] cities = {
 				"ANCHORAGE:", "LOS ANGELES:",  "PHOENIX:",  "SEATTLE:",  "HOUSTON:",  "CHARLESTON:",
@@ -272,7 +272,7 @@ namespace MELTAZO
 				"DODGECITY:",  "NASHVILLE:",  "NEWYORK:",  "MIAMI:"
 			};
 
-			public Billboard_12 (int profile, float scale_xy = 1.5f) : base (scale_xy)
+			public CityPointsBillboard1 (int profile, float scale_xy = 1.5f) : base (scale_xy)
 			{
 				UIFont font = Game.resource.font._19;
 				UIFont normFont = Game.resource.font._13;
@@ -288,14 +288,14 @@ namespace MELTAZO
 				title.SetPosition (Width - title.Width - 15.0f * scale_xy, 35.0f * scale_xy);
 				AddChildLast (title);
 
-				int columnA = 6;
+				int rowsPerColumn = 6;
 
 				// The first page shows cities 0 to 11 in two columns of six. The index is i + 6j,
 				// so column 1 starts at entry 6.
 				for (int j = 0; j < 2; j++)
 					for (int i = 0; i < 6; i++) {
 						Label cityName = new Label ();
-						cityName.Text = cities [i + j * columnA];
+						cityName.Text = cities [i + j * rowsPerColumn];
 						cityName.SetSize (80.0f * scale_xy, cityName.TextHeight + 5.0f * scale_xy);
 						cityName.SetPosition (60.0f * scale_xy + 150.0f * scale_xy * j,
 							48.0f * scale_xy + (cityName.Height - 5.0f * scale_xy) * i);
@@ -303,7 +303,7 @@ namespace MELTAZO
 						cityName.HorizontalAlignment = HorizontalAlignment.Right;
 
 						Label cityPoints = new Label ();
-						cityPoints.Text = Game.profile [profile].city_points [i + j * columnA].ToString ();
+						cityPoints.Text = Game.profile [profile].city_points [i + j * rowsPerColumn].ToString ();
 						cityPoints.SetSize (70.0f * scale_xy, cityName.TextHeight + 5.0f * scale_xy);
 						cityPoints.SetPosition (cityName.X + cityName.Width + 10.0f * scale_xy, cityName.Y);
 						cityPoints.Font = normFont;
@@ -318,7 +318,7 @@ namespace MELTAZO
 					}
 			}
 		}
-		private class Billboard_22 : ProfileBillboard
+		private class CityPointsBillboard2 : ProfileBillboard
 		{
 			static string[] cities = {
 				"ANCHORAGE:", "LOS ANGELES:",  "PHOENIX:",  "SEATTLE:",  "HOUSTON:",  "CHARLESTON:",
@@ -327,7 +327,7 @@ namespace MELTAZO
 				"DODGECITY:",  "NASHVILLE:",  "NEWYORK:",  "MIAMI:"
 			};
 
-			public Billboard_22 (int profile, float scale_xy = 1.5f) : base (scale_xy)
+			public CityPointsBillboard2 (int profile, float scale_xy = 1.5f) : base (scale_xy)
 			{
 				UIFont font = Game.resource.font._19;
 				UIFont normFont = Game.resource.font._13;
@@ -345,12 +345,12 @@ namespace MELTAZO
 
 				// The second page starts at index 12 and shows two columns of five. For example, j
 				// = 1 and i = 4 gives index 21, the last city.
-				int columnA = 12, columnB = 5;
+				int firstCity = 12, rowsPerColumn = 5;
 
 				for (int j = 0; j < 2; j++)
 					for (int i = 0; i < 5; i++) {
 						Label cityName = new Label ();
-						cityName.Text = cities [i + columnA + j * columnB];
+						cityName.Text = cities [i + firstCity + j * rowsPerColumn];
 						cityName.SetSize (70.0f * scale_xy, cityName.TextHeight + 5.0f * scale_xy);
 						cityName.SetPosition (60.0f* scale_xy + 150.0f * scale_xy * j,
 							55.0f * scale_xy + (cityName.Height - 5.0f * scale_xy) * i);
@@ -358,7 +358,7 @@ namespace MELTAZO
 						cityName.HorizontalAlignment = HorizontalAlignment.Right;
 
 						Label cityPoints = new Label ();
-						cityPoints.Text = Game.profile [profile].city_points [i + columnA + j * columnB].ToString ();
+						cityPoints.Text = Game.profile [profile].city_points [i + firstCity + j * rowsPerColumn].ToString ();
 						cityPoints.SetSize (60.0f * scale_xy, cityName.TextHeight + 5.0f * scale_xy);
 						cityPoints.SetPosition (cityName.X + cityName.Width + 10.0f * scale_xy, cityName.Y);
 						cityPoints.Font = normFont;
@@ -394,9 +394,9 @@ namespace MELTAZO
 				// The cards use 1.5 times the slider scale, so their size is independent of the
 				// scale used for the slider's own offsets.
 				billboard = new ProfileBillboard[] {
-					new Billboard_02 (iProfile , 1.5f*scale_xy),
-					new Billboard_12 (iProfile, 1.5f*scale_xy),
-					new Billboard_22 (iProfile, 1.5f*scale_xy)
+					new StatisticsBillboard (iProfile , 1.5f*scale_xy),
+					new CityPointsBillboard1 (iProfile, 1.5f*scale_xy),
+					new CityPointsBillboard2 (iProfile, 1.5f*scale_xy)
 				};
 
 				SetPosition (0.0f, 80.0f * scale_xy);

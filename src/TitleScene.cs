@@ -80,23 +80,20 @@ namespace MELTAZO
 				if(Game.profile[Game.active_profile].started 
 				   && System.IO.File.Exists("/Documents/ng_profile"+Game.active_profile+".dat") 
 				   && Game.profile[Game.active_profile].last_played_city != Game.CityName.None) {
-					Game.OperaType opera = Game.profile[Game.active_profile].opera;
 					Game.CityName cityName = Game.profile[Game.active_profile].last_played_city;
 					Game.ProfessionType cityProfession = ChooseCityScene.GetCityProfession(cityName);
 					// cities_info stores five ints per city, indexed by the city enum value. For
 					// city 3 the entries are at 15 (resources), 16 (time limit), 17 (weather), 18
 					// (opera), 19 (game type).
-					int cityNameI = (int)cityName;
+					int cityIndex = (int)cityName;
 					
 					City city = new City(cityName, cityProfession, 1.5f * AppMain.SCALE_MULTIPLIER);
 					
-					city.Resources = Game.cities_info[cityNameI * 5];
-					city.TimeLimit = Game.cities_info[cityNameI * 5 + 1];
-					city.Weather = (Game.WeatherType)Game.cities_info[cityNameI * 5 + 2];
-					city.Opera = (Game.OperaType)Game.cities_info[cityNameI * 5 + 3];
-					city.GameType = (Game.GameType)Game.cities_info[cityNameI * 5 + 4];
-
-					Game.CityType cityType = Game.profile[Game.active_profile].city_types[cityNameI];
+					city.Resources = Game.cities_info[cityIndex * 5];
+					city.TimeLimit = Game.cities_info[cityIndex * 5 + 1];
+					city.Weather = (Game.WeatherType)Game.cities_info[cityIndex * 5 + 2];
+					city.Opera = (Game.OperaType)Game.cities_info[cityIndex * 5 + 3];
+					city.GameType = (Game.GameType)Game.cities_info[cityIndex * 5 + 4];
 
 					ChangeScene(() => new LoadingScene(city, false), true);
 				} else if(Game.profile[Game.active_profile].started) {

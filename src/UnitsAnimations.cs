@@ -15,23 +15,23 @@ namespace MELTAZO {
 		protected Music.SFXSong hitSound = Music.SFXSong.None;
 		private Sce.PlayStation.HighLevel.UI.UISprite sprite = new Sce.PlayStation.HighLevel.UI.UISprite (1);
 		
-		private float _curr_time = (float)(0f);
+		private float _curr_time = 0f;
 		
-		private float AnimationTime = (float)(500f);
+		private float AnimationTime = 500f;
 		
-		private int AnimationSteps = (int)(6);
+		private int AnimationSteps = 6;
 		
-		private int @alternative = (int)(0);
+		private int alternative = 0;
 		
-		private int EffectAnimSteps = (int)(4);
+		private int EffectAnimSteps = 4;
 		
-		private float EffectElapsedTime = (float)(0f);
+		private float EffectElapsedTime = 0f;
 		
-		private float TotalEffectElapsedTime = (float)(0f);
+		private float TotalEffectElapsedTime = 0f;
 		
-		private float EffectAnimationTime = (float)((float)(Timings.PROFESSION_EFFECT_ANIMATION_TIME));
+		private float EffectAnimationTime = Timings.PROFESSION_EFFECT_ANIMATION_TIME;
 		
-		private float TotalEffectAnimationTime = (float)((float)(Timings.PROFESSION_EFFECT_TOTAL_TIME));
+		private float TotalEffectAnimationTime = Timings.PROFESSION_EFFECT_TOTAL_TIME;
 		private Sce.PlayStation.HighLevel.UI.UISprite effect = new Sce.PlayStation.HighLevel.UI.UISprite (1);
 		
 		public Game.ProfessionType AlterationEffect = Game.ProfessionType.None;
@@ -129,8 +129,8 @@ namespace MELTAZO {
 		protected UnitsAnimations(MenuBase container, 
 			Game.OperaType opera,
 			Game.OperaUnitType unit,
-			int alternative_unit = (int)(0),
-			float scale_xy = (float)(1.5f)) {
+			int alternative_unit = 0,
+			float scale_xy = 1.5f) {
 			this.Reload(container, opera, unit, alternative_unit, scale_xy);
 		}
 		
@@ -145,22 +145,22 @@ namespace MELTAZO {
 		protected virtual void Reload(MenuBase container, 
 			Game.OperaType opera,
 			Game.OperaUnitType unit,
-			int alternative_unit = (int)(0),
-			float scale_xy = (float)(1.5f)) {
+			int alternative_unit = 0,
+			float scale_xy = 1.5f) {
 			// _state is preset to Walk before SetState so the Die guard there cannot block a unit
 			// being reloaded.
 			this._state = Game.OperaUnitAnimationType.Walk;
 			this.SetState(Game.OperaUnitAnimationType.Walk);
 			System.Random rnd = new System.Random();
-			// Picks one of the 8 consecutive SFXSong values starting at 36. The upper bound of
+			// Picks one of the 8 consecutive SFXSong values starting at Shout1. The upper bound of
 			// Random.Next is exclusive.
-			this.dieSound = (Music.SFXSong)rnd.Next(0, 8) + 36;
+			this.dieSound = (Music.SFXSong)rnd.Next(0, 8) + (int)Music.SFXSong.Shout1;
 			// Index 4 * opera + unit assumes four unit types per opera. Opera 2 with unit 3 reads
 			// entry 11. The table has 22 entries, so opera must stay below 5 and the result below
 			// 22.
 			this.attackSound = songs[4 * (int)opera + (int)unit];
-			// Picks one of the 9 consecutive SFXSong values starting at 22.
-			this.hitSound = (Music.SFXSong)rnd.Next(0, 9) + 22;
+			// Picks one of the 9 consecutive SFXSong values starting at Hit1.
+			this.hitSound = (Music.SFXSong)rnd.Next(0, 9) + (int)Music.SFXSong.Hit1;
 			this.opera = opera;
 			this.unit = unit;
 
@@ -178,12 +178,12 @@ namespace MELTAZO {
             int image_height = sprite.Image.Height / 4;
             Sce.PlayStation.HighLevel.UI.UISpriteUnit sprite0 = this.sprite.GetUnit(0);
             sprite0.SetPosition(0f, 0f);
-            sprite0.SetSize((float)(image_width * scale_xy), (float)(image_height * scale_xy));
+            sprite0.SetSize(image_width * scale_xy, image_height * scale_xy);
             sprite0.U1 = 0f;
             sprite0.V1 = 0f;
             sprite0.U2 = (1f / 6f);
             sprite0.V2 = (1f / 4f);
-            this.SetSize((float)(image_width * scale_xy), (float)(image_height * scale_xy));
+            this.SetSize(image_width * scale_xy, image_height * scale_xy);
             // Starts centred in the viewport. Callers reposition it afterwards.
             this.SetPosition(AppMain.viewport.Width / 2f - this.Width / 2f, AppMain.viewport.Height / 2f - this.Height / 2f);
             RootUIElement.AddChildLast(sprite);
@@ -192,23 +192,23 @@ namespace MELTAZO {
             // The effect strip holds EffectAnimSteps frames side by side, so one frame is the
             // image width / 4. The size comes from effects[0], so all effect images should share
             // its frame size.
-            effect0.SetSize((float)(effects[0].Width * scale_xy / EffectAnimSteps), (float)(effects[0].Height * scale_xy));
+            effect0.SetSize(effects[0].Width * scale_xy / EffectAnimSteps, effects[0].Height * scale_xy);
             effect.SetPosition(this.Width / 2f - effect0.Width / 2f, -effect0.Height / 2f);
             effect.Visible = false;
             this.RootUIElement.AddChildLast(this.effect);
             Game.UnitStat stat = Game.unitStats[(int)opera, (int)unit];
             this.life = stat.Life;
-            Sce.PlayStation.HighLevel.UI.UISpriteUnit u0_ratio = lifeHint.GetUnit(0);
-            Sce.PlayStation.HighLevel.UI.UISpriteUnit u1_ratio = lifeHint.GetUnit(1);
-            u0_ratio.SetSize(this.Width, 4f * scale_xy);
-            u0_ratio.SetPosition(0f, 0f);
-            u0_ratio.Color = (Sce.PlayStation.HighLevel.UI.UIColor)new Sce.PlayStation.HighLevel.UI.UIColor(0f, 0f, 0f, 1f);
-            u1_ratio.Color = (Sce.PlayStation.HighLevel.UI.UIColor)green_life;
-            u1_ratio.SetSize(this.Width, 2f * scale_xy);
-            u1_ratio.SetPosition(0f, 1f * scale_xy);
+            Sce.PlayStation.HighLevel.UI.UISpriteUnit lifeBarBack = lifeHint.GetUnit(0);
+            Sce.PlayStation.HighLevel.UI.UISpriteUnit lifeBarFill = lifeHint.GetUnit(1);
+            lifeBarBack.SetSize(this.Width, 4f * scale_xy);
+            lifeBarBack.SetPosition(0f, 0f);
+            lifeBarBack.Color = new Sce.PlayStation.HighLevel.UI.UIColor(0f, 0f, 0f, 1f);
+            lifeBarFill.Color = green_life;
+            lifeBarFill.SetSize(this.Width, 2f * scale_xy);
+            lifeBarFill.SetPosition(0f, 1f * scale_xy);
             // The life bar sits right above the effect sprite, which itself is half raised above
             // the unit.
-            this.lifeHint.SetPosition(0f, this.effect.Y - u0_ratio.Height);
+            this.lifeHint.SetPosition(0f, this.effect.Y - lifeBarBack.Height);
             // The life bar is kept in sync with the option every update as well.
             this.lifeHint.Visible = Game.options.GameLife;
             this.RootUIElement.AddChildLast(this.lifeHint);
@@ -232,8 +232,7 @@ namespace MELTAZO {
 				Music.PlaySound(this.dieSound);
 				// OnDead fires after the nominal AnimationTime in milliseconds, independently of
 				// how fast the death frames actually advance.
-				float animation_time = this.AnimationTime;
-				Sce.PlayStation.HighLevel.UI.DelayedExecutor.CreateAndStart(animation_time, () => { this.RaiseOnDead(); });
+				Sce.PlayStation.HighLevel.UI.DelayedExecutor.CreateAndStart(this.AnimationTime, () => { this.RaiseOnDead(); });
 				break;
 			case Game.OperaUnitAnimationType.Attack:
 				Music.PlaySound(this.attackSound);
@@ -277,9 +276,9 @@ namespace MELTAZO {
 			// the odd column damage taken. Weather 2 uses columns 4 and 5.
 			float weather_multiplier = Game.operaWeatherMultiplier[(int)OperaType,((int)weather << 1) + 0];
 			
-			// Every 22 won cities moves to the next pair of difficulty entries. 30 won cities with
+			// Every num_cities (22) won cities moves to the next pair of difficulty entries. 30 won cities with
 			// difficulty 1 gives index 2 + 1 = 3. This pairing assumes difficulty is 0 or 1.
-			int weigth = (int)(Game.profile[Game.active_profile].WonCities / 22) << 1;
+			int weigth = (Game.profile[Game.active_profile].WonCities / (int)Game.CityName.num_cities) << 1;
 			float d_multi = Game.DifficultyLevelMultiplier[weigth + (int)Game.profile[Game.active_profile].difficulty];
 			
 			// The product is truncated toward zero. A roll of 7 with multipliers 1.2, 0.9 and 1.0
@@ -299,7 +298,7 @@ namespace MELTAZO {
 			
 			Game.EffectMultiplier m = Game.professionEffectMultipliers[(int)AlterationEffect];
 		
-			int weigth = (int)(Game.profile[Game.active_profile].WonCities / 22) << 1;
+			int weigth = (Game.profile[Game.active_profile].WonCities / (int)Game.CityName.num_cities) << 1;
 			float d_multi = Game.DifficultyLevelMultiplier[weigth + (int)Game.profile[Game.active_profile].difficulty];
 			
 			damage = (int)(damage * m.Damage * d_multi);
@@ -309,9 +308,9 @@ namespace MELTAZO {
 		
 		protected void RestoreLife() {
 			this.life = Game.unitStats[(int)OperaType, (int)UnitType].Life;
-			Sce.PlayStation.HighLevel.UI.UISpriteUnit u1_ratio = lifeHint.GetUnit(1);
-			u1_ratio.SetSize(Width, u1_ratio.Height);
-			u1_ratio.Color = (Sce.PlayStation.HighLevel.UI.UIColor)green_life;
+			Sce.PlayStation.HighLevel.UI.UISpriteUnit lifeBarFill = lifeHint.GetUnit(1);
+			lifeBarFill.SetSize(Width, lifeBarFill.Height);
+			lifeBarFill.Color = green_life;
 		}
 		
 		protected void TakeDamage(int damage, bool paralize) {
@@ -339,20 +338,20 @@ namespace MELTAZO {
 			// in that case.
 			float ratio = (float)this.life / stat.Life;
 			
-			Sce.PlayStation.HighLevel.UI.UISpriteUnit u1_ratio = lifeHint.GetUnit(1);
-			u1_ratio.SetSize(Width * ratio, u1_ratio.Height);
+			Sce.PlayStation.HighLevel.UI.UISpriteUnit lifeBarFill = lifeHint.GetUnit(1);
+			lifeBarFill.SetSize(Width * ratio, lifeBarFill.Height);
 			
 			// Above 70 % the bar is green, above 30 % yellow, otherwise red.
 			if (ratio > 0.7f)
-				u1_ratio.Color = green_life;
+				lifeBarFill.Color = green_life;
 			else if (ratio > 0.3f)
-				u1_ratio.Color = yellow_life;
+				lifeBarFill.Color = yellow_life;
 			else
-				u1_ratio.Color = red_life;
+				lifeBarFill.Color = red_life;
 			
 			if (this.life <= 0) {
 				this.SetState(Game.OperaUnitAnimationType.Die);
-				u1_ratio.SetSize(0f, this.Height);
+				lifeBarFill.SetSize(0f, this.Height);
 			} else if (paralize) {
 				this._state = Game.OperaUnitAnimationType.Stay;
 				this._curr_time = 0f;
@@ -410,11 +409,11 @@ namespace MELTAZO {
 				this.EffectElapsedTime = 0f;
 			float scale = 1f / EffectAnimSteps;
 			float step = Sce.PlayStation.Core.FMath.Floor(EffectElapsedTime / (EffectAnimationTime / EffectAnimSteps));
-			Sce.PlayStation.HighLevel.UI.UISpriteUnit sprite1 = this.effect.GetUnit(0);
-			sprite1.U1 = scale * (step);
-			sprite1.V1 = 0f;
-			sprite1.U2 = scale * (step + 1);
-			sprite1.V2 = 1f;
+			Sce.PlayStation.HighLevel.UI.UISpriteUnit effect0 = this.effect.GetUnit(0);
+			effect0.U1 = scale * (step);
+			effect0.V1 = 0f;
+			effect0.U2 = scale * (step + 1);
+			effect0.V2 = 1f;
 			// The effect switches off once its total time passes. ApplyEffect resets only this
 			// total, not the loop phase.
 			if (this.TotalEffectElapsedTime> this.TotalEffectAnimationTime)

@@ -330,9 +330,9 @@ namespace MELTAZO
                     int res = 0;
                     for (int i = 0; i < city_types.Length; ++i)
                         res += (city_types[i] == CityType.Won) ? 1 : 0;
-                    // Percentage of cities won, using a fixed 22 and truncating. For example, 7
+                    // Percentage of cities won out of num_cities, truncated. For example, 7
                     // wins gives 7 / 22 * 100 = 31.8, stored as 31.
-                    return (int)((float)res / 22.0f * 100f);
+                    return (int)((float)res / (int)CityName.num_cities * 100f);
                 }
 
             }
@@ -420,7 +420,7 @@ namespace MELTAZO
             {
                 string keyToSearch = "\"" + key + "\"";
                 int i = 0;
-                int commentPos = -1;
+                int semicolonPos = -1;
                 int equalPos = -1;
                 int jumpKey = keyToSearch.Length;
                 do
@@ -430,10 +430,10 @@ namespace MELTAZO
                     i = text.IndexOf(keyToSearch, i + 1);
                     if (i != -1)
                     {
-                        commentPos = text.IndexOf(";", i);
+                        semicolonPos = text.IndexOf(";", i);
                         equalPos = text.IndexOf("=", i);
                     }
-                } while (i != -1 && commentPos < equalPos);
+                } while (i != -1 && semicolonPos < equalPos);
 
                 if (i != -1)
                 {
