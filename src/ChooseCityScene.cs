@@ -134,10 +134,10 @@ namespace MELTAZO
                 }
                 set
                 {
-                    // Only indices below 22 (the number of entries in cities) are accepted; any
+                    // Only indices below num_cities (the number of entries in cities) are accepted; any
                     // other value, including a None entry, leaves the selection and scroll
                     // position unchanged.
-                    if ((int)value >= 22)
+                    if (value >= Game.CityName.num_cities)
                         return;
 
                     _selected = value;
@@ -298,7 +298,7 @@ namespace MELTAZO
 
                 // This must run after the positions are loaded, because it sets SelectedCity,
                 // which scrolls the map using the city coordinates. It must also run before the
-                // loop below, because line 303 reads the selection it makes.
+                // loop below, because the Closed check after it reads the selection it makes.
                 SetupOperaSpecific();
                 // Roads are added before the cities so the city icons are drawn over the road
                 // images.

@@ -649,7 +649,7 @@ namespace MELTAZO
 			
 			Game.Profile p = Game.profile[Game.active_profile];
 			
-			for(int i = 0; i < 18; i++) {
+			for(int i = 0; i < UnitAI.SceneUnits.Length; i++) {
 				UnitAI ua = UnitAI.SceneUnits[i];
 				if(ua != null)
 				{
@@ -1018,7 +1018,7 @@ namespace MELTAZO
 						{
 							// Relies on UpgradeCastle2 directly following UpgradeCastle1 in the
 							// enum. For example, level 1 selects UpgradeCastle2.
-							Game.OperaUnitType unit = (Game.OperaUnitType)(Game.OperaUnitType.UpgradeCastle1 + building.Level);
+							Game.OperaUnitType unit = Game.OperaUnitType.UpgradeCastle1 + building.Level;
 							constru_buts_castle.SetUpgrade(building.Level, CheckUnblocked(unit, building) && !castle_queue.Contains(unit) ? Game.OperaUnitButtonState.Up : Game.OperaUnitButtonState.Disabled);
 						}
 					}
@@ -1051,8 +1051,8 @@ namespace MELTAZO
 						else
 						{
 							// Same enum adjacency for UpgradeTower1 and UpgradeTower2.
-							Game.OperaUnitType unit = (Game.OperaUnitType)(Game.OperaUnitType.UpgradeTower1 + building.Level);
-							constru_buts_tower.SetUpgrade(building.Level, CheckUnblocked((Game.OperaUnitType)(Game.OperaUnitType.UpgradeTower1 + building.Level), building) && !tower_queues[building.index].Contains(unit) ? Game.OperaUnitButtonState.Up : Game.OperaUnitButtonState.Disabled);
+							Game.OperaUnitType unit = Game.OperaUnitType.UpgradeTower1 + building.Level;
+							constru_buts_tower.SetUpgrade(building.Level, CheckUnblocked(unit, building) && !tower_queues[building.index].Contains(unit) ? Game.OperaUnitButtonState.Up : Game.OperaUnitButtonState.Disabled);
 						}
 					}
 					
@@ -1080,14 +1080,14 @@ namespace MELTAZO
 				RaiseHint("sCastleUpgrade1");
 			}
 
-			bool ca = CheckUnblocked(Game.OperaUnitType.Cavalry, castle);
-			bool ca2 = CheckUnblocked(Game.OperaUnitType.Siege, castle);
+			bool cavalry_unblocked = CheckUnblocked(Game.OperaUnitType.Cavalry, castle);
+			bool siege_unblocked = CheckUnblocked(Game.OperaUnitType.Siege, castle);
 			
-			Game.OperaUnitButtonState s1 = ca ? Game.OperaUnitButtonState.Up : Game.OperaUnitButtonState.Disabled;
-			Game.OperaUnitButtonState s2 = ca2 ? Game.OperaUnitButtonState.Up : Game.OperaUnitButtonState.Disabled;
+			Game.OperaUnitButtonState cavalry_state = cavalry_unblocked ? Game.OperaUnitButtonState.Up : Game.OperaUnitButtonState.Disabled;
+			Game.OperaUnitButtonState siege_state = siege_unblocked ? Game.OperaUnitButtonState.Up : Game.OperaUnitButtonState.Disabled;
 			
-			constru_buts_castle.SetCavalry(s1);
-			constru_buts_castle.SetSiege(s2);
+			constru_buts_castle.SetCavalry(cavalry_state);
+			constru_buts_castle.SetSiege(siege_state);
 			
 			if(active_building == null || active_menu == null || active_building.Level >= 2)
 				return;
@@ -1097,7 +1097,7 @@ namespace MELTAZO
 			
 			// Assumes upgrade enums are laid out so that UpgradeCastle1 + 2*BuildingType + Level
 			// reaches the right upgrade for castles and towers.
-			s = CheckUnblocked((Game.OperaUnitType)(Game.OperaUnitType.UpgradeCastle1 + 2 * (int)active_building.BuildingType + active_building.Level), active_building) ? Game.OperaUnitButtonState.Up : Game.OperaUnitButtonState.Disabled;
+			s = CheckUnblocked(Game.OperaUnitType.UpgradeCastle1 + 2 * (int)active_building.BuildingType + active_building.Level, active_building) ? Game.OperaUnitButtonState.Up : Game.OperaUnitButtonState.Disabled;
 			// Damaged buildings keep the repair button, so the upgrade is not shown.
 			if(!(active_building.Life < active_building.BuildingLife))
 			if(active_menu != null) active_menu.SetUpgrade(active_building.Level, s);
@@ -1130,12 +1130,12 @@ namespace MELTAZO
 			if(belongs_to_enemy)
 			{
 				enemyMoneyTime.Units -= 1;
-				moneyTime.Money += (int)(0.10f * (float)Game.unitStats[(int)unit.OperaType, (int)unit.UnitType].Cost);
-				moneyTime.Points += (int)(0.50f * (float)Game.unitStats[(int)unit.OperaType, (int)unit.UnitType].Cost);
+				moneyTime.Money += (int)(0.10f * Game.unitStats[(int)unit.OperaType, (int)unit.UnitType].Cost);
+				moneyTime.Points += (int)(0.50f * Game.unitStats[(int)unit.OperaType, (int)unit.UnitType].Cost);
 			}
 			else
 			{
-				enemyMoneyTime.Money += (int)(0.50f * (float)Game.unitStats[(int)unit.OperaType, (int)unit.UnitType].Cost);
+				enemyMoneyTime.Money += (int)(0.50f * Game.unitStats[(int)unit.OperaType, (int)unit.UnitType].Cost);
 				moneyTime.Units -= 1;
 			}
 		}
@@ -1185,8 +1185,6 @@ namespace MELTAZO
 		
 		void ActivateProfession(object sender, EventArgs e)
 		{
-			Game.Profile p = Game.profile[Game.active_profile];
-
 			// Double tap arms a profession only when its timer has charged.
 			if(profTimer.ActivePower == true)
 			{
@@ -1228,7 +1226,7 @@ namespace MELTAZO
 				
 				Game.Profile p = Game.profile[Game.active_profile];
 				// Passa por todas as unidades na tela
-				for(int i = 0; i < 18; i++)
+				for(int i = 0; i < UnitAI.SceneUnits.Length; i++)
 				{
 					UnitAI unit = UnitAI.SceneUnits[i];
 					if(unit != null && unit.Parent != null) // Checa se a unidade existe E se está visível
@@ -1363,8 +1361,8 @@ namespace MELTAZO
 		public void OnEndReached(UnitsAnimations unit)
 		{
 			(unit as UnitAI).Recover();
-			Game.UnitStat p = Game.unitStats[(int)unit.OperaType, (int)unit.UnitType];
-			moneyTime.Money += p.Cost;
+			Game.UnitStat stat = Game.unitStats[(int)unit.OperaType, (int)unit.UnitType];
+			moneyTime.Money += stat.Cost;
 			moneyTime.Units -= 1;
 			unit.Visible = false;
 		}

@@ -21,8 +21,8 @@ namespace MELTAZO
         public ActionEvent waveChanged;
         public UnitEvent unitCreated;
 
-        Ground g;
-        Building b;
+        Ground ground;
+        Building castle;
 
         GameBaseScene scene;
 
@@ -43,13 +43,13 @@ namespace MELTAZO
         int CAVALRY_WAVE = 4;
         int SIEGE_WAVE = 7;
 
-        System.Random r = new Random();
+        System.Random random = new Random();
 
         public SurvivalFactoryAI(MenuBase container,Building castle)
         {
-            scene = ((GameBaseScene)container);
-            this.b = castle;
-            g = this.b.Parent as Ground;
+            scene = (GameBaseScene)container;
+            this.castle = castle;
+            ground = this.castle.Parent as Ground;
 
 
             GenRemainUnits();
@@ -71,10 +71,10 @@ namespace MELTAZO
 
             new_unit.OnDead += OnUnitDestroyed;
             
-            g.ResetPosition(new_unit);
-            new_unit.X = b.X;
+            ground.ResetPosition(new_unit);
+            new_unit.X = castle.X;
 
-            g.AddGameWidget(new_unit, true);
+            ground.AddGameWidget(new_unit, true);
 
             if (unitCreated != null) unitCreated.Invoke(new_unit);
 
@@ -93,8 +93,8 @@ namespace MELTAZO
             {
                 for (int i = 0; i < unit_wave_remain; i++)
                 {
-                    int opera = r.Next(0, 4);
-                    int unit = r.Next(0, 3);
+                    int opera = random.Next(0, 4);
+                    int unit = random.Next(0, 3);
 
                     UnitWave uw = new UnitWave();
                     uw.unit = (Game.OperaUnitType)unit;

@@ -18,7 +18,7 @@ namespace MELTAZO {
 		public float COLOR_TIME_ANIM = 1000.0f;		//ms
 		
 		//rotation
-		private float rot = -3.75f;
+		private float rot = StartRot;
 		/// <summary>
 		/// Rotation in radians; the dial turns by StartRot - MaxRot = 1.95 over ROTATION_TIME_ANIM
 		/// ms of unpaused time.

@@ -91,14 +91,14 @@ namespace MELTAZO
 		/// cleared so that a reused unit does not fire the callbacks of its previous life.
 		/// </summary>
 		public static UnitAI Create(MenuBase container,Game.OperaType opera,Game.OperaUnitType unit,int alternative_unit = 0,float scale_xy = 1.5f) {
-			UnitAI obj = units.Count > 0 ? units.Dequeue () : new UnitAI(container,opera,unit,alternative_unit,scale_xy);
-			obj.Reload(container,opera,unit,alternative_unit,scale_xy);
-			obj.Visible = true;
-			obj.ClearOnDead();
-			obj.ClearOnEndOfOpera();
-			obj.ClearOnSelected();
+			UnitAI created = units.Count > 0 ? units.Dequeue () : new UnitAI(container,opera,unit,alternative_unit,scale_xy);
+			created.Reload(container,opera,unit,alternative_unit,scale_xy);
+			created.Visible = true;
+			created.ClearOnDead();
+			created.ClearOnEndOfOpera();
+			created.ClearOnSelected();
 			
-			return obj;
+			return created;
 		}
 		
 
@@ -185,7 +185,7 @@ namespace MELTAZO
 			index = _Index;
 			
 			// A unit past the 18 slots is never registered in SceneUnits and is hidden.
-			if(index < 18) {
+			if(index < SceneUnits.Length) {
 				SceneUnits[_Index] = this;
 				_Index++;
 			} else {
@@ -454,8 +454,8 @@ namespace MELTAZO
 			
 			if(profession == Game.ProfessionType.Sceneshifter) {
 				// Sceneshifter removes 20% of base life, rounded down: a base life of 47 loses 9.
-				int percent = (int)FMath.Floor (Game.unitStats[(int)OperaType,(int)UnitType].Life * 0.2f);
-				TakeDamage (percent, false);
+				int damage = (int)FMath.Floor (Game.unitStats[(int)OperaType,(int)UnitType].Life * 0.2f);
+				TakeDamage (damage, false);
 			}
 			
 			// Direction flips only when the new effect inverts and the old one did not, or the other

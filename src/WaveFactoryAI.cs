@@ -19,7 +19,7 @@ namespace MELTAZO
         private Building[] buildings = null;
 
 
-        private static Random next;
+        private static Random random;
 
         private int PopularityLevel = 0;
 
@@ -102,10 +102,10 @@ namespace MELTAZO
                     Game.OperaUnitType type = Game.OperaUnitType.None;
 
                     //    Seleccion del edificio
-                    int selectBuilding = next.Next(buildings.Length);
+                    int selectBuilding = random.Next(buildings.Length);
                     // The roll picks an index from 0 to IA_RANDOMIZE_LIMIT - 1, so each levels row
                     // needs at least that many entries (40 here).
-                    int rselection = next.Next(IA_RANDOMIZE_LIMIT);
+                    int rselection = random.Next(IA_RANDOMIZE_LIMIT);
 
                     Building node = buildings[selectBuilding];
                     ConstructionQueue queue = queues[selectBuilding];
@@ -149,7 +149,7 @@ namespace MELTAZO
                         case Game.OperaUnitType.Siege:
                             // Units also count against MaxUnits and reset the idle timer; upgrades
                             // and other types below do neither.
-                            if (this.CheckUnblocked(type, node) && (moneyTime.Units < moneyTime.MaxUnits) && queue.Construct((type)))
+                            if (this.CheckUnblocked(type, node) && (moneyTime.Units < moneyTime.MaxUnits) && queue.Construct(type))
                             {
                                 moneyTime.Money -= stat.Cost;
                                 moneyTime.Units++;
@@ -187,12 +187,12 @@ namespace MELTAZO
             // blocked it never ends.
             while (last_unit_time >= MAX_TIME_WITHOUT)
             {
-                int selectBuilding = next.Next(buildings.Length);
+                int selectBuilding = random.Next(buildings.Length);
                 Building node = buildings[selectBuilding];
                 ConstructionQueue queue = queues[selectBuilding];
                 // The type is drawn from the first four enum values, taken to be the four unit
                 // kinds handled in Update.
-                Game.OperaUnitType type = (Game.OperaUnitType)next.Next(4);
+                Game.OperaUnitType type = (Game.OperaUnitType)random.Next(4);
 
                 Game.Profile active_player = Game.profile[Game.active_profile];
 
@@ -207,10 +207,10 @@ namespace MELTAZO
                 }
                 else if (CheckUnblocked(type, node) && moneyTime.Units < moneyTime.MaxUnits)
                 {
-                    bool unq = queue.Construct((type));
+                    bool queued = queue.Construct(type);
                     // A refused Construct ends the attempt, leaving the idle timer high so the
                     // next Update forces again.
-                    if (!unq)
+                    if (!queued)
                         return;
 
                     Game.UnitStat stat = Game.unitStats[(int)node.Opera, (int)type];
@@ -344,8 +344,8 @@ namespace MELTAZO
 
         static WaveFactoryAI()
         {
-            // One row per difficulty level, each indexed by the random roll in Update; None and
-            // default entries yield no action.
+            // One row per difficulty level, each indexed by the random roll in Update; None
+            // entries yield no action.
             levels = new Game.OperaUnitType[][]
             {
                 new Game.OperaUnitType[] 
@@ -356,7 +356,7 @@ namespace MELTAZO
                     Game.OperaUnitType.None, Game.OperaUnitType.None, Game.OperaUnitType.None, Game.OperaUnitType.None, Game.OperaUnitType.None,
                     Game.OperaUnitType.None, Game.OperaUnitType.Archer, Game.OperaUnitType.None, Game.OperaUnitType.UpgradeCastle1, Game.OperaUnitType.None,
 
-                    Game.OperaUnitType.None, default(Game.OperaUnitType), default(Game.OperaUnitType), default(Game.OperaUnitType), default(Game.OperaUnitType),
+                    Game.OperaUnitType.None, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry,
                     Game.OperaUnitType.None, Game.OperaUnitType.None, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.None, Game.OperaUnitType.UpgradeTower1,
 
                     Game.OperaUnitType.None, Game.OperaUnitType.Cavalry, Game.OperaUnitType.None, Game.OperaUnitType.Cavalry, Game.OperaUnitType.None,
@@ -370,7 +370,7 @@ namespace MELTAZO
                     Game.OperaUnitType.UpgradeCastle1, Game.OperaUnitType.None, Game.OperaUnitType.None, Game.OperaUnitType.None, Game.OperaUnitType.None,
                     Game.OperaUnitType.None, Game.OperaUnitType.Archer, Game.OperaUnitType.None, Game.OperaUnitType.UpgradeCastle1, Game.OperaUnitType.None,
 
-                    Game.OperaUnitType.None, default(Game.OperaUnitType), default(Game.OperaUnitType), default(Game.OperaUnitType), default(Game.OperaUnitType),
+                    Game.OperaUnitType.None, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry,
                     Game.OperaUnitType.None, Game.OperaUnitType.None, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.None, Game.OperaUnitType.UpgradeTower1,
 
                     Game.OperaUnitType.None, Game.OperaUnitType.Cavalry, Game.OperaUnitType.None, Game.OperaUnitType.Cavalry, Game.OperaUnitType.None,
@@ -384,7 +384,7 @@ namespace MELTAZO
                     Game.OperaUnitType.UpgradeCastle2, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, 
                     Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.Archer, Game.OperaUnitType.None, Game.OperaUnitType.UpgradeCastle1, Game.OperaUnitType.None,
 
-                    Game.OperaUnitType.None, default(Game.OperaUnitType), default(Game.OperaUnitType), default(Game.OperaUnitType), default(Game.OperaUnitType),
+                    Game.OperaUnitType.None, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry,
                     Game.OperaUnitType.None, Game.OperaUnitType.None, Game.OperaUnitType.UpgradeTower2, Game.OperaUnitType.None, Game.OperaUnitType.UpgradeTower2,
 
                     Game.OperaUnitType.None, Game.OperaUnitType.Cavalry, Game.OperaUnitType.None, Game.OperaUnitType.Cavalry, Game.OperaUnitType.None,
@@ -398,7 +398,7 @@ namespace MELTAZO
                     Game.OperaUnitType.UpgradeCastle2, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower2, 
                     Game.OperaUnitType.UpgradeTower2, Game.OperaUnitType.Archer, Game.OperaUnitType.None, Game.OperaUnitType.UpgradeCastle1, Game.OperaUnitType.None,
 
-                    Game.OperaUnitType.None, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, default(Game.OperaUnitType), default(Game.OperaUnitType),
+                    Game.OperaUnitType.None, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry,
                     Game.OperaUnitType.None, Game.OperaUnitType.None, Game.OperaUnitType.UpgradeTower2, Game.OperaUnitType.None, Game.OperaUnitType.UpgradeTower2,
 
                     Game.OperaUnitType.None, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Siege,
@@ -412,7 +412,7 @@ namespace MELTAZO
                     Game.OperaUnitType.UpgradeCastle2, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower2, 
                     Game.OperaUnitType.UpgradeTower2, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, Game.OperaUnitType.UpgradeCastle1, Game.OperaUnitType.UpgradeCastle2,
 
-                    Game.OperaUnitType.Cavalry, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, default(Game.OperaUnitType), default(Game.OperaUnitType),
+                    Game.OperaUnitType.Cavalry, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry,
                     Game.OperaUnitType.Siege, Game.OperaUnitType.Cavalry, Game.OperaUnitType.UpgradeTower2, Game.OperaUnitType.Siege, Game.OperaUnitType.UpgradeTower2,
 
                     Game.OperaUnitType.Siege, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Siege,
@@ -426,7 +426,7 @@ namespace MELTAZO
                     Game.OperaUnitType.UpgradeCastle2, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower2, 
                     Game.OperaUnitType.UpgradeTower2, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, Game.OperaUnitType.UpgradeCastle1, Game.OperaUnitType.UpgradeCastle2,
 
-                    Game.OperaUnitType.Cavalry, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, default(Game.OperaUnitType), default(Game.OperaUnitType),
+                    Game.OperaUnitType.Cavalry, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry,
                     Game.OperaUnitType.Siege, Game.OperaUnitType.Cavalry, Game.OperaUnitType.UpgradeTower2, Game.OperaUnitType.Siege, Game.OperaUnitType.UpgradeTower2,
 
                     Game.OperaUnitType.Siege, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Siege,
@@ -440,7 +440,7 @@ namespace MELTAZO
                     Game.OperaUnitType.UpgradeCastle2, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower2, 
                     Game.OperaUnitType.UpgradeTower2, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, Game.OperaUnitType.UpgradeCastle1, Game.OperaUnitType.UpgradeCastle2,
 
-                    Game.OperaUnitType.Cavalry, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, default(Game.OperaUnitType), default(Game.OperaUnitType),
+                    Game.OperaUnitType.Cavalry, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry,
                     Game.OperaUnitType.Siege, Game.OperaUnitType.Cavalry, Game.OperaUnitType.UpgradeTower2, Game.OperaUnitType.Siege, Game.OperaUnitType.UpgradeTower2,
 
                     Game.OperaUnitType.Siege, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Siege,
@@ -454,7 +454,7 @@ namespace MELTAZO
                     Game.OperaUnitType.UpgradeCastle2, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower2, 
                     Game.OperaUnitType.UpgradeTower2, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, Game.OperaUnitType.UpgradeCastle1, Game.OperaUnitType.UpgradeCastle2,
 
-                    Game.OperaUnitType.Cavalry, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, default(Game.OperaUnitType), default(Game.OperaUnitType),
+                    Game.OperaUnitType.Cavalry, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry,
                     Game.OperaUnitType.Siege, Game.OperaUnitType.Cavalry, Game.OperaUnitType.UpgradeTower2, Game.OperaUnitType.Siege, Game.OperaUnitType.UpgradeTower2,
 
                     Game.OperaUnitType.Siege, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Siege,
@@ -468,7 +468,7 @@ namespace MELTAZO
                     Game.OperaUnitType.UpgradeCastle2, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower1, Game.OperaUnitType.UpgradeTower2, 
                     Game.OperaUnitType.UpgradeTower2, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, Game.OperaUnitType.UpgradeCastle1, Game.OperaUnitType.UpgradeCastle2,
 
-                    Game.OperaUnitType.Cavalry, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, default(Game.OperaUnitType), default(Game.OperaUnitType),
+                    Game.OperaUnitType.Cavalry, Game.OperaUnitType.Archer, Game.OperaUnitType.Archer, Game.OperaUnitType.Infantry, Game.OperaUnitType.Infantry,
                     Game.OperaUnitType.Siege, Game.OperaUnitType.Cavalry, Game.OperaUnitType.UpgradeTower2, Game.OperaUnitType.Siege, Game.OperaUnitType.UpgradeTower2,
 
                     Game.OperaUnitType.Siege, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Cavalry, Game.OperaUnitType.Siege,
@@ -477,7 +477,7 @@ namespace MELTAZO
             };
 
             // A single shared Random serves all instances.
-            next = new Random();
+            random = new Random();
         }
 
     }
