@@ -86,7 +86,7 @@ namespace MELTAZO
 				
 				// This shifts the panel up by a third of its scaled height, so its top part sits
 				// above the screen edge.
-				this.SetPosition (0f, -(this.Height/3f)*1f);
+				this.SetPosition (0f, -(this.Height/3f));
 				
 				this.backDown.Image = container.LoadImage("/Application/Assets/images/menu/n_game/n_game_icons.png");
 				
@@ -392,25 +392,25 @@ namespace MELTAZO
 				this.hardLabel.Transform3D = this.easyLabel.Transform3D;
 				this.insaneLabel.Transform3D = this.easyLabel.Transform3D;
 				
-				int labelTextWidth = this.easyLabel.Font.GetFont().GetTextWidth(this.easyLabel.Text);
-				int labelTextWidth2 = this.normalLabel.Font.GetFont().GetTextWidth(this.normalLabel.Text);
-				int labelTextWidth3 = this.hardLabel.Font.GetFont().GetTextWidth(this.hardLabel.Text);
-				int labelTextWidth4 = this.insaneLabel.Font.GetFont().GetTextWidth(this.insaneLabel.Text);
+				int easyTextWidth = this.easyLabel.Font.GetFont().GetTextWidth(this.easyLabel.Text);
+				int normalTextWidth = this.normalLabel.Font.GetFont().GetTextWidth(this.normalLabel.Text);
+				int hardTextWidth = this.hardLabel.Font.GetFont().GetTextWidth(this.hardLabel.Text);
+				int insaneTextWidth = this.insaneLabel.Font.GetFont().GetTextWidth(this.insaneLabel.Text);
 				
 				this.easyLabel.SetPosition (
-					120.0f * scale_xy - labelTextWidth / 2f,
+					120.0f * scale_xy - easyTextWidth / 2f,
 					45.0f * scale_xy - this.easyLabel.TextHeight / 2
 				);
 				this.normalLabel.SetPosition (
-					135.0f * scale_xy - labelTextWidth2 / 2f,
+					135.0f * scale_xy - normalTextWidth / 2f,
 					115.0f * scale_xy - this.normalLabel.TextHeight / 2
 				);
 				this.hardLabel.SetPosition (
-					120.0f * scale_xy - labelTextWidth3 / 2f,
+					120.0f * scale_xy - hardTextWidth / 2f,
 					202.0f * scale_xy - this.hardLabel.TextHeight / 2
 				);
 				this.insaneLabel.SetPosition (
-					97.0f * scale_xy - labelTextWidth4 / 2f,
+					97.0f * scale_xy - insaneTextWidth / 2f,
 					275.0f * scale_xy - this.insaneLabel.TextHeight / 2
 				);
 			}

@@ -112,12 +112,11 @@ namespace MELTAZO
 			}
 			else if (iType == IndexType.Tutorial)
 			{
-				var lightEffectTexture = container.LoadImage("/Application/Assets/images/menu/common/pd1.png");
-    			var originalTexture = container.LoadImage("/Application/Assets/images/menu/common/pa.png");
+				var originalTexture = container.LoadImage("/Application/Assets/images/menu/common/pd1.png");
+    			var lightEffectTexture = container.LoadImage("/Application/Assets/images/menu/common/pa.png");
 					
-				// Here the roles swap: the highlight takes pa.png and the dots take pd1.png.
-				highlight.Image = originalTexture;
-				sprite.Image = lightEffectTexture;
+				highlight.Image = lightEffectTexture;
+				sprite.Image = originalTexture;
 			}
 			
 			//Set the parameters

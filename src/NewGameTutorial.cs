@@ -50,10 +50,10 @@ namespace MELTAZO {
         }
 
         public NewGameTutorial() : base("Unnamed Scene") {
-            TutorialBackground tb = new TutorialBackground(this, 1.5f * AppMain.SCALE_MULTIPLIER);
+            TutorialBackground background = new TutorialBackground(this, 1.5f * AppMain.SCALE_MULTIPLIER);
             tut = new tutorial(this, 1.5f * AppMain.SCALE_MULTIPLIER);
             back = new TutorialButton(this, 1.5f * AppMain.SCALE_MULTIPLIER);
-            AddUIChild(tb);
+            AddUIChild(background);
             AddUIChild(tut);
             AddUIChild(back);
             // The labels are toggled once during setup and once more when the button is pressed.

@@ -330,13 +330,11 @@ namespace MELTAZO
 			}
 		}
 		
-		private Background back;
+		private Background background;
 		private ProfessionButtons professions;
-		private BackButton button;
+		private BackButton backButton;
 		private Popup[] popups;
 		private FireAnimation fire;
-		
-		private static Func<MenuBase> fn;
 		
 		private int current_shown_panel = -1;
 		private bool permitFlip = true;
@@ -352,12 +350,12 @@ namespace MELTAZO
 				new Popup(this, Game.localization.GetValue("Sceneshifter"), Game.localization.GetValue("UseSceneshifter"), "/Application/Assets/images/menu/common/gancho.png", 1.5f * AppMain.SCALE_MULTIPLIER)
 			};
 			
-			back = new Background(this, 1.5f * AppMain.SCALE_MULTIPLIER);
+			background = new Background(this, 1.5f * AppMain.SCALE_MULTIPLIER);
 			professions = new ProfessionButtons(this, 1.5f * AppMain.SCALE_MULTIPLIER);
-			button = new BackButton(this, 2f * AppMain.SCALE_MULTIPLIER);
+			backButton = new BackButton(this, 2f * AppMain.SCALE_MULTIPLIER);
 			fire = new FireAnimation(this, 1.5f * AppMain.SCALE_MULTIPLIER);
 			
-			AddUIChild(back);
+			AddUIChild(background);
 			AddUIChild(professions);
 			AddUIChild(tips);
 			AddUIChild(fire);
@@ -365,7 +363,7 @@ namespace MELTAZO
 			// visible during the challenge.
 			AddUIChild(detectors);
 			
-			AddUIChild(button);
+			AddUIChild(backButton);
 			
 			// The popups are added last so they are drawn over every other widget.
 			AddUIChild(popups[0]);
@@ -385,7 +383,7 @@ namespace MELTAZO
 			popups[5].OnHidden += () => { current_shown_panel = -1; };
 			
 			// exiting guards against starting a second scene change on a repeated press.
-			button.OnPressed += () => { if(exiting) return; ChangeScene(() => new ProfileScene(-1), true); };
+			backButton.OnPressed += () => { if(exiting) return; ChangeScene(() => new ProfileScene(-1), true); };
 			tap.TapDetected += (object sender, TapEventArgs e) => {
 				
 				if(current_shown_panel != -1){
@@ -415,8 +413,8 @@ namespace MELTAZO
 			
 			// Tap and double-tap detectors sit on the background, so only touches on empty space
 			// hide the card or start the challenge.
-			back.AddGestureDetector(tap);
-			back.AddGestureDetector(doubleTap);
+			background.AddGestureDetector(tap);
+			background.AddGestureDetector(doubleTap);
 			
 			// When a gesture finishes, the fire is stopped and the flip is permitted again, but
 			// the tip is not flipped back here, so the second tip stays on screen.

@@ -17,7 +17,7 @@ namespace MELTAZO {
             this.SetPosition(AppMain.viewport.Width / 2f - this.Width / 2, AppMain.viewport.Height / 2f - this.Height / 2);
 
             UIFont title_font = Game.resource.font._19;
-            UIFont subtitle_font = Game.resource.font._12;
+            UIFont text_font = Game.resource.font._12;
             // Create the label with highlited color and bold text.
             Label title_tag = new Label();
             Label text_tag = new Label();
@@ -42,7 +42,7 @@ namespace MELTAZO {
 
             text_tag.TouchResponse = false;
             text_tag.TextColor = text_color;
-            text_tag.Font = subtitle_font;
+            text_tag.Font = text_font;
             text_tag.Text = text;
             text_tag.SetSize(
                 this.Width / 2 - 25f * scale_xy,

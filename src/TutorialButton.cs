@@ -44,7 +44,7 @@ namespace MELTAZO
 		/// <summary>
 		/// Label que muestra el texto "Back"
 		/// </summary>
-		Label text = new Label();
+		Label back = new Label();
 
 		/// <summary>
 		/// Label que muestra el texto "Skip"
@@ -60,13 +60,13 @@ namespace MELTAZO
 
 		#region Methods
 		/// <summary>
-		/// Turns the visibility of the Labels "text" and "skip"
+		/// Turns the visibility of the Labels "back" and "skip"
 		/// Es decir activa un texto y se desactiva el otro y viceversa
 		/// </summary>
 		public void TurnLabels()
 		{
 			//Turn the visibility of the labels texts
-			text.Visible = !text.Visible;
+			back.Visible = !back.Visible;
 			// Each label is flipped on its own and "Map" is left alone. If both start hidden, this
 			// shows both at once, so callers that need exactly one caption use SkipText,
 			// DefaultText or MapText instead.
@@ -79,7 +79,7 @@ namespace MELTAZO
 		public void SkipText()
 		{
 			//Desactivamos "Back"
-			text.Visible = false;
+			back.Visible = false;
 
 			//Activamos "Skip"
 			skip.Visible = true;
@@ -94,7 +94,7 @@ namespace MELTAZO
 		public void DefaultText()
 		{
 			//Activamos "Back"
-			text.Visible = true;
+			back.Visible = true;
 			
 			//Desactivamos "Skip"
 			skip.Visible = false;
@@ -109,7 +109,7 @@ namespace MELTAZO
 		public void MapText()
 		{
 		//Desactivamos "Back"
-			text.Visible = false;
+			back.Visible = false;
 			
 			//Desactivamos "Skip"
 			skip.Visible = false;
@@ -140,13 +140,13 @@ namespace MELTAZO
 			pressed.Image = container.LoadImage("/Application/Assets/images/menu/choose_armie/boton_estados.png");
 
 			//Cambiamos el tamaño de la imagen
-			int _w = pressed.Image.Width / 2;
+			int frameWidth = pressed.Image.Width / 2;
 			// The state image holds two equal frames side by side, so one frame is half the width
 			// and the full height.
-			int _h = pressed.Image.Height;
+			int frameHeight = pressed.Image.Height;
 
 			//Hacemos que sea del mismo tamano del boton
-			pressed.SetSize(_w * scale_xy, _h * scale_xy);
+			pressed.SetSize(frameWidth * scale_xy, frameHeight * scale_xy);
 			
 			//La ponemos en el centro
 			pressed.SetPosition((this.Width / 2) - (pressed.Width / 2) + 1 * scale_xy, (this.Height / 2) - (pressed.Height / 2) + 1 * scale_xy);
@@ -155,32 +155,32 @@ namespace MELTAZO
 			pressed.TouchResponse=false;
 
 			//Hacemos que se vea la mitad derecha de la imagen
-			pressed.CropArea = new ImageRect(_w, 0, _w, _h);
+			pressed.CropArea = new ImageRect(frameWidth, 0, frameWidth, frameHeight);
 
 			//Desactivamos por defecto su visibilidad
 			pressed.Visible=false;
 
 			#region Text
 			//Desactivamos el "TouchResponse" del texto
-			text.TouchResponse = false;
+			back.TouchResponse = false;
 			
 			//Hacemos que el texto sea "Back"
-			text.Text = Game.localization.GetValue("Back");
+			back.Text = Game.localization.GetValue("Back");
 			
 			//Alineamos todo el texto verticalmente por el centro
-			text.VerticalAlignment = VerticalAlignment.Middle;
+			back.VerticalAlignment = VerticalAlignment.Middle;
 			
 			//Alineamos todo el texto horizontalmente por el centro
-			text.HorizontalAlignment = HorizontalAlignment.Center;
+			back.HorizontalAlignment = HorizontalAlignment.Center;
 
 			//Obtenemos la fuente del texto
-			text.Font = Game.resource.font._19;
+			back.Font = Game.resource.font._19;
 
 			//Cambiamos la zona del texto
-			text.SetSize(pressed.Width , pressed.Height); 
+			back.SetSize(pressed.Width , pressed.Height); 
 
 			//La ponemos en el centro
-			text.SetPosition(pressed.X , pressed.Y); 
+			back.SetPosition(pressed.X , pressed.Y); 
 			#endregion
 
 			#region Skip
@@ -192,7 +192,7 @@ namespace MELTAZO
 			skip.Text = Game.localization.GetValue("Skip");
 
 			//Obtenemos la fuente del texto
-			skip.Font = text.Font;
+			skip.Font = back.Font;
 			
 			//Alineamos todo el texto verticalmente por el centro
 			skip.VerticalAlignment = VerticalAlignment.Middle;
@@ -218,7 +218,7 @@ namespace MELTAZO
 			map.Text = Game.localization.GetValue("Map");
 			
 			//Obtenemos la fuente del texto
-			map.Font = text.Font;
+			map.Font = back.Font;
 
 			//Alineamos todo el texto verticalmente por el centro
 			map.VerticalAlignment = VerticalAlignment.Middle;
@@ -242,7 +242,7 @@ namespace MELTAZO
 			AddChildLast(pressed);
 			// Children draw in insertion order. The cyan highlight goes in first so the captions
 			// are drawn over it, and the captions ignore touch so taps reach this button.
-			AddChildLast(text);
+			AddChildLast(back);
 			AddChildLast(skip);
 			AddChildLast(map);
 		}
@@ -283,7 +283,7 @@ namespace MELTAZO
 					if(pressed.HitTest(v) && pressed.Visible)
 					{
 						//Significa que pulsamos en el texto "back"
-						if(onBackPressed!=null && text.Visible)
+						if(onBackPressed!=null && back.Visible)
 							onBackPressed();
 
 						//Significa que pulsamos en el texto "skip" o "map"

@@ -118,17 +118,17 @@ namespace MELTAZO
 			private ImageBox game = new ImageBox();
 			private ImageBox weather = new ImageBox();
 			private ImageBox units = new ImageBox();
-			private Label mod = new Label();
-			private Label gam = new Label();
-			private Label weathe = new Label();
-			private Label unit = new Label();
+			private Label modeLabel = new Label();
+			private Label gameLabel = new Label();
+			private Label weatherLabel = new Label();
+			private Label unitsLabel = new Label();
 			private float scale_xy;
 			private SlideInEffect slideIn;
 			private SlideOutEffect slideOut;
 
 			public Buttons (MenuBase container, float scale_xy = 1.5f)
 			{
-				ImageAsset ib;
+				ImageAsset buttonImage;
 
 				this.scale_xy = scale_xy;
 				this.slideIn = new SlideInEffect (this, Timings.BILLBOARD_SLIDE, FourWayDirection.Down, SlideInEffectInterpolator.EaseOutQuad);
@@ -144,9 +144,9 @@ namespace MELTAZO
 				// Centred horizontally and pinned to the top edge.
 				SetPosition( AppMain.viewport.Width / 2f - this.Width / 2f, 0);
 
-				ib = container.LoadImage ("/Application/Assets/images/menu/tutorial/tutorial_button.png");
+				buttonImage = container.LoadImage ("/Application/Assets/images/menu/tutorial/tutorial_button.png");
 
-				this.mode.Image = ib;
+				this.mode.Image = buttonImage;
 				this.mode.SetSize( this.mode.Image.Width * scale_xy, this.mode.Image.Height * scale_xy);
 				// Offsets are in unscaled image pixels multiplied by scale_xy. At scale 1.5 the
 				// first highlight sits at (40.5, 55.5).
@@ -155,18 +155,18 @@ namespace MELTAZO
 				// The other three buttons reuse this crop.
 				this.mode.CropArea = new ImageRect ( this.mode.Image.Width / 2, 0, this.mode.Image.Width / 2, this.mode.Image.Height);
 
-				this.game.Image = ib;
+				this.game.Image = buttonImage;
 				this.game.SetSize( this.game.Image.Width * scale_xy, this.game.Image.Height * scale_xy);
 				// Buttons are stacked 67 unscaled pixels apart, which is 100.5 px at scale 1.5.
 				this.game.SetPosition ( this.mode.X, this.mode.Y + 67f * scale_xy);
 				this.game.CropArea = this.mode.CropArea;
 
-				this.weather.Image = ib;
+				this.weather.Image = buttonImage;
 				this.weather.SetSize( this.weather.Image.Width * scale_xy, this.weather.Image.Height * scale_xy);
 				this.weather.SetPosition ( this.mode.X, this.game.Y + 67f * scale_xy);
 				this.weather.CropArea = this.mode.CropArea;
 
-				this.units.Image = ib;
+				this.units.Image = buttonImage;
 				this.units.SetSize( this.units.Image.Width * scale_xy, this.units.Image.Height * scale_xy);
 				this.units.SetPosition ( this.mode.X, this.weather.Y + 67f * scale_xy);
 				this.units.CropArea = this.mode.CropArea;
@@ -196,50 +196,50 @@ namespace MELTAZO
 				var font = Game.resource.font._19;
 				var textColor = new UIColor(1.0f, 0.5f, 0.0f, 1.0f);
 
-				this.mod.TouchResponse = false;
-				this.mod.TextColor = textColor;
-				this.mod.Font = font;
-				this.mod.Text = Game.localization.GetValue("MODOS");
+				this.modeLabel.TouchResponse = false;
+				this.modeLabel.TextColor = textColor;
+				this.modeLabel.Font = font;
+				this.modeLabel.Text = Game.localization.GetValue("MODOS");
 				// Each label covers the left half of its button and sits at the button's top-left,
 				// centring the text in that half.
-				this.mod.SetSize (this.mode.Width/2, this.mode.Height);
-				this.mod.SetPosition (this.mode.X, this.mode.Y);
-				this.mod.VerticalAlignment = VerticalAlignment.Middle;
-				this.mod.HorizontalAlignment = HorizontalAlignment.Center;
+				this.modeLabel.SetSize (this.mode.Width/2, this.mode.Height);
+				this.modeLabel.SetPosition (this.mode.X, this.mode.Y);
+				this.modeLabel.VerticalAlignment = VerticalAlignment.Middle;
+				this.modeLabel.HorizontalAlignment = HorizontalAlignment.Center;
 
-				this.gam.TouchResponse = false;
-				this.gam.TextColor = textColor;
-				this.gam.Font = font;
-				this.gam.Text = Game.localization.GetValue("JUEGO");
-				this.gam.SetSize (this.game.Width/2, this.game.Height);
-				this.gam.SetPosition (this.game.X, this.game.Y);
-				this.gam.VerticalAlignment = VerticalAlignment.Middle;
-				this.gam.HorizontalAlignment = HorizontalAlignment.Center;
+				this.gameLabel.TouchResponse = false;
+				this.gameLabel.TextColor = textColor;
+				this.gameLabel.Font = font;
+				this.gameLabel.Text = Game.localization.GetValue("JUEGO");
+				this.gameLabel.SetSize (this.game.Width/2, this.game.Height);
+				this.gameLabel.SetPosition (this.game.X, this.game.Y);
+				this.gameLabel.VerticalAlignment = VerticalAlignment.Middle;
+				this.gameLabel.HorizontalAlignment = HorizontalAlignment.Center;
 
-				this.weathe.TouchResponse = false;
-				this.weathe.TextColor = textColor;
-				this.weathe.Font = font;
-				this.weathe.Text = Game.localization.GetValue("CLIMA");
-				this.weathe.SetSize (this.weather.Width/2, this.weather.Height);
-				this.weathe.SetPosition (this.weather.X, this.weather.Y);
-				this.weathe.VerticalAlignment = VerticalAlignment.Middle;
-				this.weathe.HorizontalAlignment = HorizontalAlignment.Center;
+				this.weatherLabel.TouchResponse = false;
+				this.weatherLabel.TextColor = textColor;
+				this.weatherLabel.Font = font;
+				this.weatherLabel.Text = Game.localization.GetValue("CLIMA");
+				this.weatherLabel.SetSize (this.weather.Width/2, this.weather.Height);
+				this.weatherLabel.SetPosition (this.weather.X, this.weather.Y);
+				this.weatherLabel.VerticalAlignment = VerticalAlignment.Middle;
+				this.weatherLabel.HorizontalAlignment = HorizontalAlignment.Center;
 
-				this.unit.TouchResponse = false;
-				this.unit.TextColor = textColor;
-				this.unit.Font = font;
-				this.unit.Text = Game.localization.GetValue("TROPAS");
-				this.unit.SetSize (this.units.Width/2, this.units.Height);
-				this.unit.SetPosition (this.units.X, this.units.Y);
-				this.unit.VerticalAlignment = VerticalAlignment.Middle;
-				this.unit.HorizontalAlignment = HorizontalAlignment.Center;
+				this.unitsLabel.TouchResponse = false;
+				this.unitsLabel.TextColor = textColor;
+				this.unitsLabel.Font = font;
+				this.unitsLabel.Text = Game.localization.GetValue("TROPAS");
+				this.unitsLabel.SetSize (this.units.Width/2, this.units.Height);
+				this.unitsLabel.SetPosition (this.units.X, this.units.Y);
+				this.unitsLabel.VerticalAlignment = VerticalAlignment.Middle;
+				this.unitsLabel.HorizontalAlignment = HorizontalAlignment.Center;
 
 				// Labels are added after the highlights so the text draws above a pressed
 				// highlight.
-				AddChildLast (mod);
-				AddChildLast (gam);
-				AddChildLast (weathe);
-				AddChildLast (unit);
+				AddChildLast (modeLabel);
+				AddChildLast (gameLabel);
+				AddChildLast (weatherLabel);
+				AddChildLast (unitsLabel);
 			}
 
 			private void AnimateOut (){

@@ -83,8 +83,8 @@ namespace MELTAZO
 		}
 
 		public void AnimateOut(){
-			var slideIn = new SlideOutEffect( this, Timings.UI_SLIDE_IN, FourWayDirection.Left, SlideOutEffectInterpolator.Linear);
-			slideIn.Start();
+			var slideOut = new SlideOutEffect( this, Timings.UI_SLIDE_IN, FourWayDirection.Left, SlideOutEffectInterpolator.Linear);
+			slideOut.Start();
 		}
 
 		/// <summary>
