@@ -220,17 +220,17 @@ namespace MELTAZO
 
                 selecLabel.Font = Game.resource.font._13;
                 selecLabel.Text = Game.localization.GetValue("Select");
-                int w = (int)selecLabel.Font.GetFont().GetTextWidth(selecLabel.Text);
+                int selecTextWidth = selecLabel.Font.GetFont().GetTextWidth(selecLabel.Text);
 
                 selecLabel.SetSize(selecLabel.Width, selecLabel.TextHeight);
-                selecLabel.SetPosition(selec.X + selec.Width / 2 - w / 2f, selec.Y + selec.Height / 2 - selecLabel.TextHeight / 2);
+                selecLabel.SetPosition(selec.X + selec.Width / 2 - selecTextWidth / 2f, selec.Y + selec.Height / 2 - selecLabel.TextHeight / 2);
 
                 backLabel.Font = selecLabel.Font;
                 backLabel.Text = Game.localization.GetValue("Back2");
-                int w2 = (int)backLabel.Font.GetFont().GetTextWidth(backLabel.Text);
+                int backTextWidth = backLabel.Font.GetFont().GetTextWidth(backLabel.Text);
 
                 backLabel.SetSize(backLabel.Width, backLabel.TextHeight);
-                backLabel.SetPosition(back.X + back.Width / 2 - w2 / 2f, back.Y + back.Height / 2 - backLabel.TextHeight / 2);
+                backLabel.SetPosition(back.X + back.Width / 2 - backTextWidth / 2f, back.Y + back.Height / 2 - backLabel.TextHeight / 2);
 
                 backLabel.TouchResponse = false;
                 selecLabel.TouchResponse = false;

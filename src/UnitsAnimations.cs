@@ -57,48 +57,48 @@ namespace MELTAZO {
 		
 		public Game.OperaUnitType UnitType { get {  return this.unit; } }
 		
-		private event UnitEvent _on_dead_;
+		private event UnitEvent onDead;
 		
 		private System.Collections.Generic.List<UnitEvent> on_dead_handlers = new System.Collections.Generic.List<UnitEvent>();
 		
 		public event UnitEvent OnDead {
 			// The handler list mirrors the event so ClearOnDead can detach every subscriber
 			// without exposing the delegate.
-			add { this._on_dead_ += value; on_dead_handlers.Add(value); }
-			remove { this._on_dead_ -= value; on_dead_handlers.Remove(value); }
+			add { this.onDead += value; on_dead_handlers.Add(value); }
+			remove { this.onDead -= value; on_dead_handlers.Remove(value); }
 		}
 		
 		public void ClearOnDead() {
 			foreach (var x in on_dead_handlers)
-				this._on_dead_ -= x;
+				this.onDead -= x;
 			on_dead_handlers.Clear();
 		}
 		
 		public void RaiseOnDead() {
-			if (this._on_dead_ != null)
-				this._on_dead_(this);
+			if (this.onDead != null)
+				this.onDead(this);
 		}
 		
-		private event UnitEvent _on_selected_;
+		private event UnitEvent onSelected;
 		
 		private System.Collections.Generic.List<UnitEvent> on_selected_handlers = new System.Collections.Generic.List<UnitEvent>();
 		
 		public event UnitEvent OnSelected {
-			add { this._on_selected_ += value; on_selected_handlers.Add(value); }
-			remove { this._on_selected_ -= value; on_selected_handlers.Remove(value); }
+			add { this.onSelected += value; on_selected_handlers.Add(value); }
+			remove { this.onSelected -= value; on_selected_handlers.Remove(value); }
 		}
 		
 		public void ClearOnSelected() {
 			foreach (var x in on_selected_handlers)
-				this._on_selected_ -= x;
+				this.onSelected -= x;
 			on_selected_handlers.Clear();
 		}
 		
 		public void RaiseOnSelected() {
-			if (this._on_selected_ != null)
-				this._on_selected_(this);
+			if (this.onSelected != null)
+				this.onSelected(this);
 		}
-		private event UnitEvent _on_end_of_opera;
+		private event UnitEvent onEndOfOpera;
 		
 		/// <summary>
 		/// Raised when the Opera comes to the end.
@@ -111,19 +111,19 @@ namespace MELTAZO {
 		private System.Collections.Generic.List<UnitEvent> on_end_of_opera_handlers = new System.Collections.Generic.List<UnitEvent>();
 		
 		public event UnitEvent OnEndOfOpera {
-			add { this._on_end_of_opera += value; on_end_of_opera_handlers.Add(value); }
-			remove { this._on_end_of_opera -= value; on_end_of_opera_handlers.Remove(value); }
+			add { this.onEndOfOpera += value; on_end_of_opera_handlers.Add(value); }
+			remove { this.onEndOfOpera -= value; on_end_of_opera_handlers.Remove(value); }
 		}
 		
 		public void ClearOnEndOfOpera() {
 			foreach (var x in on_end_of_opera_handlers)
-				this._on_end_of_opera -= x;
+				this.onEndOfOpera -= x;
 			on_end_of_opera_handlers.Clear();
 		}
 		
 		public void RaiseOnEndOfOpera() {
-			if (this._on_end_of_opera != null)
-				this._on_end_of_opera(this);
+			if (this.onEndOfOpera != null)
+				this.onEndOfOpera(this);
 		}
 		
 		protected UnitsAnimations(MenuBase container, 
