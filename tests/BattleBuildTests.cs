@@ -3,7 +3,7 @@ using Xunit;
 
 namespace MELTAZO.Tests
 {
-	/// <summary>Battle jobs 13-19 (building, training, towers) and the slips of issue 7 they rest on, played in Honolulu.</summary>
+	/// <summary>Building, training and towers in battle, and the rules they rest on, played in Honolulu.</summary>
 	public class BattleBuildTests
 	{
 		const string Fresh = Play.ToTitle + Play.NewCampaign + Play.ToBattle, Live = "wait 4500\n";
@@ -94,7 +94,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void Train_AUnitBuiltWhileTheRopeHaulsADeadOneOffStaysOnTheStage()
 		{
-			// Slip: the dead unit went back to the pool at once, so the new one was it and the rope dragged it away.
+			// A dead unit rejoins the pool only when its rope ends, so the new unit is not the one the rope drags away.
 			string full = "500,406,0,0,0,100/600,406,2,0,0,1/" + string.Concat(Enumerable.Repeat("1500,406,0,0,0,100/5500,406,2,0,0,100/", 8));
 			Resume(Live + "wait 4500\n", units: 9, walkers: full, queues: "0/0,0/");
 			Assert.Equal(10, Ours().Count());
@@ -123,7 +123,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void Cancel_AnUpgradeRefundsItFreesNoUnitSlotAndCanBeQueuedAgain()
 		{
-			// Slip: cancelling an upgrade freed a unit slot it never took (0/9 became -1/9).
+			// Cancelling an upgrade frees no unit slot, as it took none (0/9 stays 0/9, not -1/9).
 			string[] s = Play.Screens(Resume(Live + Castle + Upgrade + "screen\ntap 77 498\nscreen\n" + Upgrade + "wait 8500\n", pop: 100));
 			Assert.Equal(-150, Paid(s[0], s[1]));
 			Assert.Equal("0/9", Labels(s[1], "MoneyTime")[2]);
@@ -155,7 +155,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void Repair_RestoresADamagedLevel1Tower()
 		{
-			// Slip: Repair's button state was the Archer's, locked on a level-1 tower.
+			// Repair's button has its own state, not the Archer's, which is locked on a level-1 tower.
 			string[] s = Play.Screens(Resume(Live + Tower + TowerUpgrade + "wait 5200\nscreen\n", tower: "200,1,0", ground: -2592));
 			Assert.Equal(new[] { "1", "400" }, Labels(s[0], "InGameSelection"));
 		}
@@ -163,7 +163,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void TowerQueue_TrainsAtTheTowerAndATapCancelsTheTappedUnit()
 		{
-			// Slip: the tower queue's taps took the slot pitch from its half-width background.
+			// The tower queue's taps take the slot pitch from the queue, not from its half-width background.
 			string[] s = Play.Screens(Resume(Live + Tower + TowerArcher + TowerInfantry + "tap 400 498\nscreen\n" + Helmet2 + "screen\nwait 5000\n",
 				castle: "2000,2", tower: "600,2,0", pop: 700, ground: -2592));
 			Assert.Equal("2/9", Labels(s[0], "MoneyTime")[2]);
@@ -176,7 +176,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void PopularityLevelUp_OffersNoUpgradeOnALevel2Castle()
 		{
-			// Slip: the level-up offered UpgradeTower1 on the castle, whose completion read towers[-1]. The castle is tapped
+			// On a level-2 castle the level-up offers nothing (not UpgradeTower1, whose completion would read towers[-1]). The castle is tapped
 			// while the resumed battle fades in; popularity levels 1 and 2 come when it starts.
 			string[] s = Play.Screens(Resume("wait 3500\n" + Castle + "wait 2000\nscreen\n" + Upgrade + "screen\nwait 8000\n", castle: "2000,2", pop: 700));
 			Assert.Equal(0, Paid(s[0], s[1]));
@@ -187,7 +187,7 @@ namespace MELTAZO.Tests
 		[Fact]
 		public void Capture_LeavesTheTowerQueueEmptyAndWorkingForItsNewOwner()
 		{
-			// Slip: clearing the queue on capture kept its count, so what the new owner queued never started.
+			// Clearing the queue on capture resets its count too, so what the new owner queues starts.
 			string[] s = Play.Screens(Resume(Live + "wait 1000\n" + Tower + "screen\n" + TowerUpgrade + "wait 6500\n", castle: "1500,1", tower: "0,0,2", pop: 100, ground: -2592,
 				walkers: "3000,406,0,0,0,100/", queues: "0,0/"));   // an enemy tower with an infantry queued, our unit at its foot
 			Assert.Equal((Game.OperaType.Butterfly, 1), (SaveSceneData.Buildings[2].Opera, SaveSceneData.Buildings[2].Level));

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace MELTAZO.Tests
 {
-	/// <summary>Battle jobs 20-27 and the dial, gesture and resume slips, played on the device.</summary>
+	/// <summary>Fights, money, the profession dial, gestures, pause, resume and the end of a battle, played on the device.</summary>
 	public class BattleTests
 	{
 		const string Continue = "tap 760 130\nwait 4000\n", Pause = "tap 36 36\nwait 2000\n", DoubleTap = "tap 480 250\ntap 480 250\nwait 300\n";
