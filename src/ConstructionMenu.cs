@@ -154,10 +154,10 @@ namespace MELTAZO {
 			
 			RootUIElement.AddChildLast(spite);
 			
-			float[] xw = {50f, 350f};
+			float[] menuX = {50f, 350f};
 			
 			// Horizontal offset differs per building: 50 for castle, 350 for tower, both scaled.
-			SetPosition(xw[(int) type] * scale_xy, 0f);
+			SetPosition(menuX[(int) type] * scale_xy, 0f);
 			SetSize(unit.Width, unit.Height);
 			
 			// Castle draws 5 buttons, tower draws 3, matching the slot ranges in _indexes.

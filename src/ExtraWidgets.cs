@@ -381,11 +381,11 @@ namespace MELTAZO {
                     if (sr.Stroke != null && sr.Stroke.Raise && OnProfessionGestureComplete != null) {
                         // The template ID indexes this table, so line order in gestures.dat must
                         // follow this profession order.
-                        Game.ProfessionType[] t = {
+                        Game.ProfessionType[] professionByStrokeId = {
                             Game.ProfessionType.Applause, Game.ProfessionType.Public, Game.ProfessionType.Electrician,
                             Game.ProfessionType.Cabinetmaker, Game.ProfessionType.Producer, Game.ProfessionType.Sceneshifter,
                         };
-                        OnProfessionGestureComplete(t[sr.Stroke.ID]);
+                        OnProfessionGestureComplete(professionByStrokeId[sr.Stroke.ID]);
                     }
                     // The buffer is cleared after every release, whether or not a gesture matched.
                     numDrawPoints = 0;
@@ -448,7 +448,7 @@ namespace MELTAZO {
                 // An odd number of entries leaves one over, and reading tempStr[i + 1] for it goes
                 // past the end of the array.
                 Strokes = new Stroke[tempStr.Length / 2];
-                Game.ProfessionType[] t = {
+                Game.ProfessionType[] professionByStrokeId = {
                     Game.ProfessionType.Applause, Game.ProfessionType.Public, Game.ProfessionType.Electrician,
                     Game.ProfessionType.Cabinetmaker, Game.ProfessionType.Producer, Game.ProfessionType.Sceneshifter,
                 };
@@ -461,7 +461,7 @@ namespace MELTAZO {
                         data[ii] = float.Parse(subStr[ii]);
                     // The entry's position i / 2 is both the template ID and the index into the
                     // profession table, so at most six templates can be read.
-                    Strokes[i / 2] = new Stroke(i/2, data, handicap, Game.profile[Game.active_profile].professions[(int)t[i/2]] == 1 ? true : enable_all);
+                    Strokes[i / 2] = new Stroke(i/2, data, handicap, Game.profile[Game.active_profile].professions[(int)professionByStrokeId[i/2]] == 1 ? true : enable_all);
                     Strokes[i / 2].Resample(NumSamples);
                     Strokes[i / 2].Normalize();
                     Strokes[i / 2].Translate(0, 0);

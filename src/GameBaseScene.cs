@@ -543,7 +543,7 @@ namespace MELTAZO
 			};
 
 			// Zera o indice das unidades
-			UnitAI._Index = 0;
+			UnitAI.SlotCount = 0;
 			
 			// Força as coisas a atualizar
 			ground.ForceUpdate();
@@ -946,7 +946,7 @@ namespace MELTAZO
 		{
 			if(game_ended)
 			{
-				UnitAI._Index = 0;
+				UnitAI.SlotCount = 0;
 				DelayedExecutor.CreateAndStart(Timings.CLOSE_GAME_ANIMATION_DELAY, () => {
 					close_animation.AnimationStopped += delegate()
 					{

@@ -20,7 +20,7 @@ namespace MELTAZO
 		/// Count of occupied SceneUnits slots, and the slot the next Reload takes; Recover
 		/// decrements it.
 		/// </summary>
-		public static int _Index 			= 0;
+		public static int SlotCount 			= 0;
 		public static Building IgnoredCastle = null;
 
 		public static Building[] SceneBuildings = null;
@@ -179,15 +179,15 @@ namespace MELTAZO
 				SetDirection (-1);
 			}
 			
-			if(_Index < 0)
-				_Index = 0;
+			if(SlotCount < 0)
+				SlotCount = 0;
 			
-			index = _Index;
+			index = SlotCount;
 			
 			// A unit past the 18 slots is never registered in SceneUnits and is hidden.
 			if(index < SceneUnits.Length) {
-				SceneUnits[_Index] = this;
-				_Index++;
+				SceneUnits[SlotCount] = this;
+				SlotCount++;
 			} else {
 				Visible = false;
 			}
@@ -207,14 +207,14 @@ namespace MELTAZO
 			int i = -1;
 			if(SceneUnits[index] == this) {
 				i = index;
-				_Index--;
+				SlotCount--;
 			} else {
 				do {
 					i++;
 				} while(i < SceneUnits.Length && SceneUnits[i] != this);
 				
 				if(i < SceneUnits.Length && SceneUnits[i] == this)
-					_Index--;
+					SlotCount--;
 				else return;
 			}
 			
