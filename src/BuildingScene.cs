@@ -80,8 +80,8 @@ namespace MELTAZO {
 				// Neutral buildings and level-0 towers have no life, so TakeDamage ignores them.
 				if(_bType == Game.BuildingType.Neutral || (_bType == Game.BuildingType.Tower && _level == 0))
 					return 0;
-				// Stat column is Castle0 + level + 2*type; for example a building with level 1 and type
-				// value 1 reads column 7 (UpgradeTower1).
+				// Stat column is Castle0 + level + 2*type; for example a building with level 1 and
+				// type value 1 reads column 7 (UpgradeTower1).
 				return Game.unitStats[(int)opera, (int)Game.OperaUnitType.Castle0+_level+2*(int)_bType].Life;
 			}
 		}

@@ -134,9 +134,9 @@ namespace MELTAZO
                 }
                 set
                 {
-                    // Only indices below num_cities (the number of entries in cities) are accepted; any
-                    // other value, including a None entry, leaves the selection and scroll
-                    // position unchanged.
+                    // Only indices below num_cities (the number of entries in cities) are
+                    // accepted; any other value, including a None entry, leaves the selection and
+                    // scroll position unchanged.
                     if (value >= Game.CityName.num_cities)
                         return;
 

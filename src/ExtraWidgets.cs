@@ -341,8 +341,8 @@ namespace MELTAZO {
                 strokedata[i] = linePoints[i];
             // ID -1 marks the user's stroke so it cannot be confused with a template index.
             Stroke st = new Stroke(-1, strokedata, 0, true);
-            // The stroke is resampled to GestureDetectors.NumSamples points, as the templates are, so
-            // points can be compared one by one with the templates.
+            // The stroke is resampled to GestureDetectors.NumSamples points, as the templates are,
+            // so points can be compared one by one with the templates.
             st.Resample(GestureDetectors.NumSamples);
             st.Normalize();
             st.Translate(0, 0);

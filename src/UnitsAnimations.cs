@@ -276,8 +276,9 @@ namespace MELTAZO {
 			// the odd column damage taken. Weather 2 uses columns 4 and 5.
 			float weather_multiplier = Game.operaWeatherMultiplier[(int)OperaType,((int)weather << 1) + 0];
 			
-			// Every num_cities (22) won cities moves to the next pair of difficulty entries. 30 won cities with
-			// difficulty 1 gives index 2 + 1 = 3. This pairing assumes difficulty is 0 or 1.
+			// Every num_cities (22) won cities moves to the next pair of difficulty entries. 30 won
+			// cities with difficulty 1 gives index 2 + 1 = 3. This pairing assumes difficulty is 0
+			// or 1.
 			int weigth = (Game.profile[Game.active_profile].WonCities / (int)Game.CityName.num_cities) << 1;
 			float d_multi = Game.DifficultyLevelMultiplier[weigth + (int)Game.profile[Game.active_profile].difficulty];
 			
