@@ -14,14 +14,7 @@ namespace MELTAZO.Tests
 		// A tap on the empty stage shows the minimap again; its middle shows the tower, its left end the castle.
 		const string ToTower = "tap 700 250\nwait 500\ntap 480 496\nwait 3000\n", ToCastle = "tap 800 250\nwait 500\ntap 265 496\nwait 3000\n";
 
-		/// <summary>The label texts of a top-level widget in one screen.</summary>
-		static string[] Labels(string screen, string widget)
-		{
-			string block = Regex.Match(screen, "^" + widget + @" .*\n((?:  .*\n)*)", RegexOptions.Multiline).Groups[1].Value;
-			return Regex.Matches(block, "\"(.*)\"").Select(m => m.Groups[1].Value).ToArray();
-		}
-
-		static int Money(string screen) { return int.Parse(Labels(screen, "MoneyTime")[0]); }
+		static int Money(string screen) { return int.Parse(Play.Labels(screen, "MoneyTime")[0]); }
 
 		/// <summary>
 		/// Money paid (refunds negative) between two screens. The income of each second between them is set apart: a second
@@ -29,13 +22,13 @@ namespace MELTAZO.Tests
 		/// </summary>
 		static int Paid(string before, string after, int towers = 0)
 		{
-			string[] a = Labels(before, "MoneyTime"), b = Labels(after, "MoneyTime");
+			string[] a = Play.Labels(before, "MoneyTime"), b = Play.Labels(after, "MoneyTime");
 			int seconds = (int.Parse(b[1]) - int.Parse(a[1])) / (int)Math.Pow(4, towers);
 			return int.Parse(a[0]) + seconds * 2 * (towers + 1) - int.Parse(b[0]);
 		}
 
 		/// <summary>The player's (Butterfly) units on the stage.</summary>
-		static IEnumerable<UnitAI> Ours() { return UnitAI.SceneUnits.Where(u => u != null && u.OperaType == Game.OperaType.Butterfly); }
+		static UnitAI[] Ours() { return Play.Units(Game.OperaType.Butterfly); }
 
 		/// <summary>
 		/// Continues a saved Honolulu battle (hints off) and plays the script from the Continue tap. The enemy is saved at
@@ -68,10 +61,10 @@ namespace MELTAZO.Tests
 		{
 			string[] s = Play.Screens(Resume(Live + "tap 380 454\nscreen\n" + Castle + "screen\n" + ToTower + Tower + "screen\ntap 800 250\nwait 500\ntap 690 496\nwait 3000\ntap 864 400\nscreen\n",
 				castle: "1500,1", tower: "350,1,0", walkers: "300,406,0,0,0,77/"));
-			Assert.Equal(new[] { "77", "8 - 12" }, Labels(s[0], "InGameSelection"));   // unit: life, attack
-			Assert.Equal(new[] { "1", "1500" }, Labels(s[1], "InGameSelection"));      // castle: level, life
-			Assert.Equal(new[] { "1", "350" }, Labels(s[2], "InGameSelection"));       // own tower
-			Assert.Equal(new[] { "0", "1000" }, Labels(s[3], "InGameSelection"));      // enemy castle
+			Assert.Equal(new[] { "77", "8 - 12" }, Play.Labels(s[0], "InGameSelection"));   // unit: life, attack
+			Assert.Equal(new[] { "1", "1500" }, Play.Labels(s[1], "InGameSelection"));      // castle: level, life
+			Assert.Equal(new[] { "1", "350" }, Play.Labels(s[2], "InGameSelection"));       // own tower
+			Assert.Equal(new[] { "0", "1000" }, Play.Labels(s[3], "InGameSelection"));      // enemy castle
 			// Its images load from /Application (relative paths threw at the battle's start).
 			Assert.Contains("InGameSelection (645,441 300x90) /Application/Assets/images/menu/hud/background_stats.png /Application/Assets/images/menu/hud/nivel.png /Application/Assets/images/menu/hud/corazon.png\n", s[3]);
 			Assert.Contains("/Application/Assets/images/menu/hud/corazon.png /Application/Assets/images/menu/hud/ataque.png\n", s[0]);
@@ -83,7 +76,7 @@ namespace MELTAZO.Tests
 		{
 			string[] s = Play.Screens(Play.Run(Fresh + Castle + "screen\n" + Infantry + "screen\nwait 1700\nscreen\nwait 400\nscreen\nwait 1000\n"));
 			Assert.Equal(40, Paid(s[0], s[1]));
-			Assert.Equal("1/9", Labels(s[1], "MoneyTime")[2]);
+			Assert.Equal("1/9", Play.Labels(s[1], "MoneyTime")[2]);
 			Assert.DoesNotContain("butterfly_infantry", s[2]);   // 2 s to build
 			Assert.Contains("butterfly_infantry", s[3]);
 			UnitAI unit = Assert.Single(Ours());
@@ -107,7 +100,7 @@ namespace MELTAZO.Tests
 			string[] s = Play.Screens(Resume(Live + Castle + Archer + Infantry + "wait 20000\nscreen\n" + Infantry + "screen\nwait 3000\n", money: 45, units: 8));
 			Assert.True(Money(s[0]) >= 40);   // enough for an infantry, but it would be the tenth unit
 			Assert.Equal(0, Paid(s[0], s[1]));
-			Assert.Equal("9/9", Labels(s[1], "MoneyTime")[2]);
+			Assert.Equal("9/9", Play.Labels(s[1], "MoneyTime")[2]);
 			Assert.Equal(new[] { Game.OperaUnitType.Infantry }, Ours().Select(u => u.UnitType));   // no archer: 50 > 45
 		}
 
@@ -116,7 +109,7 @@ namespace MELTAZO.Tests
 		{
 			string[] s = Play.Screens(Play.Run(Fresh + Castle + Infantry + Infantry + "screen\n" + Helmet2 + "screen\nwait 5000\n"));
 			Assert.Equal(-40, Paid(s[0], s[1]));
-			Assert.Equal("1/9", Labels(s[1], "MoneyTime")[2]);
+			Assert.Equal("1/9", Play.Labels(s[1], "MoneyTime")[2]);
 			Assert.Single(Ours());
 		}
 
@@ -126,7 +119,7 @@ namespace MELTAZO.Tests
 			// Cancelling an upgrade frees no unit slot, as it took none (0/9 stays 0/9, not -1/9).
 			string[] s = Play.Screens(Resume(Live + Castle + Upgrade + "screen\ntap 77 498\nscreen\n" + Upgrade + "wait 8500\n", pop: 100));
 			Assert.Equal(-150, Paid(s[0], s[1]));
-			Assert.Equal("0/9", Labels(s[1], "MoneyTime")[2]);
+			Assert.Equal("0/9", Play.Labels(s[1], "MoneyTime")[2]);
 			Assert.Equal(1, SaveSceneData.Buildings[0].Level);
 		}
 
@@ -147,9 +140,9 @@ namespace MELTAZO.Tests
 		public void Repair_RestoresADamagedCastleOnce()
 		{
 			string[] s = Play.Screens(Resume(Live + Castle + "screen\n" + Upgrade + Upgrade + "screen\nwait 5200\nscreen\n", castle: "400,0"));
-			Assert.Equal(new[] { "0", "400" }, Labels(s[0], "InGameSelection"));
+			Assert.Equal(new[] { "0", "400" }, Play.Labels(s[0], "InGameSelection"));
 			Assert.Equal(60, Paid(s[0], s[1]));   // the second tap queues no second repair
-			Assert.Equal(new[] { "0", "1000" }, Labels(s[2], "InGameSelection"));
+			Assert.Equal(new[] { "0", "1000" }, Play.Labels(s[2], "InGameSelection"));
 		}
 
 		[Fact]
@@ -157,7 +150,7 @@ namespace MELTAZO.Tests
 		{
 			// Repair's button has its own state, not the Archer's, which is locked on a level-1 tower.
 			string[] s = Play.Screens(Resume(Live + Tower + TowerUpgrade + "wait 5200\nscreen\n", tower: "200,1,0", ground: -2592));
-			Assert.Equal(new[] { "1", "400" }, Labels(s[0], "InGameSelection"));
+			Assert.Equal(new[] { "1", "400" }, Play.Labels(s[0], "InGameSelection"));
 		}
 
 		[Fact]
@@ -166,7 +159,7 @@ namespace MELTAZO.Tests
 			// The tower queue's taps take the slot pitch from the queue, not from its half-width background.
 			string[] s = Play.Screens(Resume(Live + Tower + TowerArcher + TowerInfantry + "tap 400 498\nscreen\n" + Helmet2 + "screen\nwait 5000\n",
 				castle: "2000,2", tower: "600,2,0", pop: 700, ground: -2592));
-			Assert.Equal("2/9", Labels(s[0], "MoneyTime")[2]);
+			Assert.Equal("2/9", Play.Labels(s[0], "MoneyTime")[2]);
 			Assert.Equal(-40, Paid(s[0], s[1], 1));
 			UnitAI unit = Assert.Single(Ours());
 			Assert.Equal(Game.OperaUnitType.Archer, unit.UnitType);

@@ -33,9 +33,7 @@ namespace MELTAZO.Tests
 			return Battle(Docs(), units, "0,298,1000,0,0/6144,298," + enemy + ",0,2,0/3072,298,0,0,5,0/");
 		}
 
-		static UnitAI[] Units(Game.OperaType opera) { return UnitAI.SceneUnits.Where(u => u != null && u.OperaType == opera).ToArray(); }
-
-		static int Hud(string screen, int line) { return int.Parse(Regex.Matches(screen, "MoneyTime.*\n  Label \\S+ \\S+ \"(-?\\d+)\"\n  Label \\S+ \\S+ \"(-?\\d+)\"")[0].Groups[line].Value); }
+		static int Hud(string screen, int line) { return int.Parse(Play.Labels(screen, "MoneyTime")[line - 1]); }
 
 		[Fact]
 		public void CombatEnemyAiSendsUnitsMeleeStrikesTheCastleArrowsKill()
@@ -44,11 +42,11 @@ namespace MELTAZO.Tests
 			// cycle would end past the castle's reach). Units stand at Y 358.
 			Play.Run(Play.ToTitle + Continue + "wait 10000\n", Honolulu("1000,358,0,1,0,70/1300,358,2,0,0,5/440,358,2,2,0,150/"));
 			Assert.True(SaveSceneData.enemyResource.TotalUnits > 0);
-			UnitAI cavalry = Assert.Single(Units(Game.OperaType.Aida), u => u.UnitType == Game.OperaUnitType.Cavalry);
+			UnitAI cavalry = Assert.Single(Play.Units(Game.OperaType.Aida), u => u.UnitType == Game.OperaUnitType.Cavalry);
 			Assert.InRange(cavalry.X, 0, 192);
 			Assert.True(UnitAI.SceneBuildings[0].Life < 1000);
-			Assert.DoesNotContain(Units(Game.OperaType.Aida), u => u.UnitType == Game.OperaUnitType.Infantry && u.X < 2000);
-			Assert.Equal(70, Assert.Single(Units(Game.OperaType.Butterfly)).Life);
+			Assert.DoesNotContain(Play.Units(Game.OperaType.Aida), u => u.UnitType == Game.OperaUnitType.Infantry && u.X < 2000);
+			Assert.Equal(70, Assert.Single(Play.Units(Game.OperaType.Butterfly)).Life);
 		}
 
 		[Fact]
@@ -79,8 +77,8 @@ namespace MELTAZO.Tests
 		{
 			string train = "tap 100 400\nwait 1000\ntap 243 52\nwait 300\ntap 243 52\nwait 5000\n";
 			string[] s = Play.Screens(Play.Run(Play.ToTitle + Continue + Play.ToBattle + "wait 22000\n" + train + DoubleTap + Applause + DoubleTap + "screen\n", Docs("1,0,0,0,0,0")));
-			Assert.Equal(2, Units(Game.OperaType.Butterfly).Count(u => u.AlterationEffect == Game.ProfessionType.Applause));
-			Assert.DoesNotContain(Units(Game.OperaType.Aida), u => u.AlterationEffect != Game.ProfessionType.None);
+			Assert.Equal(2, Play.Units(Game.OperaType.Butterfly).Count(u => u.AlterationEffect == Game.ProfessionType.Applause));
+			Assert.DoesNotContain(Play.Units(Game.OperaType.Aida), u => u.AlterationEffect != Game.ProfessionType.None);
 			Assert.DoesNotContain("FireAnimation", s[0]);
 		}
 

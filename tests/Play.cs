@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using MELTAZO;
 using Xunit;
 
@@ -34,6 +35,16 @@ namespace MELTAZO.Tests
 
 		/// <summary>What each `screen` command printed, in order.</summary>
 		public static string[] Screens(string shown) { return shown.Split("scenes: ").Skip(1).ToArray(); }
+
+		/// <summary>The label texts of a top-level widget in one screen.</summary>
+		public static string[] Labels(string screen, string widget)
+		{
+			string block = Regex.Match(screen, "^" + widget + @" .*\n((?:  .*\n)*)", RegexOptions.Multiline).Groups[1].Value;
+			return Regex.Matches(block, "\"(.*)\"").Select(m => m.Groups[1].Value).ToArray();
+		}
+
+		/// <summary>The units of an opera on the stage.</summary>
+		public static UnitAI[] Units(Game.OperaType opera) { return UnitAI.SceneUnits.Where(u => u != null && u.OperaType == opera).ToArray(); }
 
 		/// <summary>From the start to the title screen, its buttons in place.</summary>
 		public const string ToTitle = "wait 12000\n";
